@@ -1,0 +1,5 @@
+public class ActivateCampaignMarkerBonus : NetMessage
+{
+	public int markerIndex;
+	public bool activated;
+}

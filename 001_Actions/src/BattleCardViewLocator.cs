@@ -1,0 +1,4 @@
+  /// <summary>
+  /// Locator type for BattleCardView instances.
+  /// </summary>
+  public class BattleCardViewLocator : ObjectLocator<BattleCardViewLocator> { }

@@ -1,0 +1,7 @@
+public class CheckRandomMapReloadEffects : SyncMessage
+{
+	public override void Do(PrimalBody body)
+	{
+		body.randomMapController.CheckRandomMapReloadEffects();
+	}
+}

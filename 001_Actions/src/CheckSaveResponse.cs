@@ -1,0 +1,9 @@
+public class CheckSaveResponse : NetMessage
+{
+	public bool exist;
+
+	public override bool IncreaseCounter()
+	{
+		return false;
+	}
+}

@@ -1,0 +1,5 @@
+using MsgPack.Serialization;
+
+public class CreateBattle : NetMessage
+{
+}

@@ -1,0 +1,6 @@
+public class GameDesign
+{
+	public GameDesign()
+	{
+	}
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+
+public interface ITableView
+{
+    void ReloadData(bool needReposition = true);
+
+	Prinovio.TableViewCell GetCellAtRow(int row);
+    Prinovio.TableViewCell GetReusableCell(string reuseIdentifier);
+
+	void QueryRefresh();
+    void RemoveAt(int row);
+    void InsertAt(int row);
+
+    /// <summary>
+    /// Exposes the detail view as a read-only property despite its field-style name.
+    /// </summary>
+    GameObject m_detailView { get; }
+}

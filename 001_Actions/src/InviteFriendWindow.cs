@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no behaviour yet; Start and Update are empty.
+/// </summary>
+public class InviteFriendWindow : MonoBehaviour
+{
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}

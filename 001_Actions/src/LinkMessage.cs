@@ -1,0 +1,10 @@
+public class LinkMessage : NetMessage
+{
+	public LoginMessage verifier;
+	public bool force;
+
+	public override bool DeleteOnReconnect()
+	{
+		return true;
+	}
+}

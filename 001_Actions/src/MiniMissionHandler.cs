@@ -1,0 +1,27 @@
+using UnityEngine;
+using System;
+using Zenject;
+using UnityEngine.UI;
+using AdsEnums;
+using DarkTonic.MasterAudio;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Holds references to the mission icon, progress and info controls; no behaviour runs here.
+/// </summary>
+public class MiniMissionHandler : MonoBehaviour
+{    	
+    public Image missionIcon;
+    public Slider MissionProgress;
+
+    public GameObject ComplitText;    
+    public Button InfoButton;
+	
+    void Awake()
+    {      
+    }
+
+	void Update () {
+		
+	}
+}

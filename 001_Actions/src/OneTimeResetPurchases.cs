@@ -1,0 +1,3 @@
+public class OneTimeResetPurchases : NetMessage {
+  public OneTimeResetPurchases() {}
+}

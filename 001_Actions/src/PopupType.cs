@@ -1,0 +1,48 @@
+public enum PopupType
+{
+    /// <summary>
+    /// Values are explicit and consecutive from 0; append new popups with the next number, 41, and
+    /// keep existing numbers unchanged.
+    /// </summary>
+    None                     = 0,
+    ChestReward              = 1,
+    ChestSkip                = 2,
+    ChestPreview             = 3,
+    ChestTrash               = 4,
+    InfoWindow               = 5,
+    ServerConnection         = 6,
+    Confirm                  = 7,
+    StorageOverflow          = 8,
+    StorageOverflowReplace   = 9,
+    ChestButSlot             = 10,
+    Retry                    = 11,
+    PreviewLevel             = 12,
+    LevelUp                  = 13,
+    Quests                   = 14,
+    Chapters                 = 15,
+    LevelWithoutChest        = 16,
+    ConfirmBuy               = 17,
+    FriendList               = 18,
+    BuyCard                  = 19,
+    NotEnoughRes             = 20,
+    NotEnoughCrystals        = 21,
+    BuyResources             = 22,
+    Note                     = 23,
+    Settings                 = 24,
+    ConfirmSocialSaveLoad    = 25,
+    EnterName                = 26,
+    ChooseAccount            = 27,
+    ConfirmOverwrite         = 28,
+    LoginSelector            = 29,
+    SkipRandomMarker         = 30,
+    EventFightPreview        = 31,
+    EventFightComplete       = 32,
+    BoosterInfo              = 33,
+    IncompleteBuild          = 34,
+    BuyChest                 = 35,
+    Congratulations          = 36,
+    NeedUpdate               = 37,
+    GiftReward               = 38,
+    Resurrection             = 39,
+    DailyReward              = 40
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using UniRx;
+
+
+public interface IProcessExecution
+{
+    void Stop();
+
+    bool finished { get; }
+}
+
+//process, already terminated
+public class EndedExecution : IProcessExecution
+{
+    public void Stop() {}
+    /// <summary>
+    /// Already finished, so Stop does nothing.
+    /// </summary>
+    public bool finished => true;
+}

@@ -1,0 +1,5 @@
+public class PushLostChestMessage : NetMessage
+{
+	public int markerId;
+	public int chapterId;
+}

@@ -1,0 +1,9 @@
+public enum QuestInternalType
+{
+    /// <summary>
+    /// Lowercase names; renaming one changes its ToString text.
+    /// </summary>
+    single,
+    advanced,
+    reachable
+}

@@ -1,0 +1,12 @@
+public enum RewardInfoSpriteType
+{
+    /// <summary>
+    /// Resource is 0, the default sprite type.
+    /// </summary>
+    Resource,
+    Pet,
+    Weapon,
+    Ability,
+    Gem,
+    Consumable
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class SingletonAction : BattleAction
+{
+    protected SingletonAction() { }
+}

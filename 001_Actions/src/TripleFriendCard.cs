@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Table cell holding an array of card views.
+/// </summary>
+public class TripleFriendCard : NewTableCell
+{
+    public CardView[] CardView;
+}

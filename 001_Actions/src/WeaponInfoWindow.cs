@@ -1,0 +1,44 @@
+using DarkTonic.MasterAudio;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+using System;
+using Facebook.Unity;
+using CysaTor;
+using CysaTor.CastleCore.Api;
+using CysaTor.ReactiveUI;
+using CysaTor.SocialServiceCore;
+using Random = UnityEngine.Random;
+
+
+public class WeaponInfoWindow : BaseInfoWindow
+{
+  public Text upgradeCost;
+  public Image upgradeRes;
+  public Button upgradeButton;
+  public Button closeButton;
+  public Text lvlCounter;
+  public Text damageText;
+
+  public Text dublicateCount;
+
+  public override void FillBase(CardContainerBase info)
+  {
+    // Previous listeners are dropped before refilling, so a reused window does not repeat actions.
+    connectionCollector.DisconnectAll();
+    // Listeners are subscribed only the first time; after DisconnectAll on later fills the close
+    // button has no Hide listener.
+    if (closeStream == null)
+    {
+      closeStream = closeButton.ClickStream("TapButton");
+      // A second ClickStream is listened to, not the one stored in closeStream.
+      connectionCollector.add = closeButton.ClickStream("TapButton").Listen(Hide);
+    }
+
+    name.SetContent(info.name);
+    description.SetContent(info.filledDescription);
+    name.SetContent(info.name);
+    description.SetContent(info.filledDescription);
+    icon.SetSprite(TagEnum.weapon_card, info.iconName);
+  }
+}

@@ -1,0 +1,35 @@
+using System;
+using MsgPack.Serialization;
+using Actions;
+using System.Linq;
+using NetUtils;
+using UniRx;
+using Stats;
+using SharpEx;
+using Attacks;
+
+/// <summary>
+/// Adds bonus damage to every damage card marked Burn.
+/// </summary>
+[Serializable]
+public class Rabbit : Passive
+    {
+	[ViewAbilityAttrib (0)]
+	[AbilityAttrib (2)]
+	[IsDamage]
+    public DamageBurn damageBurn = new DamageBurn ();
+    public override void Spread ()
+        {
+        base.Spread ();
+        root.abilityController.activateProcessor.Affect (this, ( a )=>
+        {
+        var tDa = a as DamageAbility;
+        if (tDa != null && tDa.marks.Contains ("Burn"))
+            {
+				tDa.bonusDamageTemporary += GetStatOfCurrentLevel (damageBurn);
+				activateStream.Send ();
+			}
+        return a;
+        });
+        }
+    }
