@@ -1,6 +1,5 @@
 using System.Globalization;
 using UniRx;
-using UpdateBase;
 
 [System.Serializable]
 public class AbilityEffect : Organism<BaseAbility, InstanceController> {

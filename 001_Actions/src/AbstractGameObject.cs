@@ -1,14 +1,8 @@
 using System.Collections.Generic;
-using ApplicationJetpack;
 using DG.Tweening;
 using DG.Tweening.Plugins.Options;
 using UnityEngine;
 using UnityEngine.UI;
-using DarkTonic.MasterAudio;
-using CysaTor;
-using CysaTor.CastleCore.Api;
-using CysaTor.ReactiveUI;
-using CysaTor.SocialServiceCore;
 
 /// <summary>
 /// Base for pooled views, with appear, replace and dispose animations built on a CanvasGroup and

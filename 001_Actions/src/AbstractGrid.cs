@@ -3,8 +3,6 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using ZergRush;
-using ZergRush.ReactiveCore;
 using UniRx;
 using DG.Tweening;
 using UnityEngine.UI;

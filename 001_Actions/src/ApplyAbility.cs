@@ -1,6 +1,4 @@
 using DG.Tweening;
-using JsonConfigs;
-using JsonConfigs.Extra;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 using MsgPack.Serialization;

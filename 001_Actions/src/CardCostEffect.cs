@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using NetUtils;
 using System.Collections.Generic;
 
 using Actions;

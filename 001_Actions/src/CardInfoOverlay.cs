@@ -1,5 +1,4 @@
 using System.Linq;
-using Logger;
 using System.Reflection;
 using System.Collections;
 using System.Collections.Generic;

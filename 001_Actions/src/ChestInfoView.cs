@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
-using Process;
 using System.Linq;
 using UniRx;
 using UnityEngine;
-using UI.Prototype;
 using UnityEngine.UI;
 using DG.Tweening;
 using System;

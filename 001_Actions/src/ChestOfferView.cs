@@ -1,6 +1,3 @@
-using ZergRush.ReactiveUI;
-using ZergRush.FormulaBase;
-using ZergRush;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,7 +5,6 @@ using DG.Tweening;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Serialization;
-using Actions = GameActions.Actions;
 
 /// <summary>
 /// Boss passive that fires at falling hp thresholds. The first crossing spawns a "Crystal2" wave

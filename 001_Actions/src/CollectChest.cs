@@ -1,5 +1,3 @@
-using JsonConfigs;
-using JsonConfigs.Extra;
 using UniRx;
 
 using System;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AssemblyCSharp.Assets.Scripts.Util;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ZergEngine;
 
 
 public class CompleteCampaignView : MonoBehaviour

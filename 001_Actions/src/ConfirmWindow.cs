@@ -1,5 +1,4 @@
 using System;
-using Lean.Touch;
 using UnityEngine;
 using UnityEngine.UI;
 

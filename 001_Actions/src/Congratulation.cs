@@ -1,14 +1,9 @@
 using System;
 using System.Collections;
-using System.Runtime.Remoting.Messaging;
-using ModelCommon;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using UniRx;
-using ZergRush.Alive;
-using ZergRush.ReactiveCore;
-using ZergRush.Telepathy;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ModelCommon;
 
 /// <summary>
 /// Generic popup filled from CongratulationsInfo; the confirm and close buttons both just close it.

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using ZergRush.ReactiveUI;
 
 public class ConnectingWindow : PopupWindow<Unit>
 {

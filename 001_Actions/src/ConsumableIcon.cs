@@ -1,4 +1,3 @@
-using ModelCommon;
 using UnityEngine;
 using UnityEngine.UI;
 

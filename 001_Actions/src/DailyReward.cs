@@ -5,7 +5,6 @@ using MsgPack.Serialization;
 using Newtonsoft.Json;
 using UniRx;
 using UnityEngine.Purchasing;
-using ZergEngine;
 using Random = UnityEngine.Random;
 
 public enum DailyRewardType

@@ -1,11 +1,8 @@
 using System.Collections;
 using System.Linq;
-using ModelCommon;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using UnityEngine.Internal.Utils;
-using ZergRush.ReactiveCore;
 
 public class DailyRewardView : PopupWindow<string>
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using NetUtils;
 using Actions;
 using MsgPack.Serialization;
 /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using JsonConfigs;
-using JsonConfigs.Extra;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 using MsgPack.Serialization;

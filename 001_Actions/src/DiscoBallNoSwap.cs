@@ -1,5 +1,4 @@
 using System;
-using NetUtils;
 using Actions;
 using Stats;
 using MsgPack.Serialization;

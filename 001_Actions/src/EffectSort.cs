@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Stores.Synchronization;
 using UnityEngine;
 
 public class EffectSort : MonoBehaviour

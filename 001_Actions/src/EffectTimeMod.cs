@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Actions;
-using NetUtils;
 using MsgPack.Serialization;
 /// <summary>
 /// Scales the duration of each enemy effect with a matching id as it is applied, e.g. 0.5 turns 4

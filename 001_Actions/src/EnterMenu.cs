@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ZergRush;
 
 /// <summary>
 /// Menu action run after a level ends. It waits for the server, plays the post-level sequence only

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using UniRx;
-using ZergRush.ReactiveUI;
-using Assets.Scripts.UI.Windows;
 using UnityEngine.UI;
 using System.Text.RegularExpressions;
 using System.Linq;

@@ -6,8 +6,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using UnityEngine.Purchasing;
 
-using ZergRush;
-using ReactiveUI;
 using Random = System.Random;
 
 /// <summary>

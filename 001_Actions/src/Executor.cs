@@ -9,11 +9,6 @@ public interface IProcessExecuter : IDisposable {
 	IProcessExecution Execute(IEnumerator enumerator, ILivingState livingState = null);
 }
 
-public interface IProcessExecution {
-	void Stop();
-	bool finished { get; }
-}
-
 public class Executer : IProcessExecuter {
 	public LinkedList<IProcess> bearutines = new LinkedList<IProcess>();
 	protected Action disposeAction;

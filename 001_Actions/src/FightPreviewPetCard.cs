@@ -2,9 +2,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Tacticsoft;
-using ZergRush.CodeGen;
-using ZergRush;
-using ReactiveUI;
 
 /// <summary>
 /// Pet card in the fight table; greyed while the pet is busy or its level is too low.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using UnityEngine;
+using TKGameCore;
 using UnityEngine.UI;
 
 public class FightPreviewView : PopupWindow<ILevelState>

@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
-using ZergRush;
 
 /// <summary>
 /// Shows one food piece per entry in count through the linked grid.

@@ -5,8 +5,6 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
-using Logger = Utils.Logger;
 using Object = UnityEngine.Object;
 using Random = System.Random;
 using Vector3 = UnityEngine.Vector3;

@@ -5,7 +5,6 @@ using UnityEngine;
 using System.Linq;
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using NetUtils;
 
 public class GameDataLoader
 {

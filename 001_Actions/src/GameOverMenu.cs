@@ -1,6 +1,5 @@
 using DG.Tweening;
 using UnityEngine;
-using GameFlow;
 using UnityEngine.UI;
 
 public class GameOverMenu : MonoBehaviour

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using DG.Tweening;
-using ZergRush.ReactiveCore;
 using UniRx;
 using System.Linq;
 using Tacticsoft;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ZergRush.ReactiveUI;
-using Assets.Scripts.UI.Windows;
 
 public class GiftRewardWindow : PopupWindow<GiftInfo>
 {

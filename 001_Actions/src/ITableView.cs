@@ -6,8 +6,8 @@ public interface ITableView
 {
     void ReloadData(bool needReposition = true);
 
-	Prinovio.TableViewCell GetCellAtRow(int row);
-    Prinovio.TableViewCell GetReusableCell(string reuseIdentifier);
+	Tacticsoft.TableViewCell GetCellAtRow(int row);
+    Tacticsoft.TableViewCell GetReusableCell(string reuseIdentifier);
 
 	void QueryRefresh();
     void RemoveAt(int row);

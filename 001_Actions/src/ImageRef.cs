@@ -1,5 +1,4 @@
 using System;
-using ZergRush.ReactiveUI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ZergRush;
-using ZergRush.ReactiveUI;
 
 /// <summary>
 /// Tells the player the deck is incomplete and offers a jump to the card menu.

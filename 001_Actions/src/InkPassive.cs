@@ -63,7 +63,7 @@ public class InkPassive : ConditionalEffect
 				{
 					if(view != null)
 						view.viewNode.SetActive(false);
-					yield return new GameActions.Actions.SwapTwoAction
+					yield return new Actions.SwapTwoAction
 					{
 						slot1 = unit.position.value,
 						slot2 = slot2

@@ -5,7 +5,6 @@ using UniRx;
 using Newtonsoft.Json;
 using Stats;
 using MsgPack.Serialization;
-using NetUtils;
 /// <summary>
 /// Base of every timed effect on the player or enemy side; a duration of zero or less means the
 /// effect has no timer and lives until put to sleep.

@@ -4,10 +4,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DialoguesData;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Logger = Assets.Scripts.Utils.Logger;
 
 public class InstanceLoader : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using NetUtils;
 using MsgPack.Serialization;
 /// <summary>
 /// Stage effect that stacks with others and survives past the end of a pack.

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Linq;
 using AssetBundles;
-using Extensions;
 using UniRx;
 using UnityEngine;
 

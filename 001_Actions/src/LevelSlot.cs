@@ -4,7 +4,6 @@ using System.Linq;
 using MsgPack.Serialization;
 using UniRx;
 using UnityEngine;
-using Utils;
 
 /// <summary>
 /// Base map slot. The numbered members are its MessagePack keys. It holds a reload timer and builds

@@ -1,7 +1,5 @@
 using System.Collections;
 using DG.Tweening;
-using Engine;
-using UI;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ReactivePrimal;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using ReactivePrimal;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,8 +5,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using ZergRush;
-using ZergRush.ReactiveCore;
 
 public class MainHud : InstanceBehaviour
 {

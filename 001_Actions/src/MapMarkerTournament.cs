@@ -1,7 +1,5 @@
 using UnityEngine;
-using Zenject;
 using UnityEngine.UI;
-using DarkTonic.MasterAudio;
 
 public class MapMarkerTournament: MonoBehaviour
 {

@@ -1,10 +1,8 @@
 using System;
 using MsgPack.Serialization;
 using Actions;
-using NetUtils;
 using UniRx;
 using Stats;
-using SharpEx;
 
 /// <summary>
 /// Heals the player each time a pack appears, except the first.

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
-using Zenject;
 using UnityEngine.UI;
-using AdsEnums;
-using DarkTonic.MasterAudio;
 using Object = UnityEngine.Object;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using UnityEngine.UI;
-using Zenject;
-using UnityUtility;
 
 public class Modificatorhandler : InstanceBehaviour
 {

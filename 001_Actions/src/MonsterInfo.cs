@@ -1,15 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ModestTree.Util;
 using UnityEngine;
+using TKGameCore;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.Rendering;
 using Debug = UnityEngine.Debug;
 using JetBrains.Annotations;
 using UniRx;
-using UtilsLib;
 using Object = UnityEngine.Object;
 
 

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Linq;
 using System;
-using DarkTonic.MasterAudio;
 using DG.Tweening;
 using UnityEngine.UI;
-using UnityDebugger;
 
 public class MonstersGrid : Window
 {

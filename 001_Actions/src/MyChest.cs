@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine.UI;
-using UnityUtility;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Object = UnityEngine.Object;

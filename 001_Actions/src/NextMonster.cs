@@ -2,7 +2,6 @@ using DG.Tweening;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using UtilsLib;
 
 public class NextMonster : InstanceBehaviour
 {

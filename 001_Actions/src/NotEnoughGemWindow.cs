@@ -1,7 +1,5 @@
 using UnityEngine;
-using ZergRush.ReactiveUI;
 using UnityEngine.UI;
-using ZergRush;
 
 /// <summary>
 /// Offers to open the gem shop when the player cannot pay.

@@ -1,7 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using ZergRush;
-using ZergRush.ReactiveUI;
 using UnityEngine.UI;
 
     /// <summary>

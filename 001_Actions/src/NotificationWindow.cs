@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using ModestTree;
 using UniRx;
 using UnityEngine;
-using UtilsLib;
 
 /// <summary>
 /// Collects quest progress changes and plays them as stacked pop-ups while the Random menu category

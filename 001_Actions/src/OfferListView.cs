@@ -1,4 +1,3 @@
-using ZergRush;
 using UnityEngine;
 
 public class OfferListView : MonoBehaviour

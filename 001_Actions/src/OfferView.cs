@@ -1,6 +1,4 @@
-using ZergRush.ReactiveUI;
 using UnityEngine.UI;
-using ZergRush;
 using UnityEngine;
 
 /// <summary>

@@ -24,7 +24,7 @@ public class OilPoolPassive : ConditionalEffect {
 		// The swap needs a second living enemy; slot 0 trades places with a random side enemy.
 		if (root.enemies.aliveEnemies.Count > 1)
 		{
-			root.PushCommand(new GameActions.Actions.SwapTwoAction { slot1 = 0, slot2 = root.enemies.randomSideEnemy.position.value});
+			root.PushCommand(new Actions.SwapTwoAction { slot1 = 0, slot2 = root.enemies.randomSideEnemy.position.value});
 		}
 
 		yield break;

@@ -1,6 +1,5 @@
 using System;
 using MsgPack.Serialization;
-using NetUtils;
 /// <summary>
 /// Pet with no behaviour of its own beyond the base.
 /// </summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using NetUtils;
 using Stats;
 using System.Collections.Generic;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using UnityEngine;
-using UpdateBase;
 
 [Serializable]
 public class PassiveController :

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using Game.Meta;
 
 public class PauseWindow : InstanceBehaviour, IInitializer {
     public static PauseWindow inst;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Linq;
 using DG.Tweening;
 using UnityEngine;
-using UtilsLib;
 
 public class PetBattleViewController : InstanceBehaviour
 {

@@ -1,12 +1,5 @@
 using System;
 using System.Linq;
-using Assets.Scripts.Combat.Math;
-using Assets.Scripts.Combat.Systems.Statuses;
-using Assets.Scripts.Data;
-using Assets.Scripts.Data.Statuses;
-using Assets.Scripts.Meta.Battle;
-using Assets.Scripts.Utils;
-using MessagePack;
 using UnityEngine;
 
 /// <summary>

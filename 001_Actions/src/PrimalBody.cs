@@ -5,12 +5,8 @@ using System.Text;
 using DG.Tweening;
 using MsgPack.Serialization;
 using Newtonsoft.Json;
-using NetUtils;
 using UnityEngine;
-using Logger = NSLogger.Logger;
 using UniRx;
-using ZergRush;
-using ZergRush.ReactiveCore;
 using Screen = UnityEngine.Screen;
 using Random = System.Random;
 

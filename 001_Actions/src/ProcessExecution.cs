@@ -2,12 +2,6 @@ using UnityEngine;
 using UniRx;
 
 
-public interface IProcessExecution
-{
-    void Stop();
-
-    bool finished { get; }
-}
 
 //process, already terminated
 public class EndedExecution : IProcessExecution

@@ -1,7 +1,5 @@
 using System;
 using DG.Tweening;
-using JsonConfigs;
-using JsonConfigs.Extra;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 using MsgPack.Serialization;

@@ -1,4 +1,3 @@
-using Plugins.DoozyUI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,4 @@
-using ModestTree;
 using Newtonsoft.Json;
-using ZergRush;
 using System;
 using System.Collections.Generic;
 using System.Linq;

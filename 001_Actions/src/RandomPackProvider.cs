@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NetUtils;
 using Newtonsoft.Json;
 
 public static class Monsters

@@ -1,5 +1,3 @@
-using ZergRush;
-using ZergRush.ReactiveUI;
 using UnityEngine.UI;
 using UnityEngine;
 

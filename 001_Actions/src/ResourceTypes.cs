@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
-using NetUtils;
 using UniRx;
 using UnityEngine;
 using MsgPack.Serialization;

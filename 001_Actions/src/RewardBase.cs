@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using MsgPack.Serialization;
-using NetUtils;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using UnityEngine;
-using ZergRush;
 
 [Serializable]
 public class RustyBossAnimationController : EnemyEffect

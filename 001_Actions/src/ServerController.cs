@@ -44,7 +44,7 @@ public class ServerController : MonoBehaviour, ILogHandler {
     public bool useLocalServer;
     public bool useRemoteBundles;
 
-    private static string bundleUrl = "cdn.example";
+    public static string bundleUrl = "cdn.example";
 
     private float lastConnectTime;
     private bool waitConnection;

@@ -1,9 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using ZergRush.ReactiveUI;
 using DG.Tweening;
-using ZergRush;
 
 public class ShopAbilityCardView : CardView
 {

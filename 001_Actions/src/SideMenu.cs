@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZergRush;
 using UnityEngine;
-using ZergRush.ReactiveUI;
 using UnityEngine.UI;
 
 public class SideMenu : MonoBehaviour

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ZergRush;
-using ZergRush.ReactiveUI;
 
 public class SideMenuTab : AbstractGameObject
 {

@@ -1,8 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using ZergRush;
-using ZergRush.ReactiveUI;
 
 /// <summary>
 /// Badge for new cards or cards with enough duplicates to upgrade, shown only after progress on the

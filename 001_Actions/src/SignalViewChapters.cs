@@ -1,8 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using ZergRush;
-using ZergRush.ReactiveUI;
 
 public class SignalViewChapters : SignalView
 {

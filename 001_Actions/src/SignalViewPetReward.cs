@@ -1,8 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using ZergRush;
-using ZergRush.ReactiveUI;
 
 /// <summary>
 /// Badge for pending rewards in random level slots or completed quests.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using ZergRush;
 
 /// <summary>
 /// Badge for the quest list: red shows the count of new quests, green shows the count of completed

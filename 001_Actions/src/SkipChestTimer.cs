@@ -3,8 +3,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using ZergEngine;
-using ZergEngine.View;
 
 public class SkipChestTimer : PopupWindow<ChestStored>
 {

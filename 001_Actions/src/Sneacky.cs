@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using UniRx;
-using MsgPack.Serialization.AbstractSerialization;
 using MsgPack.Serialization;
 
 [Serializable]

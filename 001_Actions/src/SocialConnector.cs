@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using ZergRush;
 
 /// <summary>
 /// Base class for one login provider. The user id is saved under the key socialId + "Id".

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ZergRush;
 
 public class SocialInviteList : PopupWindow<SocialConnector> {
 	public Tacticsoft.TableView table;

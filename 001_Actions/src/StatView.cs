@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ZergRush;
 
 public class StatView : AbstractGameObject {
 

@@ -1,7 +1,5 @@
-using ZergRush.ReactiveUI;
 using UnityEngine.UI;
 using UnityEngine;
-using ZergRush;
 
 public class StockOfferView : OfferView
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MsgPack.Serialization;
 using Newtonsoft.Json;
-using NetUtils;
 
 /// <summary>
 /// One objective of a quest; progress percent and texts are derived reactively in WakeUp.

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NetUtils;
 
 public class SyncResources : NetMessage
 {

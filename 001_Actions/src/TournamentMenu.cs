@@ -1,5 +1,4 @@
 using UnityEngine.UI;
-using ZergRush;
 
 public class TournamentMenu : MenuScreen {
 

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZergRush.ReactiveUI;
 using DG.Tweening;
 using MsgPack.Serialization;
 using Newtonsoft.Json;
-using ZergRush;
-using EasyMobile;
 
 
 [Serializable]

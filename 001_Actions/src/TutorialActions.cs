@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
-using ZergRush;
 using UniRx;
 using DG.Tweening;
-using Logger = ZergRush.Logger;
 
 
 /// <summary>

@@ -4,7 +4,6 @@ using DG.Tweening;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using ZergRush;
 
 public enum BubblePosition
 {

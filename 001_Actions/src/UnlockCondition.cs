@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JsonConfigs;
-using JsonConfigs.Extra;
 using MsgPack.Serialization;
 
 [Serializable]

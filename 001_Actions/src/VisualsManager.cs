@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using System.Collections;
 using DG.Tweening;
 using System;
-using odnoklassniki;
 using UniRx;
 
 public class VisualsManager : InstanceBehaviour, IVisualsManager

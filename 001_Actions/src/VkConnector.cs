@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DarkTonic.MasterAudio;
 using UnityEngine;
 using System;
 using System.Linq;
@@ -9,10 +8,6 @@ using Facebook.Unity;
 using GooglePlayGames;
 using Odnoklassniki;
 using UnityEngine.UI;
-using CysaTor;
-using CysaTor.CodeGen;
-using CysaTor.ReactiveUI;
-using CysaTor.SocialServiceCore;
 using Debug = UnityEngine.Debug;
 using Json = com.playGenesis.VkUnityPlugin.MiniJSON.Json;
 using User = Odnoklassniki.OKUserInfo;

@@ -1,5 +1,4 @@
 using System.Collections;
-using JsonConfigs.Extra;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,9 +2,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using CysaTor;
-using CysaTor.CastleCore.Api;
-using CysaTor.ReactiveUI;
 
 /// <summary>
 /// Shows a wave caption as rising text, with a small chest icon when a chest id is given.

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CysaTor;
-using CysaTor.ReactiveUI;
 
 /// <summary>
 /// Weapon cards use CardView unchanged; the subclass exists as a separate type.

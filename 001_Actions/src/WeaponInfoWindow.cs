@@ -1,13 +1,8 @@
-using DarkTonic.MasterAudio;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
 using Facebook.Unity;
-using CysaTor;
-using CysaTor.CastleCore.Api;
-using CysaTor.ReactiveUI;
-using CysaTor.SocialServiceCore;
 using Random = UnityEngine.Random;
 
 

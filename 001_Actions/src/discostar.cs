@@ -1,6 +1,5 @@
 using System;
 using MsgPack.Serialization;
-using NetUtils;
 using System.Collections;
 
 /// <summary>

@@ -1,9 +1,7 @@
 using System;
 using Actions;
 using MsgPack.Serialization;
-using NetUtils;
 using Stats;
-using Attacks;
 
 /// <summary>
 /// Strikes back at the attacker each time the player is hit and survives.

@@ -1,7 +1,6 @@
 using System;
 using MsgPack.Serialization;
 using Actions;
-using NetUtils;
 
 /// <summary>
 /// Each melee hit tries to freeze the front enemy with a set chance and time.

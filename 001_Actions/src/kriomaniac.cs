@@ -1,10 +1,8 @@
 using System;
 using MsgPack.Serialization;
 using Actions;
-using NetUtils;
 using UniRx;
 using Stats;
-using SharpEx;
 
 /// <summary>
 /// Frozen enemies take damage over time while the freeze lasts.

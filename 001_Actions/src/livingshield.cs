@@ -2,10 +2,8 @@ using System;
 using MsgPack.Serialization;
 using Actions;
 using System.Linq;
-using NetUtils;
 using UniRx;
 using Stats;
-using SharpEx;
 
 /// <summary>
 /// Lowers each hit on the player by a flat amount, never below zero.

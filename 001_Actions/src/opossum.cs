@@ -3,11 +3,8 @@ using MsgPack.Serialization;
 using Actions;
 using System.Collections.Generic;
 using System.Linq;
-using NetUtils;
 using UniRx;
 using Stats;
-using SharpEx;
-using Attacks;
 
 
 /// <summary>

@@ -1,11 +1,8 @@
 using System;
 using MsgPack.Serialization;
 using Actions;
-using NetUtils;
 using UniRx;
 using Stats;
-using SharpEx;
-using Attacks;
 
 /// <summary>
 /// Adds bonus damage to damage cards whose cost is strictly below manaCost.

@@ -1,7 +1,6 @@
 using System;
 using Actions;
 using MsgPack.Serialization;
-using NetUtils;
 
 /// <summary>
 /// Adds crit chance to every card hit.

@@ -1,11 +1,8 @@
 using System;
 using MsgPack.Serialization;
 using Actions;
-using NetUtils;
 using UniRx;
 using Stats;
-using SharpEx;
-using Attacks;
 
 /// <summary>
 /// Each melee hit has a chance to purge the front enemy.

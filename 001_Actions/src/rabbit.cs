@@ -2,11 +2,8 @@ using System;
 using MsgPack.Serialization;
 using Actions;
 using System.Linq;
-using NetUtils;
 using UniRx;
 using Stats;
-using SharpEx;
-using Attacks;
 
 /// <summary>
 /// Adds bonus damage to every damage card marked Burn.

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Actions;
 using MsgPack.Serialization;
-using NetUtils;
 
 /// <summary>
 /// Changes the mana cost of the first card activated after spreading, by bonusMana.

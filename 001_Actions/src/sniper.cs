@@ -1,11 +1,8 @@
 using System;
 using MsgPack.Serialization;
 using Actions;
-using NetUtils;
 using UniRx;
 using Stats;
-using SharpEx;
-using Attacks;
 
 /// <summary>
 /// Adds bonus damage to hits on any enemy not at position 0.

@@ -6,7 +6,6 @@ using AbilityPreview;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Utility.Coroutines;
 
 /// <summary>
 /// Shows one coin per reward value, waits 0.5 seconds, then makes them disappear one by one 0.1

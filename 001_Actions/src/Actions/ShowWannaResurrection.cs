@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Linq;
-using AcornPurchase;
-using Purchase;
 
 namespace Actions
 {

@@ -1,5 +1,4 @@
 using System.Collections;
-using Analytics;
 using System.Linq;
 
 namespace Actions

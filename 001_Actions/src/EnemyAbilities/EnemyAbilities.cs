@@ -3,12 +3,9 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using EnemyEffects;
 using Newtonsoft.Json;
 using UnityEngine;
 using Stats;
-using ZergRush;
-using Actions = BattleActions;
 
 namespace EnemyAbilities
 {

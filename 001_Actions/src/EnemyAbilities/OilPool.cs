@@ -1,4 +1,3 @@
-using OptimizationToos;
 using System;
 using System.Collections;
 using System.Collections.Generic;

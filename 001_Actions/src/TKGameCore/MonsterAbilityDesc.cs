@@ -1,4 +1,4 @@
-using TKCore;
+using TKGameCore;
 
 namespace TKGameCore
 {

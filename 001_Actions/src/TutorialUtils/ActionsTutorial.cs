@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Linq;
 using DG.Tweening;
-using ILib;
 using MsgPack.Serialization;
 using UnityEngine;
 using UnityEngine.UI;

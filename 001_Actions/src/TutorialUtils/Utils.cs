@@ -1,12 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections;
-using ZergRush;
-using ZergRush.CodeGen;
-using ZergRush.Alive;
-using ZergRush.ReactiveUI;
 using MsgPack.Serialization;
-using ZergDimensionalWar;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

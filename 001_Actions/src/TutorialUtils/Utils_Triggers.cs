@@ -2,10 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ZergRush;
-using ZergRush.CodeGen;
-using ZergRush.Alive;
-using ZergRush.ReactiveUI;
 using MsgPack.Serialization;
 
 namespace TutorialUtils
