@@ -6,7 +6,7 @@ using MsgPack.Serialization;
 	[Serializable]
 	public class Acorn : ResourcePack
 	{
-        public Acorn(int val)
+        public Acorn(int val = 0)
             : base(val)
         {
         }

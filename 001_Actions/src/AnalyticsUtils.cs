@@ -1006,8 +1006,8 @@ public class AnalyticsUtils : InstanceBehaviour
                         : name.ToString(),
 
                     source.locationType == LocationType.Campaign
-                        ? ResourceActionType.get
-                        : ResourceActionType.special_offer_reward,
+                        ? ResourceActionType.campaign
+                        : ResourceActionType.random_map,
                     rs.content.ToString(),
                     rs.content.Count,
 

@@ -15,7 +15,7 @@ public class ArmController : InstanceBehaviour {
 
 	Animator cashedAnimator;
 
-	public IObservable<Unit> hit;
+	public IObservable<UniRx.Unit> hit;
 
 	float hitTime = 0;
 
@@ -31,7 +31,7 @@ public class ArmController : InstanceBehaviour {
 
 	}
 
-	public IObservable<Unit> InstallHitRequestEvent(IObservable<Unit> hitRequest)
+	public IObservable<UniRx.Unit> InstallHitRequestEvent(IObservable<UniRx.Unit> hitRequest)
 	{
 		hitRequest.Subscribe(_=> {
 			HitAnimation();

@@ -21,7 +21,7 @@ class Backstab : DamageAbility
 
         public override System.Collections.IEnumerator Show(InstanceController ic, Unit target)
         {
-            ic.view.ApplyEffectToEnemy("backstab", target.position.value, delay: 1.19f);
+            ic.view.ApplyEffectToEnemy("backstab", target.position.value, lifeTime: 1.19f);
             // The freeze-then-unfreeze visuals follow the 0.7 s wait in Do, so they play after the
             // damage lands.
             yield return ic.view.GetWait(0.7f);

@@ -166,7 +166,7 @@ public class CardView : TutorialTarget, IPointerClickHandler
 		}
 	}
 
-	protected void BindUpgrade<T>(CardState info)
+	protected void BindUpgrade(CardState info)
 	{
 		// Combines need, owned resources, duplicates, duplicates needed and level; the result
 		// updates when any of them changes.
@@ -176,10 +176,10 @@ public class CardView : TutorialTarget, IPointerClickHandler
 			.SelectMany(a => info.duplicatesNeededToUpgrade, (a, duplNeed) => new {a, duplNeed})
 			.SelectMany(a => info.level, (a, lvl) => new
 			{
-				can = a.a.have >= a.a.need.count &&
+				can = a.a.a.have >= a.a.a.need.count &&
 				         (a.a.dupl >= a.duplNeed),
-				a.a.need,
-				a.a.have,
+				a.a.a.need,
+				a.a.a.have,
 				haveDuplicate = (a.a.dupl >= a.duplNeed),
 				maxLevel = (lvl >= GameData.instance.battleDesign.PlayerLevelMax),
 			});

@@ -47,7 +47,7 @@ public class ChampionArenaView : LevelSlotView
         // Only later changes animate, after a 1 s delay; the first state comes from the branch
         // above.
         collector.add = data.isReloading.ListenUpdates((val) => {
-            gameController.menuProducer.Execute(Activate(!val, 1f), null);
+            gameController.menuProducer.Execute(Activate(!val, 1f, false), null);
         });
 
         collector.add = primalBody.nowIgnoreCutscene.Bind(val =>

@@ -70,7 +70,7 @@ protected void BindUpgrade<T>(CardState info, int duplicates)
 		// when both amounts are met.
 		var needUpgrade = info.resourceNeededToUpgrade
 
-				.SelectMany(need => GameController.instance.primalBody.upgradeResources[info.carrier.resType + info.carrier.color],
+				.SelectMany(need => GameController.instance.primalBody.upgradeResources[info.carrier.resType.ToString() + info.carrier.color],
 						(need, have) => new {need, have})
 				.SelectMany(a => info.duplicatesNeededToUpgrade,
 						(a, duplNeed) => new {can = a.have >= a.need.count && duplicates >= duplNeed, a.need, a.have, haveDuplicate = duplicates >= duplNeed, maxLevel = false});

@@ -32,6 +32,6 @@ public class ConditionalEffect : EnemyEffect
     public virtual IEmptyStream SetupCondition()
     {
         // Fires once, after this carrier's own first ability action completes.
-        return StreamAPI.Once(root.actionDone.Where(a => a is GameActions.Actions.MobAbility && ((GameActions.Actions.MobAbility) a).who == carrier));
+        return StreamAPI.Once(root.actionDone.Where(a => a is Actions.MobAbility && ((Actions.MobAbility) a).who == carrier));
     }
 }

@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class ConnectingWindow : PopupWindow<Unit>
+public class ConnectingWindow : PopupWindow<UniRx.Unit>
 {
 	public Button        goOfflineButton;
 	public Button        onlineButton;

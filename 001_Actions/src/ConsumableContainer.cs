@@ -78,7 +78,7 @@ public class ConsumableContainer : CardContainer<Consumable> {
     state.level.SetInputCell(root.level);
     if (state is ConsumableState)
       collect = ((ConsumableState) state).count.Bind(count => {
-        if (count == 0) root.RemoveFromBuilds(id, CardType.Consumable);
+        if (count == 0) root.RemoveFromBuilds(id, (int) CardType.Consumable);
       });
   }
 }

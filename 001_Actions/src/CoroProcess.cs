@@ -15,7 +15,7 @@ public class CoroProcess : IProcess
 
     ILivingState owner;
 
-    public CoroProcess(IEnumerator iterator, ILivingState inOwner)
+    public CoroProcess(IEnumerator iterator, ILivingState inOwner = null)
     {
         if(inOwner != null && !inOwner.isAlive)
         {

@@ -37,7 +37,7 @@ public class DamageMonsters : SubQuest
             {
                 case DamageType.Ability:
                     {
-                        if (hit.info.sourceDamage != sourceHitDamage.ability)
+                        if (hit.info.sourceDamage != sourceHitDamage.Card)
                         {
                             return;
                         }

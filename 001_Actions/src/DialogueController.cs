@@ -78,7 +78,7 @@ public class DialogueControllerStateData
         // Ждем момента когда убежал центральный, а на его месте остался пустой или что-нибудь иное.
         menuCategoryDisposable = MainMenu.getCurrentState.Bind(val =>
         {
-            if(val.category == MenuCategory.Center) return;
+            if(val.category == MenuCategory.None) return;
             if(menuCategoryDisposable!=null) menuCategoryDisposable.Dispose();
             GameController.instance.PushCommand(new SwitchMenu(lastCutscene.restoreMenuCategory), false, false);
             GameController.instance.PushCommand(new PlayCutscene(lastCutscene.name, false, true), false, false);
@@ -294,10 +294,10 @@ public class DialogueController : InstanceBehaviour
 						if (enemy!=null)
 						{
 							var find = enemy.position.value;
-							// A boss in position 1 flips the bubble; in position 2 the bubble is
-							// put on the left and shifted.
+							// A boss in position 1 flips the bubble; in position 2 the bubble keeps
+							// its default height and is shifted.
 							cf |= find == 1;
-							bubblePos = find == 2 ? BubblePosition.Left : bubblePos;
+							bubblePos = find == 2 ? BubblePosition.none : bubblePos;
 							if (find == 2)
 								bubbles.ShiftPopup(find, step.bubbleType);
 						}
@@ -359,7 +359,7 @@ public class DialogueController : InstanceBehaviour
 			foreach (var act in step.customActions)
 			{
 				ic.whatevewExecuter.Execute(new CoroProcess(act.ActivateCoro(ic)));
-				yield return new UIProcess(act.Activate(gameController));
+				yield return new UIProcess(act.Activate(gameController), gameController);
 				yield return new CoroProcess(act.ActivateBlocking(ic));
 			}
 

@@ -116,7 +116,7 @@ public class DummyVisualsManager : IVisualsManager
     /// The stream given back is an AbandonedStream, so subscribers to ability selection are never
     /// notified here.
     /// </summary>
-    public UniRx.Tuple<IDisposable, IStream<int>> ShowAbilities(ZergRush.IObservableCollection<BaseAbility> abilities, ICell<BaseAbility> preview)
+    public UniRx.Tuple<IDisposable, IStream<int>> ShowAbilities(IObservableCollection<BaseAbility> abilities, ICell<BaseAbility> preview)
     {
         return new UniRx.Tuple<IDisposable, IStream<int>>(Disposable.Empty, new AbandonedStream<int>());
     }
@@ -377,5 +377,23 @@ public class DummyVisualsManager : IVisualsManager
     public VisualEffectView ApplyEffectToSquadView(string name, float lifetime)
     {
         return null;
+    }
+    public VisualsManager Actual()
+    {
+        return null;
+    }
+    public IEmptyStream TapStream()
+    {
+        return new EmptyStream();
+    }
+    public void ShowImmuneEffect(float scale, int position, float delay = 0)
+    {
+    }
+    public IEnumerator PlayAnimationDleayed(Animator anim, string name, float delay)
+    {
+        yield return GetWait(delay);
+    }
+    public void PrepareForFight(InstanceController ic)
+    {
     }
 }

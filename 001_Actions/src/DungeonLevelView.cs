@@ -52,7 +52,7 @@ public class DungeonLevelView : LevelSlotView
         }
 
         collector.add = data.isReloading.ListenUpdates((val) => {
-            gameController.menuProducer.Execute(Activate(!val, 1f), null);
+            gameController.menuProducer.Execute(Activate(!val, 1f, false), null);
         });
 
         // While reloading shows the time left and the skip cost; otherwise the time left active.

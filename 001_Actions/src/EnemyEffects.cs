@@ -25,7 +25,7 @@ public class AbilityInvulnerability : Invulnerability
                 
                 // The explanation tutorial fires only for direct hits: grenades and
                 // damage-over-time ticks are blocked silently.
-                if (hit.info.id != "Grenade" && hit.info.dotType == DamageType.none) 
+                if (hit.info.id != "Grenade" && hit.info.dotType == DotEffectType.None) 
                 {
                     root.root.tutorialCustomTrigger.tutorialStreams["InvulnerabilityExplain2"].Send();
                 }
@@ -73,7 +73,7 @@ public class FullInvulnerability : EnemyEffect
             // has been marked as seen.
             if (!root.root.tutorialCustomTrigger.tutorials["InvulnerabilityExplain2"])
             {
-                if (hit.info.dotType == DamageType.none)
+                if (hit.info.dotType == DotEffectType.None)
                 {
                     root.root.tutorialCustomTrigger.tutorialStreams["InvulnerabilityExplain2"].Send();
 

@@ -136,7 +136,7 @@ public class EnemyParalellTurnController : Organism<EnemyController, InstanceCon
             if (unit.mi.role == Role.Support)
             {
                 if (!enemiesInFight.Any(unit1 =>
-                    unit1.mi.role == Role.Attack || unit1.mi.role == Role.Tank || unit1.mi.monsterType != MonsterType.Casual)
+                    unit1.mi.role == Role.Damage || unit1.mi.role == Role.Tank || unit1.mi.monsterType != MonsterType.Casual)
                 )
                 {
                     if (enemiesInFight.Count == 1 || castingAbility.Any(e => e.attitude == EnemyAbilityAttitude.Support))

@@ -33,7 +33,7 @@ public class EnterMenu : MenuAction
 		MainMenu.inst.dimNode.blocksRaycasts = true;
 		gc.instanceScene.StopAnimationsSoftly();
 		gc.ui.SetActive(true);
-		yield return new FadeToMenu(this.level is MarkerState ? MenuCategory.Location : MenuCategory.Random);
+		yield return new FadeToMenu(this.level is MarkerState ? MenuCategory.Campaign : MenuCategory.Random);
 		gc.instanceScene.Show(false);
 		gc.battleTime.value = false;
 		gc.suspendReconnect.value = false;

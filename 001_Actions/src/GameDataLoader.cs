@@ -16,7 +16,7 @@ public class GameDataLoader
 	static readonly JsonSerializerSettings jsonSerializerSettings = new JsonSerializerSettings
 	{
 		TypeNameHandling = TypeNameHandling.Auto,
-		Converters = new List<JsonConverter> { new NetUtils.DictionaryWithSpecialEnumKeyConverter() },
+		Converters = new List<JsonConverter> { new DictionaryWithSpecialEnumKeyConverter() },
 		DefaultValueHandling = DefaultValueHandling.Include,
 		ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
 		NullValueHandling = NullValueHandling.Ignore
@@ -25,7 +25,7 @@ public class GameDataLoader
 	static readonly JsonSerializerSettings jsonSerializerSettingsPedantic = new JsonSerializerSettings
 	{
 		TypeNameHandling = TypeNameHandling.All,
-		Converters = new NetUtils.DictionaryWithSpecialEnumKeyConverter[] { new NetUtils.DictionaryWithSpecialEnumKeyConverter() },
+		Converters = new DictionaryWithSpecialEnumKeyConverter[] { new DictionaryWithSpecialEnumKeyConverter() },
 		DefaultValueHandling = DefaultValueHandling.Ignore,
 		ReferenceLoopHandling = ReferenceLoopHandling.Ignore
 	};
@@ -33,7 +33,7 @@ public class GameDataLoader
 	static readonly JsonSerializerSettings jsonDeserializerSettings = new JsonSerializerSettings
 	{
 		TypeNameHandling = TypeNameHandling.All,
-		Converters = new List<JsonConverter> { new NetUtils.DictionaryWithSpecialEnumKeyConverter() }
+		Converters = new List<JsonConverter> { new DictionaryWithSpecialEnumKeyConverter() }
 	};
 
 	static readonly JsonSerializerSettings jsonSerializerSettingsTyped = new JsonSerializerSettings
@@ -41,8 +41,8 @@ public class GameDataLoader
 		TypeNameHandling = TypeNameHandling.Auto,
 		Converters = new JsonConverter[]
 		{
-			new NetUtils.DictionaryWithSpecialEnumKeyConverter(),
-			new NetUtils.DerivedTypeConverterWrite()
+			new DictionaryWithSpecialEnumKeyConverter(),
+			new DerivedTypeConverterWrite()
 		},
 		DefaultValueHandling = DefaultValueHandling.Ignore,
 		ReferenceLoopHandling = ReferenceLoopHandling.Ignore
@@ -53,8 +53,8 @@ public class GameDataLoader
 		TypeNameHandling = TypeNameHandling.All,
 		Converters = new List<JsonConverter>
 		{
-			new NetUtils.DictionaryWithSpecialEnumKeyConverter(),
-			new NetUtils.DerivedTypeConverterRead()
+			new DictionaryWithSpecialEnumKeyConverter(),
+			new DerivedTypeConverterRead()
 		},
 		PreserveReferencesHandling = Newtonsoft.Json.PreserveReferencesHandling.None,
 		NullValueHandling = Newtonsoft.Json.NullValueHandling.Include

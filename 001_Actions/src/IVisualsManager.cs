@@ -71,7 +71,7 @@ public interface IVisualsManager
     IEffectViewProxy ApplyEffectToCard(string name, string id, ILiving living, float addlifeTime = 0f);
     IEffectViewProxy ApplyEffectToCard(string name, string id, float lifetTime, float recycleDelay = 0f);
     IEffectViewProxy ApplyEffectToPlayerHp(string name, float lifetTime, float recycleDelay = 0f);
-    IEffectViewProxy ApplyEffectToPetCardIntro(string name, int index, float lifetTime, float recycleDelay = 0f);
+    IEffectViewProxy ApplyEffectToPetCardIntro(string name, int index, float lifetTime = 0.5f, float recycleDelay = 0f);
     IEffectViewProxy ApplyEffectToEnemyChargeBar(string name, int index, IOrganism liver, bool cutscene = false, float recycleDelay = 0f);
     IEffectViewProxy ApplyEffectToEnemyChargeBar(string name, int index, float lifetTime, bool cutscene = false, float recycleDelay = 0f);
     void SetLocation(string id);

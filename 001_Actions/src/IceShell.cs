@@ -51,7 +51,7 @@ public class IceShell : DamageAbility {
                 var unit = result.unit;
                 // Only Base-type monsters with a level no higher than power have their damage cut;
                 // all others hit at full strength.
-                if (unit.mi.level <= power && unit.mi.monsterType == MonsterType.Base)
+                if (unit.mi.level <= power && unit.mi.monsterType == MonsterType.Casual)
                     result.damage *= (1 - blockPercent);
                 return result;
             });

@@ -1240,7 +1240,7 @@ public class InstanceController : Root<PrimalBody, PrimalBody>
     {
         // Time runs 1.5x faster when exactly one Basic enemy is left and the player is above 20%
         // health. For example, with timeStep 0.04 the world advances 0.06 per step.
-        float speedX = enemies.aliveEnemies.Count == 1 && enemies.aliveEnemies.First().mi.monsterType == MonsterType.Basic && player.health.value / player.maxHp.value > 0.2f ? 1.5F : 1f;
+        float speedX = enemies.aliveEnemies.Count == 1 && enemies.aliveEnemies.First().mi.monsterType == MonsterType.Casual && player.health.value / player.maxHp.value > 0.2f ? 1.5F : 1f;
         
         
         // These executers run on the fixed timeStep even when dt is 0 (frozen), so coroutines and

@@ -272,7 +272,7 @@ public class LevelRetry : PopupWindow<Tuple<ILevelState, bool>>
 			cardsImages[i].transform.parent.SetActiveSafe(true);
 			// Falls back to available cards for an id that is not in the locked list.
 			var prototype = primalBody.lockedCards.GetElementById(cards[i]) ?? primalBody.availableCards.GetElementById(cards[i]);
-			connectionCollector.add = cardsImages [i].SetSprite ((prototype.type == CardType.Creature ? TagEnum.mobinfo : TagEnum.towerinfo), prototype.iconName);
+			connectionCollector.add = cardsImages [i].SetSprite ((prototype.type == CardType.Creature ? TagEnum.mob_info : TagEnum.towerinfo), prototype.iconName);
 			yield return new BattleWait(0.7f);
 		}
 

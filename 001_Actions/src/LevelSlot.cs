@@ -10,7 +10,7 @@ using UnityEngine;
 /// its level from saved random draws so the same level comes back after a reload.
 /// </summary>
 [Serializable]
-[NetUtils.TypeRequired]
+[TypeRequired]
 [MessagePackRuntimeType]
 public class LevelSlot : Organism<RandomMapController, PrimalBody>, ILevelState, IIslandEffect, IId
 {

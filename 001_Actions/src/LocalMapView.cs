@@ -206,7 +206,7 @@ public class LocalMapView : MenuScreen, IChestListReference
 			mapView.Fill(localMapState);
 			
 			collector
-				.add(mapView
+				.Add(mapView
 					.markerClick
 					.Listen((marker) =>
 			        {
@@ -232,7 +232,7 @@ public class LocalMapView : MenuScreen, IChestListReference
 				);
 			
 			collector
-				.add(primalBody.level.Bind((lvl) =>
+				.Add(primalBody.level.Bind((lvl) =>
 			    {
 					var index = currentIndex + 1;
 					// The next button needs a next chapter that exists and is unlocked.
@@ -244,12 +244,12 @@ public class LocalMapView : MenuScreen, IChestListReference
 					{
 						var nextChapter = primalBody.chapters[index].id;
 						Localization.Localize(nextChapterText, "campaign_name." + nextChapter, LocalizationDataType.nodes);
-						collector.add(nextChapterButton.ClickStream("TapButton").Listen(() =>  this.Show(true, nextChapter)));
+						collector.Add(nextChapterButton.ClickStream("TapButton").Listen(() =>  this.Show(true, nextChapter)));
 					}
 				}));
 			
 			collector
-				.add(primalBody.currentChapter.Bind((chapter) =>
+				.Add(primalBody.currentChapter.Bind((chapter) =>
 			    {
 					var index = currentIndex - 1;
 					bool isBackChapterAvailable = index > -1;
@@ -259,7 +259,7 @@ public class LocalMapView : MenuScreen, IChestListReference
 					{
 						var prevChapter = primalBody.chapters[index].id;
 						Localization.Localize(prevChapterText, "campaign_name." + prevChapter, LocalizationDataType.nodes);
-						collector.add(prevChapterButton.ClickStream("TapButton").Listen(() => this.Show(true, prevChapter)));
+						collector.Add(prevChapterButton.ClickStream("TapButton").Listen(() => this.Show(true, prevChapter)));
 					}
 				}));
 

@@ -9,7 +9,7 @@ public static class Localization
     /// Looks up id in the category's list and writes the text. An unknown id logs and falls back to
     /// BaseLocalization.empty, so no null is written.
     /// </summary>
-    public static void Localize(this Text text, string id, LocalizationDataType dataType)
+    public static void Localize(this Text text, string id, LocalizationDataType dataType = LocalizationDataType.ui)
     {
         var locs = LocalizationManager.instance;
         var data = locs.GetData(dataType);
@@ -35,7 +35,7 @@ public static class Localization
     /// <summary>
     /// Same lookup as Localize, returning the string; never returns a missing entry.
     /// </summary>
-    public static string GetLocale(this string id, LocalizationDataType dataType)
+    public static string GetLocale(this string id, LocalizationDataType dataType = LocalizationDataType.ui)
     {
         var locs = LocalizationManager.instance;
         var data = locs.GetData(dataType);

@@ -270,7 +270,7 @@ public class MainHud : InstanceBehaviour
                                 return;
                             if (primalBody.tutorialCustomTrigger.boosterTutorial.value)
                             {
-                                ic.PushCommand(new Actions.UseConsumable(consumable), tutorial:true);
+                                ic.PushCommand(new Actions.UseConsumable(consumable));
                             }
                             if (consumable.container.GetState<ConsumableState>().count.value > 0)
                             {
@@ -279,7 +279,7 @@ public class MainHud : InstanceBehaviour
                         }));
                         localCollector.Add(view.tapCatcher.Listen(() =>
                         {
-                            ic.PushCommand(new Actions.ShowCardInfo(consumable), longTap: true);
+                            ic.PushCommand(new Actions.ShowCardInfo(consumable));
                         }));
                     }
                     else
@@ -379,7 +379,7 @@ public class MainHud : InstanceBehaviour
 
                         if (isReady || (!primalBody.manaTutorialShown && primalBody.instanceController.level.GetDesc().id != "TutorNode1" /*isn't tutor1 level*/))
                         {
-                            ic.PushCommand(new Actions.ActivateAbility(ability.numericId), tutorial:true);
+                            ic.PushCommand(new Actions.ActivateAbility(ability.numericId));
                         }
                     }
                 }
@@ -389,7 +389,7 @@ public class MainHud : InstanceBehaviour
             {
                 if (ic.abilityController.forceUse.value == null)
                 {
-                    ic.PushCommand(new Actions.ShowCardInfo(ability), longTap: true);
+                    ic.PushCommand(new Actions.ShowCardInfo(ability));
                 }
             }));
 

@@ -232,8 +232,8 @@ public class MainMenu : InstanceBehaviour, IInitializer
 		{
 			currentState.WhenOnce(val => val.category == MenuCategory.Campaign).Listen(() =>
 				inst.gameController.PushCommand(
-					new ShowPopupAndWait<Tuple<int, int>>(PopupType.LevelUp,
-						new Tuple<int, int>(primalBody.level.value,
+					new ShowPopupAndWait<UniRx.Tuple<int, int>>(PopupType.LevelUp,
+						new UniRx.Tuple<int, int>(primalBody.level.value,
 							primalBody.CalculateMaxHp(primalBody.level.value) -
 							primalBody.CalculateMaxHp(primalBody.level.value - 1))), false));
 		}

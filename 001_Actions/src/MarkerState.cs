@@ -160,7 +160,7 @@ public class MarkerState : Organism<LocalMapState, PrimalBody>, ILevelState, IId
 					isRolled = true,
 					count = info.type == MarkerType.Champion ? GameData.instance.battleDesign.miniBossReward : GameData.instance.battleDesign.bigBossReward
 				};
-				infos.AddRange(rewardGem.GetTrophies(root, ChestSource.Campaign, info.type == MarkerType.Champion ? MonsterType.EliteFinal : MonsterType.BossFinal, info.perfectLevel, info.collor, chestId, true, root.level.value));
+				infos.AddRange(rewardGem.GetTrophies(root, ChestSource.Campaign, info.type == MarkerType.Champion ? MonsterType.Miniboss : MonsterType.Boss, info.perfectLevel, info.collor, chestId, true, root.level.value));
 			}
 		}
 

@@ -8,7 +8,7 @@ public class Menu : MonoBehaviour
 {
     public Text title; 
     public TableView table;
-    public NewTableView tableNew;
+    public TableView tableNew;
     public List<Button> bottomMenuTabs;
     public Button backButton;
 

@@ -63,7 +63,7 @@ public class MyChest : PopupWindow<ChestStored>
         // Boosters show a single number when the range is fixed, e.g. "5" rather than "5-5".
         boostersText.text = boostersMin == boostersMax ? boostersMin.ToString() : boostersMin + "-" + boostersMax;
 
-        connections.add = StartToUnlock.ClickStream("TapButton").Listen(() => Show(false));
+        connections.add = StartToUnlock.ClickStream("TapButton").Listen(() => Hide());
         connections.add = closeButton.BindClick(() => Hide());
 
         connections.add = skipTimeButton.ClickStream("TapButton").Listen(() => {
@@ -71,7 +71,7 @@ public class MyChest : PopupWindow<ChestStored>
         });
 
         // This handler is not added to connections, so it is not released by the next Fill.
-        bgEventTrigger.OnPointerDown(() => Show(false));
+        bgEventTrigger.OnPointerDown(() => Hide());
 
         // The countdown updates only while the chest is Unlocking; other states leave the last
         // text in place.

@@ -360,7 +360,7 @@ public class SyncRefillQuest : SyncMessage {
   }
 }
 
-public class ApplyGiftSync : SyncMessage {
+public class ApplyGiftSync : BaseSyncMessage {
   public override void Do(PrimalBody body) {
     if (body.gift == null)
       return;

@@ -19,7 +19,7 @@ public class NotificationWindow : InstanceBehaviour
 	/// <summary>
 	/// Pending notifications keyed by quest id and subquest index; Push keeps each pair once.
 	/// </summary>
-	readonly List<Tuple<string, int>> _questIds = new List<Tuple<string, int>>();
+	readonly List<UniRx.Tuple<string, int>> _questIds = new List<UniRx.Tuple<string, int>>();
 
 	readonly InstantiationPool<PoolEntry> _pool = new InstantiationPool<PoolEntry>("Prefabs/UI/Quest/QuestPrefab");
 	readonly EmptyStream _update = new EmptyStream();
@@ -94,7 +94,7 @@ public class NotificationWindow : InstanceBehaviour
 	{
         if (_questIds.FirstOrDefault(val => val.Item1 == id && val.Item2 == subQuestIndex) == null)
         {
-            _questIds.Add(new Tuple<string, int>(id, subQuestIndex));
+            _questIds.Add(new UniRx.Tuple<string, int>(id, subQuestIndex));
         }
 	}
 
@@ -123,7 +123,7 @@ public class NotificationWindow : InstanceBehaviour
 		}
 	}
 
-	IEnumerator Show(Tuple<string, int> pair)
+	IEnumerator Show(UniRx.Tuple<string, int> pair)
 	{
 		var quest = primalBody.questController.quests.FirstOrDefault(val => val._id == pair.Item1);
 

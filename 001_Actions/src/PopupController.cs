@@ -114,9 +114,9 @@ public class PopupController : MonoBehaviour
         return null;
     }
 
-    public static PopupWindow<Unit> Show(PopupType type, Boolean overrides = true)
+    public static PopupWindow<UniRx.Unit> Show(PopupType type, Boolean overrides = true)
     {
-        return Show<Unit>(type, Unit.Default, overrides);
+        return Show<UniRx.Unit>(type, UniRx.Unit.Default, overrides);
     }
 
     public static void CloseAll()

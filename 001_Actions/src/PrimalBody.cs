@@ -1051,7 +1051,7 @@ public class PrimalBody : Root<IOrganism, IRoot>
 
     public void CheckSocialReward(LinkResult responseLinkResult)
     {
-        if (responseLinkResult == LinkResult.Ok && !isFirstLogin.value)
+        if (responseLinkResult == LinkResult.Success && !isFirstLogin.value)
         {
             acorn.value += GameData.instance.battleDesign.loginReward;
             isFirstLogin.value = true;

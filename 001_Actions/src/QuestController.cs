@@ -188,7 +188,7 @@ public class QuestController : Organism<PrimalBody, PrimalBody>
 
 		acorn.Pay(carrier);
 		
-		AnalyticsUtils.Crystals(id, CrystalActionType.speed_up, acorn.count, "task");
+		AnalyticsUtils.Crystals(id, CrystalActionType.speed_up, acorn.count, "task", string.Empty, string.Empty, ComeType.decome);
 
 		timer.Finish();
 		

@@ -47,12 +47,12 @@ internal class QuestCounter : SubQuest
     }
 
     /// <summary>
-    /// Only Main quests that are not yet complete are watched, and each counts once when it
+    /// Only Simple (main) quests that are not yet complete are watched, and each counts once when it
     /// completes.
     /// </summary>
     void BindQuests(Quest quest)
     {
-        if (quest.questType != QuestType.Main)
+        if (quest.questType != QuestType.Simple)
         {
             return;
         }

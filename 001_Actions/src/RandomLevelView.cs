@@ -65,7 +65,7 @@ public class RandomLevelView : LevelSlotView
 		animator.enabled = true;
 		collector.add = primalBody.nowIgnoreCutscene.ListenUpdates(val => { UpdateTimer(data); });
 
-		collector.add = CyletroEngineTools.ClickStream(startLevel, "TapButton")
+		collector.add = ZergEngineTools.ClickStream(startLevel, "TapButton")
 			.Listen(() =>
 			{
 				// A pending reward takes priority: it is collected instead of opening any popup,

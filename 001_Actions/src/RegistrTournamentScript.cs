@@ -82,7 +82,7 @@ public class RegistrTournamentScript : MenuScreen
     {
         if (stat != RegStatus.Error)
         {
-            SubscribeTournameObject.gameObject.SetActive(stat == RegStatus.beforeSubscribe || stat == RegStatus.subscribed);
+            SubscribeTournameObject.gameObject.SetActive(stat == RegStatus.readySubscribing || stat == RegStatus.subscribed);
             Content.SetActive(stat == RegStatus.rewardTimer || stat == RegStatus.turnamentEnabled);
             MapTournament.SetActive(stat == RegStatus.turnamentEnabled);
 

@@ -23,8 +23,8 @@ public class ResurrectionView : PopupWindow<ConfirmData>
 		// No and add-diamonds buttons are available only when the revival tutorial flag is set.
 		noButton.interactable = primalBody.tutorialCustomTrigger.wannaRessurrectTutorial.value;
 		addDiamonds.interactable = primalBody.tutorialCustomTrigger.wannaRessurrectTutorial.value;
-		connectionCollector.add = CyletroEngineTools.ClickStream(yesButton, "TapButton").Listen(() => Send(true, data));
-		connectionCollector.add = CyletroEngineTools.ClickStream(noButton, "TapButton").Listen(() => Send(false, data));
+		connectionCollector.add = ZergEngineTools.ClickStream(yesButton, "TapButton").Listen(() => Send(true, data));
+		connectionCollector.add = ZergEngineTools.ClickStream(noButton, "TapButton").Listen(() => Send(false, data));
 		// Rebinds the acorn text whenever the body is replaced, so the balance follows the current
 		// body.
 		connectionCollector.add = GameController.instance.reactiveBody.Bind(body =>

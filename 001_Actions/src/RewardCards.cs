@@ -248,7 +248,7 @@ public class RewardCards : RewardBase {
 		if (!hardcodedCampaign && !isRolled) {
 			RewardCards info = this.Clone();
 			
-			int duplicatesCount = (int)Math.Ceiling(info.RollInner(body, source, nodeLevel, id, playerLevel, Utils.Random.Global));
+			int duplicatesCount = (int)Math.Ceiling((double)info.RollInner(body, source, nodeLevel, id, playerLevel, Utils.Random.Global));
 			int dupMin = (int)Math.Ceiling(duplicatesCount * (1-GameData.instance.battleDesign.chestDelta));
 			int dupMax = (int)Math.Ceiling(duplicatesCount * (1+GameData.instance.battleDesign.chestDelta));
 			yield return new RewardInfo("unknown", duplicatesCount, dupMin, dupMax,"unknown", RewardInfoSpriteType.Ability);
@@ -258,7 +258,7 @@ public class RewardCards : RewardBase {
 		foreach (var card in cards) {
 			CardContainerBase c = body.MaterializeCard(card.id);
 			if(c == null) continue;
-			yield return new RewardInfo(c.name, card.duplicates, card.duplicates, card.duplicates,c.iconName, c.type == CardType.Ability ? RewardInfoSpriteType.Ability : RewardInfoSpriteType.Cards);
+			yield return new RewardInfo(c.name, card.duplicates, card.duplicates, card.duplicates,c.iconName, c.type == CardType.Ability ? RewardInfoSpriteType.Ability : RewardInfoSpriteType.Pet);
 		}
 	}
 }

@@ -31,7 +31,7 @@ public class RewardConsumables : RewardBase {
 		count = (int) Math.Ceiling(c * mult);
 	}
 
-	public void RollOneBoost(PrimalBody body, int countHard) {
+	public void RollOneBoost(PrimalBody body, int countHard = 1) {
 		var ids = GameData.instance.consumables.Select(c => c.id);
 		// Four equal chances, matched to the consumables in order.
 		var chancesVal = "0.25/0.25/0.25/0.25".Trim().Split('/').Select(c => float.Parse(c, Utils.cultureInfo)).ToList();

@@ -286,7 +286,7 @@ public class ServerController : MonoBehaviour, ILogHandler {
             yield return WaitForResponse<LoginResponse>(resp => { loginResponse = resp; });
         }
 
-        if (loginResponse.error != StartGameError.OK) {
+        if (loginResponse.error != StartGameError.NoError) {
             currentConnector.value = null;
             if (loginResponse.error == StartGameError.Banned) {
             }

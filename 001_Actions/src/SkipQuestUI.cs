@@ -12,6 +12,29 @@ public class SkipQuestUI : TutorialTarget
 	public Text cost;
 	public Button skipWaitButton;
     public Animator animator;
+
+	/// <summary>
+	/// Shows the wait left and what skipping it costs now, as WaitChallengeUI does; the button
+	/// pays for the skip, or opens the crystal popup when the player cannot.
+	/// </summary>
+	public void Fill(QuestTimer quest)
+	{
+		connections.DisconnectAll();
+		Localization.Localize(title, "quest.cooldown.header", LocalizationDataType.ui);
+		connections.add = quest.skipTimeRemaining.Bind(val =>
+		{
+			var left = System.TimeSpan.FromSeconds(val);
+			time.text = string.Format("{0:00}:{1:00}:{2:00}", (int)left.TotalHours, left.Minutes, left.Seconds);
+			cost.text = quest.GetSkipCostByTime().ToString();
+		});
+		connections.add = skipWaitButton.BindClick(() =>
+		{
+			if (primalBody.questController.CanSkipForDonate(quest.id))
+				StartCoroutine(SkipForDonate(quest.id));
+			else
+				PopupController.Show<ResourcePack>(PopupType.NotEnoughCrystals, new Acorn(0));
+		});
+	}
 	
 	/// <summary>
 	/// Mirrors QuestUI.SkipQuest: input is blocked during the 0.5 s disappear animation, then the

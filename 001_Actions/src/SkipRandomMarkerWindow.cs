@@ -37,9 +37,9 @@ public class SkipRandomMarkerWindow : PopupWindow<LevelSlot>
 			costText.text = price.count.ToString();
 		});
 
-		connectionCollector.add = CyletroEngineTools.ClickStream(closeButton, "TapButton").Listen(AnimationClose);
+		connectionCollector.add = ZergEngineTools.ClickStream(closeButton, "TapButton").Listen(AnimationClose);
 
-		connectionCollector.add = CyletroEngineTools.ClickStream(skipButton, "TapButton")
+		connectionCollector.add = ZergEngineTools.ClickStream(skipButton, "TapButton")
 			.Listen(() =>
 			{
 				// The crystals prompt is shown only when the skip is paid and unaffordable.

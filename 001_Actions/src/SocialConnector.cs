@@ -131,7 +131,7 @@ public abstract class SocialConnector
 
 	public abstract void Logout();
 
-	public abstract void Link(Action<LinkResponse> linkResponse, bool b);
+	public abstract void Link(Action<LinkResponse> linkResponse, bool b = false);
 
 	protected abstract LoginMessage GetMessage();
 }

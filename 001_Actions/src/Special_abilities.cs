@@ -210,12 +210,12 @@ internal class Refrigerator : DamageAbility
 
         public override IEnumerator Show(InstanceController ic, Unit target)
         {
-            ic.view.ApplyEffectToEnemy("refrigerator", target.position.value, delay: 1.5f);
+            ic.view.ApplyEffectToEnemy("refrigerator", target.position.value, lifeTime: 1.5f);
             var enode = ic.view.GetEnemyNode(target);
             // Scaling the enemy node to zero hides it for the 1 s effect; it is restored
             // afterwards only when the node existed.
             if (enode != null) enode.viewNode.transform.localScale = UnityEngine.Vector3.zero;
-            ic.view.ShakeCamera(multiplier:2);
+            ic.view.ShakeCamera(amount:2);
             yield return ic.view.GetWait(1);
             if (enode != null) enode.viewNode.transform.localScale = UnityEngine.Vector3.one;
         }

@@ -39,5 +39,8 @@ public enum TagEnum
     reconnect_ui = 32,
     main_menu = 33,
     chest_panel = 34,
-    crystal_gift = 35
+    crystal_gift = 35,
+    craft = 36,
+    player_icons = 37,
+    towerinfo = 38
 }

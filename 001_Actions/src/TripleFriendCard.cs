@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Table cell holding an array of card views.
 /// </summary>
-public class TripleFriendCard : NewTableCell
+public class TripleFriendCard : Tacticsoft.TableViewCell
 {
     public CardView[] CardView;
 }

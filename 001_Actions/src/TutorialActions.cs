@@ -66,7 +66,7 @@ public class SwitchMenu : MenuAction
 
     private bool fadeIn = true;
     private bool fadeOut = true;
-    public SwitchMenu(MenuCategory _target, bool _fadeIn, bool _fadeOut, string _subCategory = "", bool _silent = false)
+    public SwitchMenu(MenuCategory _target, bool _fadeIn = true, bool _fadeOut = true, string _subCategory = "", bool _silent = false)
     {
         target = _target;
         fadeIn = _fadeIn;
@@ -289,7 +289,7 @@ public class ShowPopupAndWait<T> : MenuAction where T : class
 {
     public PopupType type;
     public T data;
-    public ShowPopupAndWait(PopupType _type, T _data)
+    public ShowPopupAndWait(PopupType _type, T _data = null)
     {
         data = _data;
         type = _type;
@@ -400,7 +400,7 @@ public class PlayCutscene : MenuAction
             yield break;
         if (conditional)
             yield return new WaitWhile(() => PopupController.inst.current.value != PopupType.None);
-        yield return new UIProcess(DialogueController.inst.Play(cutsceneId));
+        yield return new UIProcess(DialogueController.inst.Play(cutsceneId), gc);
         completed.Send();
         MainMenu.RestrictAnyTouch(false);
     }

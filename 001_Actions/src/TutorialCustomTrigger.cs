@@ -491,7 +491,7 @@ public class TutorialCustomTrigger
                         .FirstOrDefault(m => m.id == action.level.GetInfo().source.id);
 
                     if (marker != null && !marker.beaten && marker.attemptCount >= 3 &&
-                        marker.info.type == MarkerType.General)
+                        marker.info.type == MarkerType.Normal)
                     {
                         GameController.instance.PushCommand(new PlayCutscene("MustUpgradeDlg"));
                         LevelFailsTutorial.value = true;
@@ -673,7 +673,7 @@ public class TutorialCustomTrigger
             animChapterTutorial[0].value = true;
             for (int i = 1; i < primalBody.chapters.Count; i++)
             {
-                if (animChapterTutorial[i].value != true && primalBody.chapters[i].status.value != ChapterStatus.Locked)
+                if (animChapterTutorial[i].value != true && primalBody.chapters[i].status.value != ProgressLocation.Lock)
                 {
                     animChapterTutorial[i].value = true;
                 }
@@ -908,7 +908,7 @@ public class TutorialCustomTrigger
         // A tutorial chest found mid-unlock is deactivated and the server is told its slot index,
         // so the tutorial can open it itself.
         if (chestSlot != null && chestSlot.chest != null &&
-            chestSlot.chest.Status(primalBody).value == ChestState.Unlocking)
+            chestSlot.chest.Status(primalBody).value == ChestStatus.Unlocking)
         {
             chestSlot.chest.isAcivated.value = false;
             new DiactivateChestMessage()

@@ -446,7 +446,7 @@ public class Unit : Organism<EnemyController, InstanceController>
 			effects.Remove(eff);
 			root.specialActions.Send("Purge");
         }
-		root.view.ApplyEffectToSlot ("dispel", position.value, loopback: false, timeBeforeDestroy: 1.4f);
+		root.view.ApplyEffectToSlot ("dispel", position.value, ui: false, lifetime: 1.4f);
 	}
 
 	public bool PurgeRandomEffect()
@@ -457,7 +457,7 @@ public class Unit : Organism<EnemyController, InstanceController>
 			if((eff = effects.FirstOrDefault(val => val.canBePurged && val.isPositive)) != null)
 			{
 				effects.Remove(eff);
-				root.view.ApplyEffectToEnemy ("dispel", position.value, timeBeforeDestroy: 1.4f);
+				root.view.ApplyEffectToEnemy ("dispel", position.value, lifeTime: 1.4f);
 				return true;
 			}
 		}
@@ -696,16 +696,16 @@ public class ThorHammer : WeaponAbility
 		switch (root.enemies.aliveEnemies.Count)
 		{
 			case 1:
-				var effectView0 = root.view.ApplyEffectToEnemy ("lightning_aoe", 0, timeBeforeDestroy: 0.26f);
+				var effectView0 = root.view.ApplyEffectToEnemy ("lightning_aoe", 0, lifeTime: 0.26f);
 				effectView0.SetTrigger ("central");
 				break;
 			case 2:
 				var position = root.enemies.sideEnemies.First ().position.value;
-				var effectView1 = root.view.ApplyEffectToEnemy ("lightning_aoe", 0, timeBeforeDestroy: position == 1 ? 1.3f : 1f);
+				var effectView1 = root.view.ApplyEffectToEnemy ("lightning_aoe", 0, lifeTime: position == 1 ? 1.3f : 1f);
 				effectView1.SetTrigger (position == 1 ? "right" : "left");
 				break;
 			case 3:
-				var effectView2 = root.view.ApplyEffectToEnemy ("lightning_aoe", 0,  timeBeforeDestroy: 1.3f);
+				var effectView2 = root.view.ApplyEffectToEnemy ("lightning_aoe", 0,  lifeTime: 1.3f);
 				effectView2.SetTrigger ("aoe");
 				break;
 		}

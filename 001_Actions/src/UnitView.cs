@@ -323,7 +323,7 @@ public class UnitView : InstantiatableInPool
     public void ShowHeal(float amount)
     {
         var damage = (int) Mathf.Ceil(amount);
-       ic.view.ShowRisingText("+"+ ((int) Mathf.Ceil(damage)), actualEnemy.position.value, new Color(0.2f, 0.8f, 0.25f));
+       ic.view.ShowRisingText("+"+ ((int) Mathf.Ceil(damage)), actualEnemy.position.value, new Color(0.2f, 0.8f, 0.25f), 1f);
     }
    
     public void Kill(bool silent)

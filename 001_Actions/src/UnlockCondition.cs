@@ -23,7 +23,7 @@ public class UnlockCondition
 	/// </summary>
 	public bool CheckCondition(PrimalBody body)
 	{
-		if (abilities is { })
+		if (abilities != null)
 		{
 			foreach (var ability in abilities)
 			{

@@ -154,7 +154,7 @@ public class VisualsManager : InstanceBehaviour, IVisualsManager
 
 	public void ShowDeath(bool state)
 	{
-		mainHud.ShowUI(state ? UIVisibilityState.Active : UIVisibilityState.UI);
+		mainHud.ShowUI(state ? UIVisibilityState.all : UIVisibilityState.none);
 		ic.armsAreVisible.value = !state;
 		MainMenu.inst.dimState.value = new DimState(0.5f,0.2f,-1,true);
 		if (state)
@@ -796,7 +796,7 @@ public class Window: InstanceBehaviour
 
 	public void Close()
 	{
-		WindowManager.inastance.CloseWindow(this);
+		WindowManager.instance.CloseWindow(this);
 	}
 
 	public void SetCloseButton(Button button)

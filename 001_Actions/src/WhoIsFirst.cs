@@ -10,7 +10,7 @@ public class WhoIsFirst : MetaProcessBase
     Action<int> callResult;
 
     IEnumerable<IProcess> processes;
-    public WhoIsFirst(Action<int> result, IEnumerable<IProcess> inProcesses)
+    public WhoIsFirst(Action<int> result, params IProcess[] inProcesses)
     {
         callResult = result;
         processes = inProcesses;

@@ -18,9 +18,9 @@ namespace Actions
             // Does nothing if the mob is missing or dead.
             if (who == null || !who.isAlive) yield break;
             who.StartAbilityCharge(ability);
-            yield return new WaitForStreamsEvent(Utils.Lift<IEmptyStream>(
+            yield return new WaitForFirst(Utils.Lift<IEmptyStream>(
                 ic.actionDone.Where(val => val is MobAbility && (val as MobAbility).ability.id == ability.id)
-                    .MergeWith(who.fellAsleep)));
+                    .MergeWith(who.fellAsleep)), _ => { });
         }
 
         public override bool sequential

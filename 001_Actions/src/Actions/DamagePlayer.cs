@@ -39,7 +39,7 @@ namespace Actions
 			dmgInfo.critical = false;
 			dmgInfo.unit = source;
 			// Source is read here without a null check, unlike the miss branch.
-			if (source.mi.monsterType != MonsterType.Common)
+			if (source.mi.monsterType != MonsterType.Casual)
 			{
 				ic.view.ApplyEffectToSquad("player_damage", 1, "appear_strong");
 				ic.view.ShakeCamera(2);

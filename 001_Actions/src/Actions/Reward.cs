@@ -8,7 +8,7 @@ namespace Actions
 		Unit initiator;
 		ChestStored content;
 		bool _withoutCutscene;
-		public Reward(Unit _initiator, ChestStored _content, bool withoutCutscene = false)
+		public Reward(Unit _initiator = null, ChestStored _content = null, bool withoutCutscene = false)
 		{
 			initiator = _initiator;
 			content = _content;

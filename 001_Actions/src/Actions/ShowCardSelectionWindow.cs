@@ -89,7 +89,7 @@ namespace Actions
                     yield return new CoroProcess(new Cutscene("RandomDeckIntro2", false).ApplyCoro(ic), null);
                     ic.root.tutorialCustomTrigger.randomDeckTutorialInFight = true;
                 }
-                yield return new WaitForStreamsEvent(window.streams);
+                yield return new WaitForFirst(window.streams, _ => { });
 
                 chosen = window.lastClicked;
                 // The numeric id of each pick goes into the replay in pick order.

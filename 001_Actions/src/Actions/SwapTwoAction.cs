@@ -10,7 +10,7 @@ namespace Actions
 		{
 			// Swaps are always shown as a cutscene and never hidden, with the ability passed as
 			// source.
-			ic.enemies.Swap(slot1, slot2, cutscene: true, stealth: false, source: source);
+			ic.enemies.Swap(slot1, slot2, source: source);
 		}
 
 		public override bool sequential

@@ -15,7 +15,7 @@ namespace EnemyAbilities
         public override IEnumerator Activate(Unit e, InstanceController ic)
         {
             yield return new ActionProcess(base.Activate(e, ic), ic);
-            yield return new DamageEnemies(e, new HitInfo {damage = e.maxHp.value * damageCoef});
+            yield return new Actions.DamageEnemies(e, new HitInfo {damage = e.maxHp.value * damageCoef});
         }
     }
 }

@@ -630,7 +630,7 @@ namespace EnemyAbilities
       var graveyard = ic.enemies.deadEnemies;
       // Revives a random-length leading slice of the dead list, not a random selection.
       var toRevive = graveyard.Take(ic.RandomRange(0, graveyard.Count));
-      yield return new Actions.SpawnMonster(toRevive, -1, false, null, 0.5f);
+      foreach (var mi in toRevive.ToList()) yield return new Actions.SpawnMonster(mi, -1, false, null, 0.5f);
     }
 
   }

@@ -30,7 +30,7 @@ namespace EnemyAbilities
                         // With activateCardDamage 0.5 and a base damage of 20, playing the marked
                         // card deals 10.
                         damageEvent =
-                            new DamagePlayer
+                            new Actions.DamagePlayer
                             {
                                 damage = GetDamage() * activateCardDamage,
                                 missChance = missChance + e.missChance.value,

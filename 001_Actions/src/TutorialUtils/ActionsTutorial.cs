@@ -28,7 +28,7 @@ namespace TutorialUtils {
   public class OnLevelUp : MenuTrigger {
     public override void Spread() {
       base.Spread();
-      this.AddTo(
+      CellUtils.AddTo(
         GameController.instance.startedAction.Where(a => a is ShowLevelUp).Listen(l => {
           // Plays the cutscene on the first level-up and then sleeps the trigger so it does not
           // fire again.
@@ -151,7 +151,7 @@ namespace TutorialUtils {
 
         MainMenu.TouchRestrict(true, targetView.rect, highlight,
           longTap
-            ? TouchRestrictor.HighlihterTextType.HoldText
+            ? TouchRestrictor.HighlihterTextType.Hold
             : TouchRestrictor.HighlihterTextType.NoText);
         // A long-tap target waits for its long-tap stream and shows hold text. Otherwise it waits
         // for a "TapButton" click.

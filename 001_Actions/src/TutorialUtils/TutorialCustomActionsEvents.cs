@@ -66,7 +66,7 @@ namespace TutorialUtils
 
             // The step continues after the player taps any one of the glowing cards, then all of
             // them go back to idle.
-            yield return new WaitForStreamsEvent(streams);
+            yield return new WaitForFirst(streams, _ => { });
 
             battleCards.ForEach(val => val.animator.SetTrigger("Idle"));
 
@@ -112,7 +112,7 @@ namespace TutorialUtils
             marker.transform.SetParent(MainMenu.inst.highlightNode.transform, true);
             marker.animator.SetTrigger("hilight");
 
-            MainMenu.TouchRestrict(true, marker.gameObject, noText: TouchRestrictor.HighlihterTextType.NoText);
+            MainMenu.TouchRestrict(true, marker.gameObject, textType: TouchRestrictor.HighlihterTextType.NoText);
 
             yield return new WaitForStreamEvent(ZergEngineTools.ClickStream(marker.button));
 
@@ -165,7 +165,7 @@ namespace TutorialUtils
             marker.transform.SetParent(MainMenu.inst.highlightNode.transform, true);
             marker.animator.SetTrigger(string.IsNullOrEmpty(trigger) ? "tutorial" : trigger);
 
-            MainMenu.TouchRestrict(true, marker.gameObject, noText: TouchRestrictor.HighlihterTextType.NoText);
+            MainMenu.TouchRestrict(true, marker.gameObject, textType: TouchRestrictor.HighlihterTextType.NoText);
 
             // With isNotWaitTap set, the highlight lasts a fixed 3 s and the player's tap on
             // startLevel is not required.
@@ -213,7 +213,7 @@ namespace TutorialUtils
 
             view.transform.SetParent(MainMenu.inst.highlightNode.transform, true);
 
-            MainMenu.TouchRestrict(true, view.gameObject, true, noText: TouchRestrictor.HighlihterTextType.NoText);
+            MainMenu.TouchRestrict(true, view.gameObject, true, textType: TouchRestrictor.HighlihterTextType.NoText);
 
             yield return new BattleWait(3f);
 
@@ -286,8 +286,8 @@ namespace TutorialUtils
             easyMarker.transform.SetParent(MainMenu.inst.highlightNode.transform, true);
             hardMarker.transform.SetParent(MainMenu.inst.highlightNode.transform, true);
 
-            MainMenu.TouchRestrict(true, easyMarker.gameObject, noText: TouchRestrictor.HighlihterTextType.NoText);
-            MainMenu.TouchRestrict(true, hardMarker.gameObject, noText: TouchRestrictor.HighlihterTextType.NoText);
+            MainMenu.TouchRestrict(true, easyMarker.gameObject, textType: TouchRestrictor.HighlihterTextType.NoText);
+            MainMenu.TouchRestrict(true, hardMarker.gameObject, textType: TouchRestrictor.HighlihterTextType.NoText);
 
             // Three cycles of 0.5 s on each marker alternate the "tutorial" trigger between easy
             // and hard, about 3 s in total, before both go back to idle.
@@ -482,13 +482,13 @@ namespace TutorialUtils
             if (consumale != null)
             {
                 card.Apply(ic.root);
-                AnalyticsUtils.Boosters("AddBooster", card.id, "tutorial", string.Empty, ComeType.income);
+                AnalyticsUtils.Boosters("AddBooster", card.id, "tutorial", string.Empty, ComeType.income, 1);
                 yield break;
             }
 
 
             card.Apply(ic.root);
-            AnalyticsUtils.Boosters("AddBooster", card.id, "tutorial", string.Empty, ComeType.income);
+            AnalyticsUtils.Boosters("AddBooster", card.id, "tutorial", string.Empty, ComeType.income, 1);
 
             // The container is looked up after Apply, on the assumption that Apply has put the id
             // into availableCards. A missing id gives a null container and throws on the next

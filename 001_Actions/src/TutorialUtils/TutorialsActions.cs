@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Linq;
+using UnityEngine;
 
 namespace TutorialUtils
 {

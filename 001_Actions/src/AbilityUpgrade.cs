@@ -1,0 +1,10 @@
+/// <summary>
+/// Stat an unlock improves.
+/// </summary>
+public enum AbilityUpgrade
+{
+	Damage,
+	CritChance,
+	CritMultiplier,
+	Manacost
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Side of a melee swing; None for hits that are not swings.
+/// </summary>
+public enum BearStrikeAnimationType
+{
+	None,
+	Left,
+	Right
+}

@@ -1,0 +1,10 @@
+public enum ChestSource
+{
+    Campaign,
+    RandomMap,
+    PetRandomMap,
+    TournamentWin,
+    Quest,
+    DailyReward,
+    Shop
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Analytics source of a card.
+/// </summary>
+public enum ComeFromType
+{
+    shop
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Kind of damage-over-time a hit comes from; None for direct hits.
+/// </summary>
+public enum DotEffectType
+{
+	None,
+	Acid,
+	Fire
+}

@@ -1,0 +1,5 @@
+public enum EnemyAbilityClassEnum
+{
+	None,
+	Attack
+}

@@ -1,0 +1,5 @@
+public enum EnemyAbilityType
+{
+	None,
+	Tank
+}

@@ -1,0 +1,8 @@
+public enum EnemyCountRestriction
+{
+	Any,
+	Alone,
+	NotAlone,
+	EmptySlot,
+	All
+}

@@ -1,0 +1,9 @@
+public enum EnemyStateRestriction
+{
+	Any,
+	Damaged,
+	Healthy,
+	DeathDoor,
+	SlightlyDamaged,
+	Stealthed
+}

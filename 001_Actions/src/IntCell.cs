@@ -1,0 +1,13 @@
+using System;
+
+[Serializable]
+public class IntCell : Cell<int>
+{
+	public IntCell()
+	{
+	}
+
+	public IntCell(int initial) : base(initial)
+	{
+	}
+}

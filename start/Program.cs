@@ -1,0 +1,138 @@
+// The start: plays Unity's part for the game (paths, main scene, frames, typed input). Usage: dotnet run --project start [-- --data DIR]
+using System;
+using System.Globalization;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Debug = UnityEngine.Debug;
+using Object = UnityEngine.Object;
+
+public static class Program
+{
+	const float Frame = 1f / 30f;
+
+	public static int Main(string[] args)
+	{
+		string data = "run/data";
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "--data" && i + 1 < args.Length)
+				data = args[++i];
+			else if (args[i] == "--online")
+				Console.WriteLine("--online: the game-server stand-in is not written yet; starting offline.");
+		}
+
+		MainScene.Prepare(data);
+		MainScene.Build();
+		Run(1f);
+
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			var words = line.Trim().Split(' ', 2);
+			var rest = words.Length > 1 ? words[1].Trim() : "";
+			switch (words[0])
+			{
+				case "": break;
+				case "list":
+					foreach (var path in Clickable().Select(c => EngineHost.PathOf(c.transform)))
+						Console.WriteLine(path);
+					break;
+				case "click": Click(rest); break;
+				case "type":
+					int cut = rest.LastIndexOf(' ');
+					var field = Find<InputField>(cut < 0 ? rest : rest.Substring(0, cut));
+					if (field != null)
+					{
+						field.text = cut < 0 ? "" : rest.Substring(cut + 1);
+						field.onEndEdit.Invoke(field.text);
+					}
+					break;
+				case "wait": Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+				case "quit": return Quit();
+				default: Console.WriteLine("commands: list | click PATH | type PATH TEXT | wait SECONDS | quit"); break;
+			}
+			Run(0.2f);
+		}
+		return Quit();
+	}
+
+	static readonly Stopwatch wall = Stopwatch.StartNew();
+	static double gameTime;
+
+	/// <summary>Runs frames of 1/30 s for the given game time, paced to the wall clock as Unity's player loop is.</summary>
+	public static void Run(float seconds)
+	{
+		Echo.Install();
+		for (float t = 0; t < seconds; t += Frame)
+		{
+			EngineHost.Frame(Frame);
+			Echo.Install();
+			gameTime += Frame;
+			var ahead = gameTime - wall.Elapsed.TotalSeconds;
+			if (ahead > 0)
+				Thread.Sleep(TimeSpan.FromSeconds(ahead));
+		}
+	}
+
+	/// <summary>The console log of the host: the game sets its own log handler (ServerController keeps the client log), so each frame the host puts a tee in front of whatever handler is set.</summary>
+	sealed class Echo : ILogHandler
+	{
+		static readonly ILogHandler console = Debug.logger.logHandler;
+		readonly ILogHandler next;
+		Echo(ILogHandler next) { this.next = next; }
+
+		public static void Install()
+		{
+			var current = Debug.logger.logHandler;
+			if (current != console && !(current is Echo))
+				Debug.logger.logHandler = new Echo(current);
+		}
+
+		public void LogFormat(LogType logType, Object context, string format, params object[] args)
+		{
+			console.LogFormat(logType, context, format, args);
+			next?.LogFormat(logType, context, format, args);
+		}
+
+		public void LogException(System.Exception exception, Object context)
+		{
+			console.LogException(exception, context);
+			next?.LogException(exception, context);
+		}
+	}
+
+	static int Quit()
+	{
+		EngineHost.SendApplicationQuit();
+		return 0;
+	}
+
+	static Component[] Clickable()
+	{
+		return Resources.FindObjectsOfTypeAll<Button>().Cast<Component>()
+			.Concat(Resources.FindObjectsOfTypeAll<Toggle>())
+			.Concat(Resources.FindObjectsOfTypeAll<InputField>())
+			.Where(c => c.gameObject.activeInHierarchy)
+			.ToArray();
+	}
+
+	static T Find<T>(string path) where T : Component
+	{
+		var found = Resources.FindObjectsOfTypeAll<T>().FirstOrDefault(c => EngineHost.PathOf(c.transform) == path && c.gameObject.activeInHierarchy);
+		if (found == null)
+			Console.WriteLine("not found: " + path);
+		return found;
+	}
+
+	static void Click(string path)
+	{
+		var toggle = Resources.FindObjectsOfTypeAll<Toggle>().FirstOrDefault(c => EngineHost.PathOf(c.transform) == path);
+		if (toggle != null)
+			toggle.isOn = !toggle.isOn;
+		else
+			Find<Button>(path)?.onClick.Invoke();
+	}
+}

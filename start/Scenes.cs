@@ -1,0 +1,109 @@
+// The start's stand-in for the additive scenes the game loads by name (the menu screens and the battle "Instance").
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public static class Scenes
+{
+	public static void Register()
+	{
+		Screen<LocalMapView>(MenuCategory.Campaign);
+		Screen<RandomMapView>(MenuCategory.Random);
+		Screen<RandomMapDummy>(MenuCategory.RandomDummy);
+		Screen<BuildView>(MenuCategory.Cards);
+		Screen<CharacterScript>(MenuCategory.Character);
+		Screen<TournamentMenu>(MenuCategory.Tournament);
+		Screen<ShopController>(MenuCategory.Shop);
+		EngineHost.RegisterScene("Instance", BuildInstance);
+	}
+
+	static void Screen<T>(MenuCategory category) where T : MenuScreen
+	{
+		EngineHost.RegisterScene(category.ToString(), () =>
+		{
+			var screen = EngineHost.Create<T>(category.ToString());
+			screen.gameObject.SetActive(false);
+			screen.category = category;
+			Wire(screen, 2);
+			screen.gameObject.SetActive(true);
+		});
+	}
+
+	/// <summary>The battle scene: InstanceScene with its hud and visuals; the battle popups sit in the hud.</summary>
+	static void BuildInstance()
+	{
+		var scene = EngineHost.Create<InstanceScene>("InstanceScene");
+		scene.gameObject.SetActive(false);
+		var hud = EngineHost.Create<MainHud>("MainHud", scene.transform);
+		hud.gameObject.AddComponent<CanvasGroup>();
+		var visuals = EngineHost.Create<VisualsManager>("Visuals", scene.transform);
+		Wire(EngineHost.Create<CameraController>("CameraController", scene.transform), 1);
+		scene.mainHud = hud;
+		scene.visuals = visuals;
+		hud.battleView = visuals;
+		hud.popups = new List<PopupWindowBase>
+		{
+			Popup<LevelRetry>(hud, PopupType.Retry),
+			Popup<EventFightCompleteView>(hud, PopupType.EventFightComplete),
+			Popup<ResurrectionView>(hud, PopupType.Resurrection),
+		};
+		Wire(hud, 2);
+		Wire(visuals, 2);
+		hud.bearHp.hit.anim = hud.bearHp.hit.gameObject.AddComponent<Animator>();
+		for (int i = 0; i < 3; i++)
+		{
+			var unit = EngineHost.Create<UnitView>("enemy" + i, visuals.enemies.transform);
+			Wire(unit, 1);
+			visuals.enemyNodePool.Add(unit);
+			var status = EngineHost.Create<EnemyStatusBar>("enemyStatus" + i, hud.hudNode.transform);
+			Wire(status, 1);
+			visuals.enemyStatusPool.Add(status);
+		}
+
+		// The monster art comes from asset bundles that can't be had: each monster model gets a blank EnemyNode in the loader's cache.
+		var loader = GameController.instance.loader;
+		foreach (var m in GameData.instance.monsters)
+		{
+			var key = m.forceModel.ToLower() + m.forceSkin + (m.summoned ? "_summon" : "") + (m.monsterType == MonsterType.Miniboss ? "_champion" : "");
+			if (loader.cachedEnemyModels.ContainsKey(key))
+				continue;
+			var node = EngineHost.Create<EnemyNode>(key, loader.cacheNode);
+			Wire(node, 1);
+			node.gameObject.SetActive(false);
+			loader.cachedEnemyModels[key] = node;
+		}
+		scene.gameObject.SetActive(true);
+	}
+
+	static PopupWindowBase Popup<T>(Component parent, PopupType type) where T : PopupWindowBase
+	{
+		var window = EngineHost.Create<T>(type.ToString(), parent.transform);
+		window.type = type;
+		Wire(window, 2);
+		window.gameObject.SetActive(false);
+		return window;
+	}
+
+	/// <summary>As a scene file does: each still-empty field of a game component type gets a child object named after the field; an empty list field gets an empty list.</summary>
+	static void Wire(Component c, int depth)
+	{
+		if (depth == 0)
+			return;
+		var game = typeof(GameData).Assembly;
+		foreach (var f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) && f.GetValue(c) == null)
+				f.SetValue(c, Activator.CreateInstance(f.FieldType));
+			if (f.FieldType.IsArray && f.GetValue(c) == null)
+				f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+			if (f.FieldType.Assembly != game || !typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract
+				|| f.FieldType.IsGenericTypeDefinition || f.GetValue(c) != null)
+				continue;
+			var child = (Component)typeof(EngineHost).GetMethod("Create").MakeGenericMethod(f.FieldType)
+				.Invoke(null, new object[] { f.Name, c.transform });
+			f.SetValue(c, child);
+			Wire(child, depth - 1);
+		}
+	}
+}
