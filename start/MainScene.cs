@@ -8,6 +8,7 @@ using UnityEngine.UI;
 public static class MainScene
 {
 	public static CdnServer cdn;
+	public static bool online;
 	static GameObject scene;
 
 	/// <summary>Sets the engine's paths and platform, points the CDN at the local stand-in, packs the design data, registers the scenes. Once a process (tests share it).</summary>
@@ -29,6 +30,7 @@ public static class MainScene
 		ServerController.bundleUrl = cdn.Address;
 		PackGameData();
 		Scenes.Register();
+		Prefabs.Register();
 	}
 
 	/// <summary>As Unity's editor did: the design data JSON, written with the game's own saveGameData, packed as asset "gd" of the bundle gd.asset.</summary>
@@ -64,7 +66,7 @@ public static class MainScene
 
 		EngineHost.Create<Camera>("Main Camera", t).gameObject.tag = "MainCamera";
 		var server = EngineHost.Create<ServerController>("ServerController", t);
-		server.useServer = false;
+		server.useServer = online;
 		server.useRemoteBundles = false;
 
 		var popups = EngineHost.Create<PopupController>("PopupController", t);
@@ -96,6 +98,7 @@ public static class MainScene
 		EngineHost.Create<NotificationWindow>("NotificationWindow", t);
 		var dialogues = EngineHost.Create<DialogueController>("DialogueController", t);
 		dialogues.bubbles = EngineHost.Create<BubbleController>("bubbles", dialogues.transform);
+		dialogues.stateData = new DialogueControllerStateData(); // Unity's serializer gave a [Serializable] field an instance; the online login waits on it before a body exists
 		var card = EngineHost.Create<BattleCardView>("tutorialCard", dialogues.transform);
 		card.gameObject.SetActive(false);
 		Add<BattleCardViewLocator>(card).id = "tutorial_card";

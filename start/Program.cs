@@ -1,4 +1,4 @@
-// The start: plays Unity's part for the game (paths, main scene, frames, typed input). Usage: dotnet run --project start [-- --data DIR]
+// The start: plays Unity's part for the game (paths, main scene, frames, typed input). Usage: dotnet run --project start [-- --data DIR] [--online]
 using System;
 using System.Globalization;
 using System.Diagnostics;
@@ -21,10 +21,16 @@ public static class Program
 			if (args[i] == "--data" && i + 1 < args.Length)
 				data = args[++i];
 			else if (args[i] == "--online")
-				Console.WriteLine("--online: the game-server stand-in is not written yet; starting offline.");
+				MainScene.online = true;
 		}
 
 		MainScene.Prepare(data);
+		if (MainScene.online)
+		{
+			var server = new StandIns.GameServer(System.IO.Path.Combine(Application.persistentDataPath, "gameserver.json"));
+			PrimalBody.remoteUrl = "127.0.0.1";
+			PrimalBody.port = server.Port;
+		}
 		MainScene.Build();
 		Run(1f);
 
@@ -42,15 +48,21 @@ public static class Program
 					break;
 				case "click": Click(rest); break;
 				case "type":
-					int cut = rest.LastIndexOf(' ');
-					var field = Find<InputField>(cut < 0 ? rest : rest.Substring(0, cut));
-					if (field != null)
+					var field = Resources.FindObjectsOfTypeAll<InputField>()
+						.FirstOrDefault(f => f.gameObject.activeInHierarchy && rest.StartsWith(EngineHost.PathOf(f.transform) + " "));
+					if (field == null)
+						Console.WriteLine("not found: " + rest);
+					else
 					{
-						field.text = cut < 0 ? "" : rest.Substring(cut + 1);
+						field.text = rest.Substring(EngineHost.PathOf(field.transform).Length + 1);
 						field.onEndEdit.Invoke(field.text);
 					}
 					break;
-				case "wait": Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+				case "wait":
+					float seconds;
+					if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+						Run(seconds);
+					break;
 				case "quit": return Quit();
 				default: Console.WriteLine("commands: list | click PATH | type PATH TEXT | wait SECONDS | quit"); break;
 			}

@@ -51,10 +51,14 @@ public static class Scenes
 		Wire(hud, 2);
 		Wire(visuals, 2);
 		hud.bearHp.hit.anim = hud.bearHp.hit.gameObject.AddComponent<Animator>();
+		hud.manaMeter.divisor.gameObject.AddComponent<CanvasGroup>();
+		hud.manaMeter.highlighter.gameObject.AddComponent<CanvasGroup>();
+		Wire(EngineHost.Create<EnvironmentController>("EnvironmentController", scene.transform), 1);
 		for (int i = 0; i < 3; i++)
 		{
 			var unit = EngineHost.Create<UnitView>("enemy" + i, visuals.enemies.transform);
 			Wire(unit, 1);
+			unit.shadowObject.AddComponent<MeshRenderer>();
 			visuals.enemyNodePool.Add(unit);
 			var status = EngineHost.Create<EnemyStatusBar>("enemyStatus" + i, hud.hudNode.transform);
 			Wire(status, 1);
@@ -69,6 +73,7 @@ public static class Scenes
 			if (loader.cachedEnemyModels.ContainsKey(key))
 				continue;
 			var node = EngineHost.Create<EnemyNode>(key, loader.cacheNode);
+			node.animator = node.gameObject.AddComponent<Animator>();
 			Wire(node, 1);
 			node.gameObject.SetActive(false);
 			loader.cachedEnemyModels[key] = node;
@@ -86,7 +91,7 @@ public static class Scenes
 	}
 
 	/// <summary>As a scene file does: each still-empty field of a game component type gets a child object named after the field; an empty list field gets an empty list.</summary>
-	static void Wire(Component c, int depth)
+	public static void Wire(Component c, int depth)
 	{
 		if (depth == 0)
 			return;

@@ -45,6 +45,13 @@ public class PurchaseAPI : IStoreListener
 		return initialized;
 	}
 	
+	public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
+	{
+		m_StoreController = controller;
+		m_StoreExtensionProvider = extensions;
+		initialized = true;
+	}
+	
 	public void OnInitializeFailed(InitializationFailureReason error)
 	{
 		Logger.Say(error);

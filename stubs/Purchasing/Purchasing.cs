@@ -16,6 +16,7 @@ namespace UnityEngine.Purchasing
 
 	public interface IStoreListener
 	{
+		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
 		void OnInitializeFailed(InitializationFailureReason error);
 		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 		void OnPurchaseFailed(Product i, PurchaseFailureReason p);
@@ -95,12 +96,11 @@ namespace UnityEngine.Purchasing
 
 	public static class UnityPurchasing
 	{
-		// The store is built (StandInStore.Controller) but the listener is never told it is ready:
-		// the game's listener has no OnInitialized to receive it, so it only hears of failures.
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			StandInStore.Controller = new StandInStore.StoreController(listener, builder.products.Select(d => new Product(d)).ToArray());
 			Debug.Log("[Unity IAP] store stand-in initialized with " + builder.products.Count + " products (unpaid)");
+			listener.OnInitialized(StandInStore.Controller, null);
 		}
 	}
 

@@ -1,0 +1,20 @@
+// The start's stand-in for the project's prefabs under Resources/ that the boot and the battle instantiate: the engine's blank asset at each path gets the game component the code expects, as the editor's prefab held it.
+using UnityEngine;
+
+public static class Prefabs
+{
+	public static void Register()
+	{
+		Prefab<BattleCardView>("Prefabs/UI/PreviewIcons/BattleAbility");
+	}
+
+	static void Prefab<T>(string path) where T : Component
+	{
+		var asset = Resources.Load<GameObject>(path);
+		if (asset.GetComponent<T>() != null)
+			return;
+		var c = asset.AddComponent<T>();
+		EngineHost.Fill(c);
+		Scenes.Wire(c, 1);
+	}
+}
