@@ -93,11 +93,13 @@ public static class MainScene
 			tab.category = cat;
 			tab.Interactible = true;
 			Add<Toggle>(tab);
+			Dialogues.Target(tab, cat.ToString());
 		}
 
 		EngineHost.Create<NotificationWindow>("NotificationWindow", t);
 		var dialogues = EngineHost.Create<DialogueController>("DialogueController", t);
 		dialogues.bubbles = EngineHost.Create<BubbleController>("bubbles", dialogues.transform);
+		Dialogues.Build(dialogues);
 		dialogues.stateData = new DialogueControllerStateData(); // Unity's serializer gave a [Serializable] field an instance; the online login waits on it before a body exists
 		var card = EngineHost.Create<BattleCardView>("tutorialCard", dialogues.transform);
 		card.gameObject.SetActive(false);
@@ -116,6 +118,7 @@ public static class MainScene
 		Popup<CongratulationsWindow>(windows, PopupType.Congratulations);
 		Popup<ChapterList>(windows, PopupType.Chapters);
 		Popup<QuestMenu>(windows, PopupType.Quests);
+		Economy.Popups(windows);
 
 		foreach (var each in root.GetComponentsInChildren<MonoBehaviour>(true).OfType<IInitializer>())
 			each.Initialize();

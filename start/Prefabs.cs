@@ -6,15 +6,17 @@ public static class Prefabs
 	public static void Register()
 	{
 		Prefab<BattleCardView>("Prefabs/UI/PreviewIcons/BattleAbility");
+		MenuScreens.Register();
 	}
 
-	static void Prefab<T>(string path) where T : Component
+	public static T Prefab<T>(string path) where T : Component
 	{
 		var asset = Resources.Load<GameObject>(path);
 		if (asset.GetComponent<T>() != null)
-			return;
+			return asset.GetComponent<T>();
 		var c = asset.AddComponent<T>();
 		EngineHost.Fill(c);
 		Scenes.Wire(c, 1);
+		return c;
 	}
 }

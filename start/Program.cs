@@ -63,8 +63,9 @@ public static class Program
 					if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
 						Run(seconds);
 					break;
+				case "tap": Input.anyKey = true; Run(0.1f); Input.anyKey = false; break; // a touch anywhere, as InputController reads it
 				case "quit": return Quit();
-				default: Console.WriteLine("commands: list | click PATH | type PATH TEXT | wait SECONDS | quit"); break;
+				default: Console.WriteLine("commands: list | click PATH | type PATH TEXT | tap | wait SECONDS | quit"); break;
 			}
 			Run(0.2f);
 		}

@@ -14,7 +14,7 @@ public static class Scenes
 		Screen<BuildView>(MenuCategory.Cards);
 		Screen<CharacterScript>(MenuCategory.Character);
 		Screen<TournamentMenu>(MenuCategory.Tournament);
-		Screen<ShopController>(MenuCategory.Shop);
+		Economy.RegisterShop();
 		EngineHost.RegisterScene("Instance", BuildInstance);
 	}
 
@@ -26,6 +26,7 @@ public static class Scenes
 			screen.gameObject.SetActive(false);
 			screen.category = category;
 			Wire(screen, 2);
+			MenuScreens.Wire(screen);
 			screen.gameObject.SetActive(true);
 		});
 	}
@@ -48,6 +49,7 @@ public static class Scenes
 			Popup<EventFightCompleteView>(hud, PopupType.EventFightComplete),
 			Popup<ResurrectionView>(hud, PopupType.Resurrection),
 		};
+		visuals.dialogues = DialogueController.inst; // the dialogue layer lives in the main scene
 		Wire(hud, 2);
 		Wire(visuals, 2);
 		hud.bearHp.hit.anim = hud.bearHp.hit.gameObject.AddComponent<Animator>();

@@ -48,10 +48,16 @@ public class OnlineTests
 		Assert.Equal(session, (string)prefs["sessionId"]);
 		Assert.Equal("DeviceId", (string)prefs["LastLoginType"]);
 
-		// The next start checks the saved session and logs in with it.
+		// The server keeps a body for the account (here the first run's save with 777 acorns put in its store file):
+		// the next start checks the saved session, logs in with it and plays on with that body.
+		var body = JObject.Parse(File.ReadAllText(Path.Combine(data, "bearView.dat")));
+		body["acorn"]["value"] = 777;
+		store["bodies"][(string)store["sessions"][session]] = body.ToString(Formatting.None);
+		File.WriteAllText(Path.Combine(data, "gameserver.json"), store.ToString());
 		var second = RunOnline(data, "wait 2\nquit\n");
 		Assert.Contains("[game server] CheckSession", second);
 		Assert.Contains("[game server] LoginMessageSession", second);
+		Assert.Equal(777, (int)JObject.Parse(File.ReadAllText(Path.Combine(data, "bearView.dat")))["acorn"]["value"]);
 	}
 
 	[Fact]
