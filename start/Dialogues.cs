@@ -4,8 +4,9 @@ using UnityEngine.UI;
 
 public static class Dialogues
 {
-	public static void Build(DialogueController dialogues)
+	public static void Build(DialogueController dialogues, MainMenu menu)
 	{
+		menu.dimNode.gameObject.AddComponent<Button>(); // a tap on the dim moves a dialogue on
 		foreach (var type in new[] { BubbleType.AdviceBig, BubbleType.AdviceMedium })
 		{
 			var bubble = EngineHost.Create<TutorialPopup>(type.ToString(), dialogues.bubbles.transform);

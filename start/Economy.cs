@@ -16,12 +16,40 @@ public static class Economy
 		Popup<BuyChestWindow>(windows, PopupType.BuyChest);
 		Popup<BoosterInfoWindow>(windows, PopupType.BoosterInfo);
 
+		DailyReward(windows.GetComponentInChildren<DailyRewardView>(true));
+		Scenes.Wire(windows.GetComponentInChildren<QuestMenu>(true), 2);
+		var opened = windows.GetComponentInChildren<ChestInfoView>(true);
+		foreach (var prefab in new[] { opened.artPrefab, opened.boostPrefab, opened.cardPrefab })
+		{
+			prefab.AddComponent<PoolEntry>();
+			EngineHost.Fill(prefab.AddComponent<MyChestRewardPrefab>());
+			prefab.SetActive(false);
+		}
+
 		Prefab<ChestUI>("Prefabs/UI/Chest/Chest").gameObject.AddComponent<Animator>();
 		Prefab<ChestCardViewSimple>("Prefabs/UI/Chest/CardView").gameObject.AddComponent<PoolEntry>();
 		Prefab<ShopAbilityCardView>("Prefabs/UI/Build/ShopAbilityCardView");
 		Prefab<QuestUI>("Prefabs/UI/Quest/QuestPrefab");
 		Prefab<SkipQuestUI>("Prefabs/UI/Quest/SkipQuestPrefab");
 		Prefab<ChallengeUI>("Prefabs/UI/Quest/ChallengePrefab");
+	}
+
+	/// <summary>The daily strip: 13 day cells, and the scroll whose content is the strip, so its drag stream reports the strip's position.</summary>
+	static void DailyReward(DailyRewardView view)
+	{
+		var days = new System.Collections.Generic.List<OneDailyRewardView>();
+		for (int i = 0; i < 13; i++)
+		{
+			var day = EngineHost.Create<OneDailyRewardView>("day" + i, view.objectForScroll);
+			day.rewardView = EngineHost.Create<GiftElementView>("rewardView", day.transform);
+			days.Add(day);
+		}
+		view.dailyImages = days.ToArray();
+		view.reactive = EngineHost.Create<ScrollRectReactive>("reactive", view.transform);
+		view.reactive.content = view.objectForScroll;
+		view.nameSpriteBox = new[] { "box1", "box2", "box3", "box4" };
+		view.nameSpriteKnot = new[] { "knot1", "knot2", "knot3", "knot4" };
+		view.particles = new Texture[4];
 	}
 
 	/// <summary>The Shop screen: one toggle and one offer list a ShopSection, each list instantiating its offer tile.</summary>
@@ -48,9 +76,11 @@ public static class Economy
 		shop.toggles.Add(tab);
 		var list = EngineHost.Create<OfferListView>(section.ToString(), shop.transform);
 		list.table = EngineHost.Create<AbstractGrid>("table", list.transform);
-		var tile = EngineHost.Create<T>(section + "Offer", list.transform);
+		var holder = new GameObject("prefab");
+		holder.transform.SetParent(list.transform, false);
+		holder.SetActive(false);
+		var tile = EngineHost.Create<T>(section + "Offer", holder.transform);
 		Scenes.Wire(tile, 1);
-		tile.gameObject.SetActive(false);
 		list.prefab = tile;
 		shop.sections.Add(list);
 	}

@@ -99,7 +99,7 @@ public static class MainScene
 		EngineHost.Create<NotificationWindow>("NotificationWindow", t);
 		var dialogues = EngineHost.Create<DialogueController>("DialogueController", t);
 		dialogues.bubbles = EngineHost.Create<BubbleController>("bubbles", dialogues.transform);
-		Dialogues.Build(dialogues);
+		Dialogues.Build(dialogues, menu);
 		dialogues.stateData = new DialogueControllerStateData(); // Unity's serializer gave a [Serializable] field an instance; the online login waits on it before a body exists
 		var card = EngineHost.Create<BattleCardView>("tutorialCard", dialogues.transform);
 		card.gameObject.SetActive(false);
@@ -109,6 +109,7 @@ public static class MainScene
 		EngineHost.Create<PauseWindow>("PauseWindow", t).gameObject.SetActive(false);
 		EngineHost.Create<SoundManager>("SoundManager", t);
 		EngineHost.Create<InputController>("InputController", t);
+		Bootstrap.FpsCounter(t);
 
 		var windows = popups.windowsNode.transform;
 		Popup<NeedUpdate>(windows, PopupType.NeedUpdate);
@@ -118,7 +119,10 @@ public static class MainScene
 		Popup<CongratulationsWindow>(windows, PopupType.Congratulations);
 		Popup<ChapterList>(windows, PopupType.Chapters);
 		Popup<QuestMenu>(windows, PopupType.Quests);
+		Popup<EnterNamePopup>(windows, PopupType.EnterName);
+		Inventory.Popups(windows);
 		Economy.Popups(windows);
+		MenuScreens.Popups(windows);
 
 		foreach (var each in root.GetComponentsInChildren<MonoBehaviour>(true).OfType<IInitializer>())
 			each.Initialize();

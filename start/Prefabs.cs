@@ -6,7 +6,10 @@ public static class Prefabs
 	public static void Register()
 	{
 		Prefab<BattleCardView>("Prefabs/UI/PreviewIcons/BattleAbility");
+		Prefab<Highlighter>("Prefabs/UI/Highlighter"); // TouchRestrictor.SpawnGlow makes a new glow once the old one went with an unloaded scene
 		MenuScreens.Register();
+		Inventory.Register();
+		BattleScene.Register();
 	}
 
 	public static T Prefab<T>(string path) where T : Component

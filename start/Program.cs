@@ -31,7 +31,7 @@ public static class Program
 			PrimalBody.remoteUrl = "127.0.0.1";
 			PrimalBody.port = server.Port;
 		}
-		MainScene.Build();
+		Bootstrap.Start(); // scene 0 loads the main scene at the next frame
 		Run(1f);
 
 		string line;
@@ -43,18 +43,20 @@ public static class Program
 			{
 				case "": break;
 				case "list":
-					foreach (var path in Clickable().Select(c => EngineHost.PathOf(c.transform)))
+					foreach (var path in Clickable().Select(c => PathOf(c.transform)))
 						Console.WriteLine(path);
 					break;
 				case "click": Click(rest); break;
+				case "drag": var ends = rest.Split(' '); Drag(ends[0], ends[ends.Length - 1]); break;
+				case "focus": EngineHost.SendApplicationFocus(rest != "off"); break;
 				case "type":
 					var field = Resources.FindObjectsOfTypeAll<InputField>()
-						.FirstOrDefault(f => f.gameObject.activeInHierarchy && rest.StartsWith(EngineHost.PathOf(f.transform) + " "));
+						.FirstOrDefault(f => f.gameObject.activeInHierarchy && rest.StartsWith(PathOf(f.transform) + " "));
 					if (field == null)
 						Console.WriteLine("not found: " + rest);
 					else
 					{
-						field.text = rest.Substring(EngineHost.PathOf(field.transform).Length + 1);
+						field.text = rest.Substring(PathOf(field.transform).Length + 1);
 						field.onEndEdit.Invoke(field.text);
 					}
 					break;
@@ -65,7 +67,7 @@ public static class Program
 					break;
 				case "tap": Input.anyKey = true; Run(0.1f); Input.anyKey = false; break; // a touch anywhere, as InputController reads it
 				case "quit": return Quit();
-				default: Console.WriteLine("commands: list | click PATH | type PATH TEXT | tap | wait SECONDS | quit"); break;
+				default: Console.WriteLine("commands: list | click PATH | drag PATH TARGET | focus on|off | type PATH TEXT | tap | wait SECONDS | quit"); break;
 			}
 			Run(0.2f);
 		}
@@ -117,6 +119,18 @@ public static class Program
 		}
 	}
 
+	/// <summary>The path `list` shows and `click` takes: of active siblings with one name (clones of one prefab, as the battle's cards) the second on is NAME#2, NAME#3..., in sibling order.</summary>
+	public static string PathOf(Transform t)
+	{
+		if (t.parent == null)
+			return t.name;
+		int n = 1;
+		for (int i = 0; i < t.GetSiblingIndex(); i++)
+			if (t.parent.GetChild(i).name == t.name && t.parent.GetChild(i).gameObject.activeSelf)
+				n++;
+		return PathOf(t.parent) + "/" + (n == 1 ? t.name : t.name + "#" + n);
+	}
+
 	static int Quit()
 	{
 		EngineHost.SendApplicationQuit();
@@ -128,24 +142,50 @@ public static class Program
 		return Resources.FindObjectsOfTypeAll<Button>().Cast<Component>()
 			.Concat(Resources.FindObjectsOfTypeAll<Toggle>())
 			.Concat(Resources.FindObjectsOfTypeAll<InputField>())
+			.Concat(Resources.FindObjectsOfTypeAll<MonoBehaviour>().Where(c => c is UnityEngine.EventSystems.IPointerClickHandler && !(c is Selectable)))
 			.Where(c => c.gameObject.activeInHierarchy)
 			.ToArray();
 	}
 
 	static T Find<T>(string path) where T : Component
 	{
-		var found = Resources.FindObjectsOfTypeAll<T>().FirstOrDefault(c => EngineHost.PathOf(c.transform) == path && c.gameObject.activeInHierarchy);
+		var found = Resources.FindObjectsOfTypeAll<T>().FirstOrDefault(c => PathOf(c.transform) == path && c.gameObject.activeInHierarchy);
 		if (found == null)
 			Console.WriteLine("not found: " + path);
 		return found;
 	}
 
+	/// <summary>A drag from one object onto another, as the event system delivers it: begin, a move up past any drag threshold, frames, then the drop with the target under the pointer.</summary>
+	public static void Drag(string from, string to)
+	{
+		var source = Find<Transform>(from);
+		var target = Find<Transform>(to);
+		if (source == null || target == null)
+			return;
+		var handlers = source.GetComponents<UnityEngine.EventSystems.IDragHandler>();
+		var move = new UnityEngine.EventSystems.PointerEventData(null) { pointerDrag = source.gameObject, delta = new Vector2(0, 100f), dragging = true };
+		foreach (var h in handlers.OfType<UnityEngine.EventSystems.IBeginDragHandler>())
+			h.OnBeginDrag(move);
+		foreach (var h in handlers)
+			h.OnDrag(move);
+		Run(0.2f);
+		var drop = new UnityEngine.EventSystems.PointerEventData(null) { pointerDrag = source.gameObject, pointerCurrentRaycast = new UnityEngine.EventSystems.RaycastResult { gameObject = target.gameObject } };
+		foreach (var h in handlers.OfType<UnityEngine.EventSystems.IEndDragHandler>())
+			h.OnEndDrag(drop);
+	}
+
 	static void Click(string path)
 	{
-		var toggle = Resources.FindObjectsOfTypeAll<Toggle>().FirstOrDefault(c => EngineHost.PathOf(c.transform) == path);
+		var toggle = Resources.FindObjectsOfTypeAll<Toggle>().FirstOrDefault(c => PathOf(c.transform) == path);
+		var area = Clickable().OfType<UnityEngine.EventSystems.IPointerClickHandler>().FirstOrDefault(c => !(c is Button) && PathOf(((Component)c).transform) == path);
 		if (toggle != null)
 			toggle.isOn = !toggle.isOn;
-		else
-			Find<Button>(path)?.onClick.Invoke();
+		else if (area != null)
+			area.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null)); // a tap on an area without a button of its own
+		else if (Find<Button>(path) is Button button)
+		{
+			if (button.interactable) button.onClick.Invoke(); // as Unity's: a button that is not interactable takes no click
+			else Console.WriteLine("not interactable: " + path);
+		}
 	}
 }

@@ -22,11 +22,15 @@ public static class Scenes
 	{
 		EngineHost.RegisterScene(category.ToString(), () =>
 		{
-			var screen = EngineHost.Create<T>(category.ToString());
-			screen.gameObject.SetActive(false);
+			var go = new GameObject(category.ToString());
+			go.SetActive(false); // as a scene file: Awake and OnEnable run once the screen is wired
+			var screen = go.AddComponent<T>();
+			EngineHost.Fill(screen);
 			screen.category = category;
 			Wire(screen, 2);
 			MenuScreens.Wire(screen);
+			if (screen is BuildView)
+				Inventory.Wire(screen as BuildView);
 			screen.gameObject.SetActive(true);
 		});
 	}
@@ -39,7 +43,8 @@ public static class Scenes
 		var hud = EngineHost.Create<MainHud>("MainHud", scene.transform);
 		hud.gameObject.AddComponent<CanvasGroup>();
 		var visuals = EngineHost.Create<VisualsManager>("Visuals", scene.transform);
-		Wire(EngineHost.Create<CameraController>("CameraController", scene.transform), 1);
+		var cameraController = EngineHost.Create<CameraController>("CameraController", scene.transform);
+		Wire(cameraController, 1);
 		scene.mainHud = hud;
 		scene.visuals = visuals;
 		hud.battleView = visuals;
@@ -50,12 +55,16 @@ public static class Scenes
 			Popup<ResurrectionView>(hud, PopupType.Resurrection),
 		};
 		visuals.dialogues = DialogueController.inst; // the dialogue layer lives in the main scene
+		BattleScene.JoinMain(hud, visuals);
 		Wire(hud, 2);
 		Wire(visuals, 2);
+		BattleScene.Visuals(visuals);
 		hud.bearHp.hit.anim = hud.bearHp.hit.gameObject.AddComponent<Animator>();
 		hud.manaMeter.divisor.gameObject.AddComponent<CanvasGroup>();
 		hud.manaMeter.highlighter.gameObject.AddComponent<CanvasGroup>();
-		Wire(EngineHost.Create<EnvironmentController>("EnvironmentController", scene.transform), 1);
+		var environment = EngineHost.Create<EnvironmentController>("EnvironmentController", scene.transform);
+		environment.camera = cameraController; // the scene's one camera controller
+		Wire(environment, 1);
 		for (int i = 0; i < 3; i++)
 		{
 			var unit = EngineHost.Create<UnitView>("enemy" + i, visuals.enemies.transform);
@@ -64,6 +73,7 @@ public static class Scenes
 			visuals.enemyNodePool.Add(unit);
 			var status = EngineHost.Create<EnemyStatusBar>("enemyStatus" + i, hud.hudNode.transform);
 			Wire(status, 1);
+			BattleScene.StatusBar(status);
 			visuals.enemyStatusPool.Add(status);
 		}
 

@@ -333,7 +333,7 @@ public class InstanceController : Root<PrimalBody, PrimalBody>
         {
             var deck = levelSteps.source.deckOverride != null
                            ? levelSteps.source.deckOverride
-                                 .Select(card => root.abilityPrototypes.First(val => val.id == card)).ToList()
+                                 .Select(card => (root.MaterializeCard(root.abilityPrototypes.First(val => val.id == card)) as AbilityContainer).implementation).ToList()
                            : new List<BaseAbility>();
             info = new TutorialProvider(deck, levelSteps.source.cardCount);
 

@@ -91,11 +91,24 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
-		public static Object Load(string path) => Load(path, typeof(GameObject));
+		// Untyped, as Unity: whatever asset is at the path (one the host put there, e.g. a material), else a prefab.
+		public static Object Load(string path) => loaded.FirstOrDefault(p => p.Key.EndsWith(":" + path) && p.Value != null).Value ?? Load(path, typeof(GameObject));
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			if (systemTypeInstance == typeof(Object)) systemTypeInstance = typeof(GameObject);
+			if (typeof(Component).IsAssignableFrom(systemTypeInstance) && !systemTypeInstance.IsAbstract)
+			{
+				// As Unity: a component type is the component on the prefab at that path (one asset a path).
+				var prefab = (GameObject)Load(path, typeof(GameObject));
+				Component c = prefab.GetComponent(systemTypeInstance);
+				if (c == null)
+				{
+					c = prefab.AddComponent(systemTypeInstance);
+					EngineHost.Fill(c);
+				}
+				return c;
+			}
 			string key = systemTypeInstance.FullName + ":" + path;
 			if (!loaded.TryGetValue(key, out Object asset) || asset == null)
 				loaded[key] = asset = Assets.Blank(systemTypeInstance, Path.GetFileName(path));

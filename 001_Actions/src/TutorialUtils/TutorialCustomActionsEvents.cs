@@ -371,6 +371,7 @@ namespace TutorialUtils
         {
             // The quest tutorial flag is set in state, and the matching tutor message is disabled
             // so it is not shown again.
+            ic.root.questController.InitQuests();
             ic.root.tutorialCustomTrigger.questTutorial = true;
 
             new DisableTutorMessage() { tutorId = "questTutorial" }.Send();
