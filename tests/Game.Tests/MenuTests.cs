@@ -90,10 +90,17 @@ public class MenuTests
 		Assert.Equal(random.levelSlots.Count(s => s.isActivate.value), view.Markers.Count(m => m != null && !m.temp));
 
 		// A free slot opens the fight preview.
-		var slot = slots.First(s => !s.isReloading.value);
+		var pet = body.availablePassives.OfType<PassiveContainer>().First(p => slots.Any(s => s.collor == p.color && !s.isReloading.value));
+		var slot = slots.First(s => !s.isReloading.value && s.collor == pet.color);
 		slot.reloadDate.value = body.GetNow().AddMinutes(-1);
+		pet.unlocked = true;
+		pet.state.level.value = slot.level;
 		Click(view.GetMarker(slot).startLevel);
 		Assert.Equal(PopupType.PreviewLevel, PopupController.inst.current.value);
+		var preview = PopupController.inst.windows.OfType<FightPreviewView>().First();
+		Click(preview.sendPetButton);
+		Click(preview.petTable.GetComponentsInChildren<FightPreviewPetCard>().First(c => c.gameObject.activeInHierarchy).button); // job 18: a pet is picked
+		Assert.Equal(pet, preview.pcChoosen.view.cardInfo);
 		PopupController.CloseAll();
 
 		// A win removes the slot and refills the map.
@@ -189,6 +196,9 @@ public class MenuTests
 		dungeon.ActivateEventSlot();
 		Assert.True(dungeon.activeDate.value > body.GetNow());
 		Assert.NotNull(view.GetMarker(dungeon));
+		Click(view.GetMarker(dungeon).startLevel); // job 19: the event's preview
+		Assert.Equal(PopupType.EventFightPreview, PopupController.inst.current.value);
+		PopupController.CloseAll();
 
 		// A win reloads the event slot: it is shown anew and waits out its reload time.
 		random.battleResult.Send(new BattleResult { victory = true, level = dungeon.GetInfo() });
