@@ -1,5 +1,6 @@
 // The start's stand-in for the scene parts of the chest, quest, shop and daily-reward jobs: their popups under the PopupController, the Shop screen's tabs and offer lists, and the prefabs they instantiate.
 using UnityEngine;
+using static Scenes;
 using UnityEngine.UI;
 
 public static class Economy
@@ -83,14 +84,6 @@ public static class Economy
 		Scenes.Wire(tile, 1);
 		list.prefab = tile;
 		shop.sections.Add(list);
-	}
-
-	static void Popup<T>(Transform parent, PopupType type) where T : PopupWindowBase
-	{
-		var window = EngineHost.Create<T>(type.ToString(), parent);
-		window.type = type;
-		Scenes.Wire(window, 2);
-		window.gameObject.SetActive(false);
 	}
 
 	static T Prefab<T>(string path) where T : Component

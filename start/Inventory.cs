@@ -1,5 +1,6 @@
 // The start's stand-in for the inventory's scene parts: the Cards screen (BuildView) with its deck slots, deck, filter and colour buttons, the card prefabs under Prefabs/UI/Build, and the card popups.
 using UnityEngine;
+using static Scenes;
 using UnityEngine.UI;
 
 public static class Inventory
@@ -96,12 +97,4 @@ public static class Inventory
 		asset.AddComponent<CardViewCell>().view = Tile<T>(asset, type);
 	}
 
-	static T Popup<T>(Transform parent, PopupType type) where T : PopupWindowBase
-	{
-		var window = EngineHost.Create<T>(type.ToString(), parent);
-		window.type = type;
-		Scenes.Wire(window, 2);
-		window.gameObject.SetActive(false);
-		return window;
-	}
 }

@@ -1,5 +1,6 @@
 // The start's stand-in for the menu screens' prefabs and the inspector wiring of the menu screens (campaign map, random map) and their popups.
 using UnityEngine;
+using static Scenes;
 using UnityEngine.UI;
 
 public static class MenuScreens
@@ -50,15 +51,6 @@ public static class MenuScreens
 		Scenes.Wire(cell, 1);
 		cell.islands = new[] { EngineHost.Create<ChapterIslandView>("island", cell.transform) };
 		chapters.tablePrefab.SetActive(false);
-	}
-
-	static T Popup<T>(Transform parent, PopupType type) where T : PopupWindowBase
-	{
-		var window = EngineHost.Create<T>(type.ToString(), parent);
-		window.type = type;
-		Scenes.Wire(window, 2);
-		window.gameObject.SetActive(false);
-		return window;
 	}
 
 	/// <summary>Per screen, what its scene held beside the fields: components on the screen's own objects.</summary>

@@ -93,7 +93,7 @@ public static class Scenes
 		scene.gameObject.SetActive(true);
 	}
 
-	static PopupWindowBase Popup<T>(Component parent, PopupType type) where T : PopupWindowBase
+	public static T Popup<T>(Component parent, PopupType type) where T : PopupWindowBase
 	{
 		var window = EngineHost.Create<T>(type.ToString(), parent.transform);
 		window.type = type;
