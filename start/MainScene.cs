@@ -122,6 +122,7 @@ public static class MainScene
 		Popup<EnterNamePopup>(windows, PopupType.EnterName);
 		Inventory.Popups(windows);
 		Economy.Popups(windows);
+		Accounts.Popups(windows);
 		MenuScreens.Popups(windows);
 
 		foreach (var each in root.GetComponentsInChildren<MonoBehaviour>(true).OfType<IInitializer>())

@@ -68,6 +68,7 @@ public class ServerController : MonoBehaviour, ILogHandler {
         socialConnectors.Add(LoginType.Fb, new FbConnector());
         socialConnectors.Add(LoginType.Vk, new VkConnector());
         socialConnectors.Add(LoginType.Gp, new GpConnector());
+        socialConnectors.Add(LoginType.Ok, new OkConnector());
         socialConnectors.Add(LoginType.DeviceId, new DeviceConnector());
         socialConnectors.ForEach(pair => pair.Value.Init());
 
@@ -246,7 +247,7 @@ public class ServerController : MonoBehaviour, ILogHandler {
                         }
 
                         if (checkSaveResponse.exist) {
-                            yield return new CoroProcess(TryUseConnector(socialConnectors[savedLoginType]), null);
+                            yield return new CoroProcess(TryUseConnector(connector.Value), null);
                             if (currentConnector.value != null) break;
                         }
                     }
@@ -696,7 +697,7 @@ public class ServerController : MonoBehaviour, ILogHandler {
                         socket.BeginReceive(receiveBuffer, readOffset, bufSize - readOffset, SocketFlags.None, ar => {
                             SocketError error;
                             var count = socket.EndReceive(ar, out error);
-                            if (count == 0) {
+                            if (count == 0 && error != SocketError.OperationAborted) {
                                 Debug.LogError("connection dropped " + error);
                                 forceDisconnect = true;
                             }

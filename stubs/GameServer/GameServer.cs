@@ -27,6 +27,9 @@ namespace StandIns
 			public Dictionary<string, string> bodies = new Dictionary<string, string>();
 			public Dictionary<string, string> sessions = new Dictionary<string, string>();
 			public Dictionary<string, string> links = new Dictionary<string, string>();
+			/// <summary>Messages for an account (NetMessage JSON with "$type", e.g. "SyncResources, Assembly-CSharp"), sent to it once at its next login.</summary>
+			public Dictionary<string, List<JObject>> messages = new Dictionary<string, List<JObject>>();
+			public Dictionary<string, DateTime> lastActivity = new Dictionary<string, DateTime>();
 		}
 
 		readonly TcpListener listener;
@@ -82,6 +85,7 @@ namespace StandIns
 		void Talk(TcpClient client)
 		{
 			string dbId = null;
+			var pushes = new List<JObject>();
 			try
 			{
 				using (client)
@@ -95,7 +99,15 @@ namespace StandIns
 						lock (store)
 							received.Add(type);
 						Console.WriteLine("[game server] " + type);
-						foreach (var reply in Answer(type, message, ref dbId))
+						var replies = Answer(type, message, ref dbId, pushes).ToList();
+						if (!type.StartsWith("LoginMessage")) // held messages follow the answer to the first message after the login, once the client has applied its body
+						{
+							foreach (var push in pushes)
+								Console.WriteLine("[game server] sends held " + push["$type"]);
+							replies.AddRange(pushes);
+							pushes.Clear();
+						}
+						foreach (var reply in replies)
 						{
 							var bytes = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
 							stream.Write(BitConverter.GetBytes(bytes.Length), 0, 4);
@@ -118,10 +130,15 @@ namespace StandIns
 			return reply;
 		}
 
-		IEnumerable<JObject> Answer(string type, JObject message, ref string dbId)
+		IEnumerable<JObject> Answer(string type, JObject message, ref string dbId, List<JObject> pushes)
 		{
 			lock (store)
 			{
+				if (dbId != null)
+				{
+					store.lastActivity[dbId] = DateTime.UtcNow;
+					Save();
+				}
 				if (type == "CheckSession")
 				{
 					string linked;
@@ -129,7 +146,7 @@ namespace StandIns
 					return new[] { Reply("CheckSessionResponse", new { success, linkedId = linked ?? "" }) };
 				}
 				if (type == "CheckSave")
-					return new[] { Reply("CheckSaveResponse", new { exist = true }) };
+					return new[] { Reply("CheckSaveResponse", new { exist = store.bodies.ContainsKey(Linked((string)message["dbId"] ?? "")) }) };
 				if (type.StartsWith("LoginMessage"))
 				{
 					dbId = AccountOf(type, message);
@@ -139,6 +156,11 @@ namespace StandIns
 					var account = dbId;
 					var sessionId = store.sessions.FirstOrDefault(s => s.Value == account).Key ?? "s" + Guid.NewGuid().ToString("N");
 					store.sessions[sessionId] = dbId;
+					store.lastActivity[dbId] = DateTime.UtcNow;
+					List<JObject> held;
+					if (store.messages.TryGetValue(dbId, out held))
+						pushes.AddRange(held);
+					store.messages.Remove(dbId);
 					Save();
 					return new[] { Reply("LoginResponse", new { error = 0, pb = store.bodies[dbId], serverTimeSpan = "00:00:00", dbId, isNewId, sessionId }) };
 				}
@@ -153,28 +175,51 @@ namespace StandIns
 				}
 				if (type == "LinkMessage")
 				{
-					if (dbId != null)
+					var social = SocialKey(((string)message["verifier"]["$type"]).Split(',')[0], (JObject)message["verifier"]);
+					var owner = Linked(social);
+					if (owner == dbId)
+						return new[] { ok, Reply("LinkResponse", new { linkResult = 3 }) }; // AlreadyLinked
+					if (store.bodies.ContainsKey(owner) && !(bool)message["force"])
 					{
-						store.links[AccountOf(((string)message["verifier"]["$type"]).Split(',')[0], (JObject)message["verifier"])] = dbId;
-						Save();
+						var body = store.bodies[owner] == "" ? new JObject() : JObject.Parse(store.bodies[owner]);
+						DateTime last;
+						return new[] { ok, Reply("LinkResponse", new
+						{
+							linkResult = 2, // AlreadyExist
+							alreadyExistLevel = (int?)body["level"]?["value"] ?? 0,
+							alreadyExistName = (string)body["nick"]?["value"] ?? "",
+							lastActivity = store.lastActivity.TryGetValue(owner, out last) ? last.ToString("yyyy-MM-dd HH:mm") : ""
+						}) };
 					}
-					return new[] { ok, Reply("LinkResponse", new { linkResult = 0 }) };
+					store.links[social] = dbId;
+					Save();
+					return new[] { ok, Reply("LinkResponse", new { linkResult = 0 }) }; // Success
 				}
 				return new[] { ok };
 			}
 		}
 
-		/// <summary>The account a login names: a session's account, or the social prefix and the user id, through a link if one was made.
-		/// Without an id the token stands for the user: the sign-in stand-ins' tokens ("standin-fb-token-42", "standin-gp-authcode-42-3") carry the user id, as the real network would tell the server.</summary>
+		/// <summary>The account a login names: a session's account, or its social id through a link if one was made.</summary>
 		string AccountOf(string type, JObject login)
 		{
+			string account;
+			if (type == "LoginMessageSession" && store.sessions.TryGetValue((string)login["id"] ?? "", out account))
+				return account;
+			return Linked(SocialKey(type, login));
+		}
+
+		/// <summary>The account a social id was linked to, or the id itself (an account of its own).</summary>
+		string Linked(string social)
+		{
+			string linked;
+			return store.links.TryGetValue(social, out linked) ? linked : social;
+		}
+
+		/// <summary>The social prefix and the user id of a login ("uniq_...", "vk_...").
+		/// Without an id the token stands for the user: the sign-in stand-ins' tokens ("standin-fb-token-42", "standin-gp-authcode-42-3") carry the user id, as the real network would tell the server.</summary>
+		static string SocialKey(string type, JObject login)
+		{
 			var id = (string)login["id"];
-			if (type == "LoginMessageSession")
-			{
-				string account;
-				if (store.sessions.TryGetValue(id ?? "", out account))
-					return account;
-			}
 			var prefix = type == "LoginMessageDevice" ? "uniq" : type.Substring("LoginMessage".Length).ToLowerInvariant();
 			if (string.IsNullOrEmpty(id))
 			{
@@ -182,9 +227,7 @@ namespace StandIns
 				var user = Regex.Match(token, "^standin-[a-z]+-[a-z]+-([^-]+)");
 				id = user.Success ? user.Groups[1].Value : token;
 			}
-			var key = prefix + "_" + id;
-			string linked;
-			return store.links.TryGetValue(key, out linked) ? linked : key;
+			return prefix + "_" + id;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the VK Unity plugin (com.playGenesis.VkUnityPlugin): VkApi logs in the local user set in StandInUser and answers the API methods the game calls.
+// Stand-in for the VK Unity plugin (com.playGenesis.VkUnityPlugin): VkApi logs in the local user set in StandInUser, keeps its token across starts as the plugin does (in PlayerPrefs), and answers the API methods the game calls.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -7,10 +7,12 @@ using UnityEngine;
 namespace com.playGenesis.VkUnityPlugin
 {
 	// The local user the stand-in logs in: VK_USER_ID (a number) / VK_USER_NAME in the environment, or set here; no id means access is denied.
+	// Friends: VK_FRIENDS, "id:First Last" entries separated by commas (friends.get answers them).
 	public static class StandInUser
 	{
 		public static string Id = Environment.GetEnvironmentVariable("VK_USER_ID");
 		public static string Name = Environment.GetEnvironmentVariable("VK_USER_NAME") ?? "Local User";
+		public static string Friends = Environment.GetEnvironmentVariable("VK_FRIENDS") ?? "";
 	}
 
 	public class VKToken
@@ -41,7 +43,16 @@ namespace com.playGenesis.VkUnityPlugin
 		readonly List<Action> pending = new List<Action>();
 		Action<VKRequest> globalError;
 
-		public static VKToken CurrentToken { get; private set; } = new VKToken();
+		// The token of the last login, kept in PlayerPrefs until Logout, so a later start has the session.
+		public static VKToken CurrentToken
+		{
+			get { return new VKToken { access_token = PlayerPrefs.GetString("vk_access_token", null), user_id = PlayerPrefs.GetString("vk_user_id", null) }; }
+			private set
+			{
+				PlayerPrefs.SetString("vk_access_token", value.access_token);
+				PlayerPrefs.SetString("vk_user_id", value.user_id);
+			}
+		}
 
 		public static VkApi VkApiInstance
 		{
@@ -110,7 +121,23 @@ namespace com.playGenesis.VkUnityPlugin
 				} };
 			}
 			else if (method == "friends.get")
-				response = new Dictionary<string, object> { { "count", 0 }, { "items", new object[0] } };
+			{
+				var items = new List<Dictionary<string, object>>();
+				foreach (var friend in StandInUser.Friends.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					var parts = friend.Trim().Split(new[] { ':' }, 2);
+					var name = parts.Length > 1 ? parts[1].Trim() : "";
+					var space = name.IndexOf(' ');
+					items.Add(new Dictionary<string, object>
+					{
+						{ "id", long.Parse(parts[0]) },
+						{ "first_name", space < 0 ? name : name.Substring(0, space) },
+						{ "last_name", space < 0 ? "" : name.Substring(space + 1) },
+						{ "photo_100", "" }
+					});
+				}
+				response = new Dictionary<string, object> { { "count", items.Count }, { "items", items } };
+			}
 			else if (method == "apps.sendRequest" || method == "groups.join")
 				response = 1;
 			else

@@ -7,6 +7,7 @@ using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using StandIns;
+using UnityEngine;
 using Xunit;
 
 /// <summary>The online jobs through the game-server stand-in.</summary>
@@ -32,14 +33,41 @@ public class OnlineTests
 		}
 	}
 
+	/// <summary>A data folder holding the given PlayerPrefs and game-server store (JSON; null: none).</summary>
+	static string Data(string prefs, string store)
+	{
+		var data = Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(data);
+		if (prefs != null)
+			File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), prefs);
+		if (store != null)
+			File.WriteAllText(Path.Combine(data, "gameserver.json"), store);
+		return data;
+	}
+
+	static void Write(Stream stream, NetMessage message)
+	{
+		var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(message, NetMessage.jsonSettings));
+		stream.Write(BitConverter.GetBytes(bytes.Length), 0, 4);
+		stream.Write(bytes, 0, bytes.Length);
+	}
+
+	static NetMessage Read(Stream stream)
+	{
+		var reader = new BinaryReader(stream);
+		return JsonConvert.DeserializeObject<NetMessage>(Encoding.UTF8.GetString(reader.ReadBytes(reader.ReadInt32())), NetMessage.jsonSettings);
+	}
+
 	[Fact]
 	public void LoginGetsASessionAndTheNextStartLogsInWithIt()
 	{
-		var data = Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid().ToString("N"));
-		var first = RunOnline(data, "wait 7\nquit\n");
+		var data = Data(null, null);
+		var first = RunOnline(data, "wait 4\nclick Test/PopupController/windowsNode/LoginSelector/DeviceId\nwait 5\nquit\n");
 
-		// A new device account: CheckSave, then the device login; two pings mean the first one got its Ok.
+		// A new device has no account on the server: its save check says so, the login selector waits, the player picks
+		// the device; two pings mean the first one got its Ok.
 		Assert.Contains("[game server] CheckSave", first);
+		Assert.Contains("Current Popup: LoginSelector", first);
 		Assert.Contains("[game server] LoginMessageDevice", first);
 		Assert.True(first.Split('\n').Count(l => l.StartsWith("[game server] PingMessage")) >= 2, first);
 		var store = JObject.Parse(File.ReadAllText(Path.Combine(data, "gameserver.json")));
@@ -61,23 +89,104 @@ public class OnlineTests
 	}
 
 	[Fact]
+	public void SavedOkSessionLogsInThroughTheOkConnector()
+	{
+		var data = Data("{\"sessionId\":\"s-ok\"}", "{\"bodies\":{\"ok_7\":\"\"},\"sessions\":{\"s-ok\":\"ok_7\"}}");
+		var output = RunOnline(data, "wait 3\nquit\n");
+
+		Assert.Contains("[game server] CheckSession", output);
+		Assert.Contains("[game server] LoginMessageSession", output);
+		Assert.Equal("Ok", (string)JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")))["LastLoginType"]);
+	}
+
+	[Fact]
+	public void FailedVkSignInFallsBackToTheDeviceSave()
+	{
+		// The last login was VK, the server knows no VK save of this player, but it has the device's.
+		var data = Data("{\"LastLoginType\":\"Vk\"}", "{\"bodies\":{\"uniq_" + SystemInfo.deviceUniqueIdentifier + "\":\"\"}}");
+		var output = RunOnline(data, "wait 4\nquit\n");
+
+		Assert.Contains("[game server] LoginMessageDevice", output);
+		Assert.DoesNotContain("LoginSelector", output);
+	}
+
+	/// <summary>The client closing its own socket (as taking a social save does) ends the pending receive aborted: no drop, so the next connection stays.</summary>
+	[Fact]
+	public void OwnCloseReconnectsOnce()
+	{
+		MainScene.Prepare(Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid().ToString("N")));
+		var server = new GameServer(Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N") + ".json"));
+		PrimalBody.remoteUrl = "127.0.0.1";
+		PrimalBody.port = server.Port;
+		var scene = ServerController.instance;
+		var client = new GameObject("transport").AddComponent<ServerController>();
+		ServerController.instance = scene; // the scene's own controller stays the game's
+		try
+		{
+			client.StartCoroutine("TcpTransport");
+			Program.Run(1f);
+			Assert.True(ServerController.Connected.value);
+			var connects = 0;
+			using (ServerController.Connected.ListenUpdates(up => connects += up ? 1 : 0))
+			{
+				client.ApplySocialSave(new DeviceConnector());
+				Program.Run(4f);
+			}
+			Assert.Equal(1, connects);
+			Assert.True(ServerController.Connected.value);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(client.gameObject);
+		}
+	}
+
+	[Fact]
+	public void LinkAnswersFromTheStore()
+	{
+		var file = Path.Combine(Data(null, null), "gameserver.json");
+		var other = new JObject { ["level"] = new JObject { ["value"] = 4 }, ["nick"] = new JObject { ["value"] = "Bear" } };
+		File.WriteAllText(file, new JObject
+		{
+			["bodies"] = new JObject { ["uniq_a"] = "", ["vk_5"] = other.ToString(Formatting.None) },
+			["lastActivity"] = new JObject { ["vk_5"] = "2024-05-01T10:00:00Z" }
+		}.ToString());
+		var server = new GameServer(file);
+		using (var client = new TcpClient("127.0.0.1", server.Port))
+		{
+			var stream = client.GetStream();
+			Write(stream, new LoginMessageDevice { id = "a" });
+			Assert.IsType<LoginResponse>(Read(stream));
+			Func<LoginMessage, bool, LinkResponse> link = (verifier, force) =>
+			{
+				Write(stream, new LinkMessage { verifier = verifier, force = force });
+				Assert.IsType<Ok>(Read(stream));
+				return Assert.IsType<LinkResponse>(Read(stream));
+			};
+
+			// The VK id is another account's: its level, name and last activity come back, and nothing is linked.
+			var exist = link(new LoginMessageVk { id = "5" }, false);
+			Assert.Equal(LinkResult.AlreadyExist, exist.linkResult);
+			Assert.Equal(4, exist.alreadyExistLevel);
+			Assert.Equal("Bear", exist.alreadyExistName);
+			Assert.Equal("2024-05-01 10:00", exist.lastActivity);
+			// Forced, it moves to this account; asked again, it is this account's. A free id is linked at once.
+			Assert.Equal(LinkResult.Success, link(new LoginMessageVk { id = "5" }, true).linkResult);
+			Assert.Equal(LinkResult.AlreadyLinked, link(new LoginMessageVk { id = "5" }, false).linkResult);
+			Assert.Equal(LinkResult.Success, link(new LoginMessageOk { token = "standin-ok-token-9" }, false).linkResult);
+		}
+		Assert.Equal("uniq_a", (string)JObject.Parse(File.ReadAllText(file))["links"]["ok_9"]);
+	}
+
+	[Fact]
 	public void PurchaseIsAnsweredUnpaidUnlessSetPaid()
 	{
 		var server = new GameServer(Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N") + ".json"));
 		using (var client = new TcpClient("127.0.0.1", server.Port))
 		{
 			var stream = client.GetStream();
-			Func<NetMessage> read = () =>
-			{
-				var reader = new BinaryReader(stream);
-				return JsonConvert.DeserializeObject<NetMessage>(Encoding.UTF8.GetString(reader.ReadBytes(reader.ReadInt32())), NetMessage.jsonSettings);
-			};
-			Action buy = () =>
-			{
-				var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new PurchaseMessage { itemId = "gem_pack_1", receipt = "r1" }, NetMessage.jsonSettings));
-				stream.Write(BitConverter.GetBytes(bytes.Length), 0, 4);
-				stream.Write(bytes, 0, bytes.Length);
-			};
+			Func<NetMessage> read = () => Read(stream);
+			Action buy = () => Write(stream, new PurchaseMessage { itemId = "gem_pack_1", receipt = "r1" });
 
 			buy();
 			Assert.IsType<Ok>(read());
