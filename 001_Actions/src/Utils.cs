@@ -199,13 +199,21 @@ public static class Utils
 		return new Cell<T>(val);
 	}
 
+	static readonly JsonSerializerSettings cloneSettings = new JsonSerializerSettings
+	{
+		TypeNameHandling = TypeNameHandling.All,
+		Converters = new List<JsonConverter> { new DictionaryWithSpecialEnumKeyConverter() },
+		ReferenceLoopHandling = ReferenceLoopHandling.Ignore
+	};
+
 	/// <summary>
-	/// A deep copy made through the design-data JSON with full type names, so a derived object
-	/// stays of its own type.
+	/// A deep copy made through JSON with full type names, so a derived object stays of its own
+	/// type. Every member is written, defaults included: left out, a member at its type's default
+	/// (a quest's mode Any) would come back as its field initializer (Random).
 	/// </summary>
 	public static T Clone<T>(this T obj)
 	{
-		return GameDataLoader.Clone(obj, true);
+		return JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(obj, cloneSettings), cloneSettings);
 	}
 
 	public static T DeepCopy<T>(T obj)
