@@ -120,6 +120,7 @@ public static class MainScene
 		Popup<ChapterList>(windows, PopupType.Chapters);
 		Popup<QuestMenu>(windows, PopupType.Quests);
 		Popup<EnterNamePopup>(windows, PopupType.EnterName);
+		Popup<SettingsPopup>(windows, PopupType.Settings);
 		Inventory.Popups(windows);
 		Economy.Popups(windows);
 		MenuScreens.Popups(windows);
