@@ -123,6 +123,7 @@ public static class MainScene
 		Popup<SettingsPopup>(windows, PopupType.Settings);
 		Inventory.Popups(windows);
 		Economy.Popups(windows);
+		Accounts.Popups(windows);
 		MenuScreens.Popups(windows);
 
 		foreach (var each in root.GetComponentsInChildren<MonoBehaviour>(true).OfType<IInitializer>())
