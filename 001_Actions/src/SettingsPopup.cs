@@ -26,15 +26,8 @@ public class SettingsPopup : PopupWindow<string>
 	public Button bearGroup;
 	public Button close;
 
-	private Dictionary<LoginType, Button> buttonBinding = new Dictionary<LoginType, Button>();
-
 	public void Awake()
 	{
-		buttonBinding.Add(LoginType.Gp, Google);
-		buttonBinding.Add(LoginType.Ok, Odnoklasniki);
-		buttonBinding.Add(LoginType.Vk, Vkontakte);
-		buttonBinding.Add(LoginType.Fb, Fb);
-
 		Localization.Localize(header, "settings.header");
 		Localization.Localize(frameRateText, "settings.frameRate");
 		Localization.Localize(linkText, "settings.link");
@@ -51,6 +44,11 @@ public class SettingsPopup : PopupWindow<string>
 		frameRate.isOn = !InstanceLoader.FpsSettings.IsLowFrameRate();
 		connectionCollector.add = frameRate.ToggleStream().Listen(InstanceLoader.FpsSettings.SetFrameRate);
 
+		// Fill runs before the first activation's Awake, so the buttons are paired here.
+		var buttonBinding = new Dictionary<LoginType, Button>
+		{
+			{ LoginType.Gp, Google }, { LoginType.Ok, Odnoklasniki }, { LoginType.Vk, Vkontakte }, { LoginType.Fb, Fb }
+		};
 		foreach (var pair in buttonBinding)
 		{
 			SocialConnector connector;

@@ -15,7 +15,7 @@ using Xunit;
 public class OnlineTests
 {
 	/// <summary>Runs the start program with --online in its own process (this process's scene is offline), gives it the commands and returns what it printed.</summary>
-	static string RunOnline(string data, string commands)
+	static string RunOnline(string data, string commands, string fbUserId = null)
 	{
 		var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Start.dll") + "\" --online --data \"" + data + "\"")
 		{
@@ -23,6 +23,8 @@ public class OnlineTests
 			RedirectStandardOutput = true,
 			UseShellExecute = false
 		};
+		if (fbUserId != null)
+			start.Environment["FB_USER_ID"] = fbUserId; // the Facebook stand-in's signed-in user
 		using (var process = Process.Start(start))
 		{
 			process.StandardInput.Write(commands);
@@ -86,6 +88,18 @@ public class OnlineTests
 		Assert.Contains("[game server] CheckSession", second);
 		Assert.Contains("[game server] LoginMessageSession", second);
 		Assert.Equal(777, (int)JObject.Parse(File.ReadAllText(Path.Combine(data, "bearView.dat")))["acorn"]["value"]);
+	}
+
+	[Fact]
+	public void SettingsLinksTheAccountToFacebook()
+	{
+		var account = "uniq_" + SystemInfo.deviceUniqueIdentifier;
+		var data = Data("{\"sessionId\":\"s-dev\"}", "{\"bodies\":{\"" + account + "\":\"\"},\"sessions\":{\"s-dev\":\"" + account + "\"}}");
+		var output = RunOnline(data, "wait 4\nclick Test/MainMenu/settings\nwait 1\nclick Test/PopupController/topmostNode/Settings/Fb\nwait 3\nquit\n", "555");
+
+		Assert.Contains("[game server] LinkMessage", output);
+		Assert.Equal(account, (string)JObject.Parse(File.ReadAllText(Path.Combine(data, "gameserver.json")))["links"]["fb_555"]);
+		Assert.Equal("fb_555", (string)JObject.Parse(File.ReadAllText(Path.Combine(data, "bearView.dat")))["linkedSocial"]["value"]);
 	}
 
 	[Fact]
