@@ -182,8 +182,7 @@ public class MarkerState : Organism<LocalMapState, PrimalBody>, ILevelState, IId
 
 	public ChestStored GenerateChestStored()
 	{
-		// Dereferences info.chest, so a node without a chest throws here.
-		ChestStored dropedChest = info.chest.Clone(true);
+		ChestStored dropedChest = info.chest != null ? info.chest.Clone(true) : null;
 		if (dropedChest != null)
 		{
 			dropedChest.monsterLevel = root.instanceController.cachedMonsterLevel;
