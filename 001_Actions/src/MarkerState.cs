@@ -182,7 +182,6 @@ public class MarkerState : Organism<LocalMapState, PrimalBody>, ILevelState, IId
 
 	public ChestStored GenerateChestStored()
 	{
-		// A node without a chest drops none.
 		ChestStored dropedChest = info.chest != null ? info.chest.Clone(true) : null;
 		if (dropedChest != null)
 		{
