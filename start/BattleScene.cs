@@ -1,11 +1,13 @@
 // The start's part of the battle scene "Instance" beyond Scenes.Wire's blanks: what its inspector held.
 using System.Collections.Generic;
+using System.Linq;
+using TKGameCore;
 using UnityEngine;
 using UnityEngine.UI;
 
 public static class BattleScene
 {
-	/// <summary>The battle's prefabs: the tutorial's "just press" hint over a forced card.</summary>
+	/// <summary>The battle's prefabs (the tutorial's "just press" hint over a forced card, hit texts, effect icons, ability lines...) and the monster art's bundle assets.</summary>
 	public static void Register()
 	{
 		Prefabs.Prefab<LongPressDesc>("Prefabs/JustPressDesc");
@@ -13,6 +15,44 @@ public static class BattleScene
 		Prefabs.Prefab<RisingText>("Prefabs/Effects/HitText").gameObject.AddComponent<Animator>(); // the status bar's texts
 		Prefabs.Prefab<Text>("Assets/Effects/Resist");
 		Prefabs.Prefab<ResourceViewAnimated>("Prefabs/UI/Resources/RetryWindowResources").particles.gameObject.AddComponent<ParticleSystemRenderer>(); // a reward line of the result window
+		Prefabs.Prefab<EffectView>("Prefabs/UI/Effects/EnemyEffect"); // an effect icon of an enemy's status bar
+		Prefabs.Prefab<MonsterAbilityDesc>("Prefabs/UI/MonsterAbilityDesc"); // an ability line of the monster info
+		Monsters(GameDataLoader.getGameData());
+	}
+
+	/// <summary>The monster bundles (content/monsters/MODEL.asset) that can't be had: the placeholder of each model's descriptor gets what the editor's asset held, its base prefab the model, an EnemyNode with its Animator and a renderer; InstanceLoader.MakeMonsterPrefab builds the nodes from it.</summary>
+	static void Monsters(GameData gd)
+	{
+		foreach (var model in gd.monsters.Select(m => m.forceModel.ToLower()).Distinct())
+		{
+			var prefab = AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/content/monsters/" + model + ".asset").LoadAsset<EnemyDescriptor>("Assets/Monsters/" + model + ".asset").basePrefab;
+			var node = prefab.AddComponent<EnemyNode>();
+			node.animator = prefab.AddComponent<Animator>();
+			EngineHost.Fill(node);
+			prefab.AddComponent<MeshRenderer>();
+		}
+	}
+
+	/// <summary>The monster info panel: its OK button is a tutorial target, a node per enemy position (0 center, 1 right, 2 left) where its abilities, statuses and title go, and the status bar it shows is an enemy status bar.</summary>
+	public static void Info(MainHud hud)
+	{
+		var info = hud.monsterInfo;
+		StatusBar(hud.enemyHpCutscene);
+		info.monsterInfoOk.gameObject.AddComponent<TutorialTarget>(); // its Awake takes the button itself as the click
+		info.abils.transform.SetParent(info.content.transform, false); // the ability lines are part of the panel that Hide turns off
+		for (int i = 0; i < 3; i++)
+		{
+			info.abilityNodes.Add(Node("abilityNode" + i, info.transform));
+			info.statusNodes.Add(Node("statusNode" + i, info.transform));
+			info.titleNodes.Add(Node("titleNode" + i, info.transform));
+		}
+	}
+
+	static RectTransform Node(string name, Transform parent)
+	{
+		var node = (RectTransform)new GameObject(name).transform;
+		node.SetParent(parent, false);
+		return node;
 	}
 
 	/// <summary>The hud and visuals point at main-scene singletons (LoadInstance hands them on too); left empty, Wire would make second copies whose Awake takes over the statics.</summary>

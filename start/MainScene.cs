@@ -82,6 +82,7 @@ public static class MainScene
 		Add<SignalView>(menu.questsButton);
 		menu.restrictor = EngineHost.Create<TouchRestrictor>("restrictor", menu.topMostNode.transform);
 		menu.restrictor.high = EngineHost.Create<Highlighter>("high", menu.restrictor.transform);
+		menu.restrictor.gameObject.SetActive(false); // the full-screen blocker is off until a tutorial step sets it
 		menu.chests = EngineHost.Create<ChestsList>("chests", menu.transform);
 		menu.chests.grid = EngineHost.Create<AbstractGrid>("grid", menu.chests.transform);
 		menu.playerPanel = EngineHost.Create<PlayerLevel>("playerPanel", menu.transform);

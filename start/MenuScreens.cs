@@ -21,9 +21,13 @@ public static class MenuScreens
 		SlotView<RandomDeckLevelView>("Prefabs/UI/Map/RandomDeckLevelView");
 	}
 
-	/// <summary>The map's popups under the PopupController: level preview, event preview, skip of a reloading slot.</summary>
+	/// <summary>The map's popups under the PopupController: level preview, event preview, skip of a reloading slot, what a preview's Start may answer (incomplete deck, no free chest slot), and the note and confirm windows.</summary>
 	public static void Popups(Transform windows)
 	{
+		Popup<IncompleteBuild>(windows, PopupType.IncompleteBuild);
+		Popup<LevelWithoutChest>(windows, PopupType.LevelWithoutChest);
+		Popup<NoteWindow>(windows, PopupType.Note);
+		Popup<ConfirmWindow>(windows, PopupType.Confirm);
 		var preview = Popup<FightPreviewView>(windows, PopupType.PreviewLevel);
 		for (int i = 0; i < 3; i++)
 		{

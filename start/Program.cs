@@ -49,6 +49,7 @@ public static class Program
 				case "click": Click(rest); break;
 				case "drag": var ends = rest.Split(' '); Drag(ends[0], ends[ends.Length - 1]); break;
 				case "focus": EngineHost.SendApplicationFocus(rest != "off"); break;
+				case "pause": EngineHost.SendApplicationPause(rest != "off"); break;
 				case "type":
 					var field = Resources.FindObjectsOfTypeAll<InputField>()
 						.FirstOrDefault(f => f.gameObject.activeInHierarchy && rest.StartsWith(PathOf(f.transform) + " "));
@@ -67,7 +68,7 @@ public static class Program
 					break;
 				case "tap": Input.anyKey = true; Run(0.1f); Input.anyKey = false; break; // a touch anywhere, as InputController reads it
 				case "quit": return Quit();
-				default: Console.WriteLine("commands: list | click PATH | drag PATH TARGET | focus on|off | type PATH TEXT | tap | wait SECONDS | quit"); break;
+				default: Console.WriteLine("commands: list | click PATH | drag PATH TARGET | focus on|off | pause on|off | type PATH TEXT | tap | wait SECONDS | quit"); break;
 			}
 			Run(0.2f);
 		}
@@ -174,18 +175,45 @@ public static class Program
 			h.OnEndDrag(drop);
 	}
 
-	static void Click(string path)
+	/// <summary>A click as Unity's event system delivers it: the tutorial's full-screen TouchRestrictor swallows it unless it lands on the restrictor's target, and a handler's exception is logged and the frames go on.</summary>
+	public static void Click(string path)
 	{
 		var toggle = Resources.FindObjectsOfTypeAll<Toggle>().FirstOrDefault(c => PathOf(c.transform) == path);
 		var area = Clickable().OfType<UnityEngine.EventSystems.IPointerClickHandler>().FirstOrDefault(c => !(c is Button) && PathOf(((Component)c).transform) == path);
-		if (toggle != null)
-			toggle.isOn = !toggle.isOn;
-		else if (area != null)
-			area.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null)); // a tap on an area without a button of its own
-		else if (Find<Button>(path) is Button button)
+		var clicked = toggle != null ? toggle.transform : area != null ? ((Component)area).transform : Find<Button>(path)?.transform;
+		if (clicked == null)
+			return;
+		if (Blocked(clicked))
 		{
-			if (button.interactable) button.onClick.Invoke(); // as Unity's: a button that is not interactable takes no click
-			else Console.WriteLine("not interactable: " + path);
+			Console.WriteLine("refused (touch restrictor): " + path);
+			return;
 		}
+		try
+		{
+			if (toggle != null)
+				toggle.isOn = !toggle.isOn;
+			else if (area != null)
+				area.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null)); // a tap on an area without a button of its own
+			else if (clicked.GetComponent<Button>().interactable)
+				clicked.GetComponent<Button>().onClick.Invoke(); // as Unity's: a button that is not interactable takes no click
+			else
+				Console.WriteLine("not interactable: " + path);
+		}
+		catch (Exception e)
+		{
+			Debug.LogException(e);
+		}
+	}
+
+	/// <summary>The restrictor's raycast filter for a click on this object: nothing is laid out here, so a click on its target or inside it is in the target's rect, any other is not.</summary>
+	static bool Blocked(Transform clicked)
+	{
+		var restrictor = MainMenu.inst != null ? MainMenu.inst.restrictor : null;
+		if (restrictor == null || !restrictor.gameObject.activeInHierarchy)
+			return false;
+		var onTarget = false;
+		for (var t = clicked; t != null && restrictor.target != null; t = t.parent)
+			onTarget |= t == restrictor.target;
+		return restrictor.IsRaycastLocationValid(onTarget ? (Vector2)restrictor.target.position : new Vector2(float.NaN, float.NaN), null);
 	}
 }

@@ -58,6 +58,7 @@ public static class Scenes
 		BattleScene.JoinMain(hud, visuals);
 		Wire(hud, 2);
 		Wire(visuals, 2);
+		BattleScene.Info(hud);
 		BattleScene.Visuals(visuals);
 		hud.bearHp.hit.anim = hud.bearHp.hit.gameObject.AddComponent<Animator>();
 		hud.manaMeter.divisor.gameObject.AddComponent<CanvasGroup>();
@@ -75,20 +76,6 @@ public static class Scenes
 			Wire(status, 1);
 			BattleScene.StatusBar(status);
 			visuals.enemyStatusPool.Add(status);
-		}
-
-		// The monster art comes from asset bundles that can't be had: each monster model gets a blank EnemyNode in the loader's cache.
-		var loader = GameController.instance.loader;
-		foreach (var m in GameData.instance.monsters)
-		{
-			var key = m.forceModel.ToLower() + m.forceSkin + (m.summoned ? "_summon" : "") + (m.monsterType == MonsterType.Miniboss ? "_champion" : "");
-			if (loader.cachedEnemyModels.ContainsKey(key))
-				continue;
-			var node = EngineHost.Create<EnemyNode>(key, loader.cacheNode);
-			node.animator = node.gameObject.AddComponent<Animator>();
-			Wire(node, 1);
-			node.gameObject.SetActive(false);
-			loader.cachedEnemyModels[key] = node;
 		}
 		scene.gameObject.SetActive(true);
 	}

@@ -152,6 +152,10 @@ namespace UnityEngine
 	{
 		string folder;
 		readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+		// The blank placeholder of an asset the folder has no file for stands for that file: as Resources keeps one a path, one is
+		// kept a bundle path and asset name (bundle asset names are case-insensitive), and a later load of the bundle gets it again,
+		// so what the host gave it (what the editor's asset held) stays.
+		static readonly Dictionary<string, Object> placeholders = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
 		public static AssetBundle LoadFromFile(string path)
 		{
@@ -190,7 +194,11 @@ namespace UnityEngine
 			if (type == typeof(TextAsset) || (type == typeof(Object) && (body != null || file != null && !file.EndsWith(".prefab"))))
 				asset = new TextAsset(body ?? (file != null ? File.ReadAllBytes(file) : new byte[0]));
 			else
-				asset = Assets.Blank(type == typeof(Object) ? typeof(GameObject) : type, Path.GetFileName(name));
+			{
+				string place = (folder != null ? Path.GetFullPath(folder) : this.name) + ":" + type.FullName + ":" + Path.GetFileNameWithoutExtension(name);
+				if (!placeholders.TryGetValue(place, out asset) || asset == null)
+					placeholders[place] = asset = Assets.Blank(type == typeof(Object) ? typeof(GameObject) : type, Path.GetFileName(name));
+			}
 			asset.name = Path.GetFileNameWithoutExtension(name);
 			return loaded[key] = asset;
 		}
@@ -216,7 +224,8 @@ namespace UnityEngine
 		public void Unload(bool unloadAllLoadedObjects)
 		{
 			if (unloadAllLoadedObjects)
-				foreach (Object o in loaded.Values) EngineHost.DestroyNow(o);
+				foreach (Object o in loaded.Values)
+					if (!placeholders.ContainsValue(o)) EngineHost.DestroyNow(o);
 			loaded.Clear();
 			EngineHost.DestroyNow(this);
 		}
