@@ -16,6 +16,9 @@ public static class MenuScreens
 		marker.animator = marker.gameObject.AddComponent<Animator>();
 		marker.state = new MarkerState(); // Unity's serializer gave the [Serializable] field an instance
 		SlotView<RandomLevelView>("Prefabs/UI/Map/RandomLevelView");
+		var reward = Prefabs.Prefab<ResourceView>("Prefabs/UI/Resources/ResourceSmall"); // the resources a pet brings back float up from its marker
+		reward.gameObject.AddComponent<CanvasGroup>();
+		Prefabs.Prefab<RandomLevelView>("Prefabs/UI/Map/RandomLevelView").resPrefab = reward.gameObject;
 		SlotView<DungeonLevelView>("Prefabs/UI/Map/DungeonLevelView");
 		SlotView<ChampionArenaView>("Prefabs/UI/Map/ChampionArenaView");
 		SlotView<RandomDeckLevelView>("Prefabs/UI/Map/RandomDeckLevelView");
@@ -43,6 +46,7 @@ public static class MenuScreens
 		for (int i = 0; i < 3; i++) // a chest icon per reward of the event's reward list
 			eventPreview.rewardIcons.Add(EngineHost.Create<Image>("rewardIcon" + i, eventPreview.transform));
 		Popup<SkipRandomMarkerWindow>(windows, PopupType.SkipRandomMarker);
+		Popup<LevelWithoutChest>(windows, PopupType.LevelWithoutChest); // an event start with every chest slot taken
 
 		var chapters = windows.GetComponentInChildren<ChapterList>(true);
 		Scenes.Wire(chapters, 1);

@@ -59,6 +59,7 @@ public static class Scenes
 		Wire(hud, 2);
 		Wire(visuals, 2);
 		BattleScene.Visuals(visuals);
+		EventScene.Hud(hud);
 		hud.bearHp.hit.anim = hud.bearHp.hit.gameObject.AddComponent<Animator>();
 		hud.manaMeter.divisor.gameObject.AddComponent<CanvasGroup>();
 		hud.manaMeter.highlighter.gameObject.AddComponent<CanvasGroup>();

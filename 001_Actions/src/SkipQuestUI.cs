@@ -32,7 +32,7 @@ public class SkipQuestUI : TutorialTarget
 			if (primalBody.questController.CanSkipForDonate(quest.id))
 				StartCoroutine(SkipForDonate(quest.id));
 			else
-				PopupController.Show<ResourcePack>(PopupType.NotEnoughCrystals, new Acorn(0));
+				PopupController.Show<Acorn>(PopupType.NotEnoughCrystals, new Acorn(0));
 		});
 	}
 	

@@ -52,7 +52,7 @@ public class WaitChallengeUI : AbstractGameObject
 				   else
 				   {
 					   PopupController.CloseAll();
-					   PopupController.Show<ResourcePack>(PopupType.NotEnoughCrystals, new Acorn(0));
+					   PopupController.Show<Acorn>(PopupType.NotEnoughCrystals, new Acorn(0));
 				   }
 			   };
 			System.Action none = () =>

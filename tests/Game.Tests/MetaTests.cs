@@ -87,4 +87,40 @@ public class MetaTests : IClassFixture<MetaTests.Booted>
 		Assert.Equal(bought + 1, trader.purchaiseCoeff[key]);
 		Assert.Equal(rate.Item2 + rate.Item3 * (bought + 1), offer.priceAcorn.count);
 	}
+
+	/// <summary>
+	/// The quest popup's paid skip of a quest's wait, without the crystals for it: the crystal offer
+	/// opens (NotEnoughCrystals, a window of Acorn) and the game goes on.
+	/// </summary>
+	[Fact]
+	public void QuestWaitSkipWithTooFewCrystalsOpensTheCrystalOffer()
+	{
+		var body = GameController.instance.primalBody;
+		var quests = body.questController;
+		var acorns = body.acorn.value;
+		PopupController.CloseAll();
+		// A quest's wait, as QuestController.FreeSkipQuest starts it (its own id, so the shared game's quests stay as they are).
+		var timer = new QuestTimer("skipTest", QuestType.Simple, GameData.bd.questCancelTimeSimple, true);
+		timer.skipStartTime = Utils.TotalSecondsSince1970(body.GetNow());
+		quests.pendingQuests.Add(timer);
+		try
+		{
+			Assert.True(timer.GetSkipCostByTime() > 0);
+			body.acorn.value = 0;
+			PopupController.Show(PopupType.Quests, "quests");
+			Program.Run(0.5f);
+			var menu = PopupController.inst.windows.OfType<QuestMenu>().First();
+			menu.pendingGrid.elements.Select(e => e.GetComponent<SkipQuestUI>()).Single().skipWaitButton.onClick.Invoke();
+			Program.Run(0.5f);
+
+			Assert.Equal(PopupType.NotEnoughCrystals, PopupController.inst.current.value);
+			Assert.Contains(timer, quests.pendingQuests);
+		}
+		finally
+		{
+			PopupController.CloseAll();
+			quests.pendingQuests.Remove(timer);
+			body.acorn.value = acorns;
+		}
+	}
 }
