@@ -60,6 +60,7 @@ public static class Scenes
 		Wire(visuals, 2);
 		BattleScene.Info(hud);
 		BattleScene.Visuals(visuals);
+		EventScene.Hud(hud);
 		hud.bearHp.hit.anim = hud.bearHp.hit.gameObject.AddComponent<Animator>();
 		hud.manaMeter.divisor.gameObject.AddComponent<CanvasGroup>();
 		hud.manaMeter.highlighter.gameObject.AddComponent<CanvasGroup>();
