@@ -50,7 +50,6 @@ public static class MenuScreens
 		for (int i = 0; i < 3; i++) // a chest icon per reward of the event's reward list
 			eventPreview.rewardIcons.Add(EngineHost.Create<Image>("rewardIcon" + i, eventPreview.transform));
 		Popup<SkipRandomMarkerWindow>(windows, PopupType.SkipRandomMarker);
-		Popup<LevelWithoutChest>(windows, PopupType.LevelWithoutChest); // an event start with every chest slot taken
 
 		var chapters = windows.GetComponentInChildren<ChapterList>(true);
 		Scenes.Wire(chapters, 1);
