@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -75,5 +77,41 @@ public class BattleJobTests
 		Assert.False(gc.inBattle.value);
 		Assert.Equal(victories + 1, body.victoryCount.value);
 		Assert.Equal(MarkerProgress.Complete, marker.progress.value);
+	}
+
+	/// <summary>The start program in its own process (this process's scene is shared), on the given save folder.</summary>
+	static void RunStart(string data, string commands)
+	{
+		var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Start.dll") + "\" --data \"" + data + "\"")
+		{ RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+		using (var process = Process.Start(start))
+		{
+			process.StandardInput.Write(commands);
+			process.StandardInput.Close();
+			process.StandardOutput.ReadToEnd();
+			process.WaitForExit();
+		}
+	}
+
+	/// <summary>A campaign marker's level keeps mode Any, the mode of the marker branch that rolls its chest: a win of
+	/// TutorNode2, played by clicks from a save past the first level, puts its chest in a slot (the result window is left open).</summary>
+	[Fact]
+	public void CampaignWinBringsTheMarkersChestToASlot()
+	{
+		var data = Path.Combine(Path.GetTempPath(), "chest-" + Guid.NewGuid().ToString("N"));
+		RunStart(data, "wait 3\nquit\n");
+		var save = Path.Combine(data, "bearView.dat");
+		var body = JObject.Parse(File.ReadAllText(save));
+		body["chapters"][0]["markers"][0]["progress"]["value"] = (int)MarkerProgress.Complete;
+		body["chapters"][0]["markers"][1]["progress"]["value"] = (int)MarkerProgress.Unlock;
+		body["dialogueControllerStateData"]["active"]["value"] = false;
+		File.WriteAllText(save, body.ToString());
+
+		var cards = string.Concat(Enumerable.Range(0, 20).Select(_ => "tap\nclick InstanceScene/MainHud/abilityIconsNode/BattleAbility(Clone)/button\n"
+			+ "click InstanceScene/MainHud/abilityIconsNode/BattleAbility(Clone)#2/button\nclick InstanceScene/MainHud/abilityIconsNode/BattleAbility(Clone)#3/button\nwait 1\n"));
+		RunStart(data, "wait 5\nclick Test/MainMenu/parent/Campaign/mapView/island(Clone)/Simple_level_prefab(Clone)#2/button\nwait 1\n"
+			+ "click Test/PopupController/windowsNode/PreviewLevel/startButton\nwait 3\n" + cards + "quit\n");
+		body = JObject.Parse(File.ReadAllText(save));
+		Assert.Contains(body["chestSlotStatus"], slot => slot["_chest"].Type == JTokenType.Object && (string)slot["_chest"]["id"] == "WoodChest");
 	}
 }
