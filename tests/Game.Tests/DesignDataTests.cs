@@ -9,8 +9,8 @@ using Xunit;
 /// body (set up as BattleTests does, with the no-graphics visuals): the cutscenes the code plays by
 /// name, a monster's regeneration, the kill-count decrease of rewards, a card's damage per level,
 /// the event levels' heal effects, the Meteor's lava pool, two enemies casting at once; and, on the
-/// booted game, the revive popup (its text, the free and the paid revive, the crystal pack offered
-/// short of crystals).
+/// booted game, the Random-Deck draft of a chapter-2 player, and the revive popup (its text, the free and the paid
+/// revive, the crystal pack offered short of crystals).
 /// </summary>
 [Collection("Game")]
 public class DesignDataTests : IClassFixture<DesignDataTests.Booted>
@@ -175,6 +175,48 @@ public class DesignDataTests : IClassFixture<DesignDataTests.Booted>
 		Assert.True(first.hp.value < hit); // the pool burns whoever stands in the slot
 		Assert.Equal(2, casts);
 		Assert.True(health - ic.player.health.value >= 20);
+	}
+
+	/// <summary>
+	/// On the booted game: the Random-Deck draft of a player who has begun chapter 2 with the starting cards only (the
+	/// chapter lists the rest as available) deals its ten pairs, pets on two of the rounds, the first card clicked each
+	/// round, and hands the battle eight cards and two pets.
+	/// </summary>
+	[Fact]
+	public void RandomDeckDraftDealsEightCardsAndTwoPetsToAChapterTwoPlayer()
+	{
+		MainScene.Prepare(Path.Combine(Path.GetTempPath(), "design-" + Guid.NewGuid().ToString("N")));
+		MainScene.Build();
+		Program.Run(5f);
+		var pb = GameController.instance.primalBody;
+		var ic = new InstanceController(); // a battle of its own beside the shared game's, on its hud
+		(ic as IOrganism).Arise(pb, pb);
+		ic.view = new DummyVisualsManager(ic);
+		pb.chapters[1].markers[0].attemptCount = 1;
+		Assert.Equal(1, pb.currentChapter.value);
+		var slot = new RandomDeckSlot(CollorType.Purple);
+		(slot as IOrganism).Arise(pb.randomMapController, pb);
+		ic.level = slot;
+		var intro = pb.tutorialCustomTrigger.randomDeckTutorialInFight;
+		pb.tutorialCustomTrigger.randomDeckTutorialInFight = true; // its intro cutscene seen
+		var window = MainHud.instance.cardSelectionWindow;
+		var ui = MainHud.instance.uiVisible.value;
+
+		var draft = ic.ExecuteAction(new Actions.ShowCardSelectionWindow(null, ic.replay));
+		for (var i = 0; i < 100 && !draft.finished; i++)
+		{
+			draft.Tick(0.1);
+			Program.Run(0.1f);
+			var card = window.abilityCardsView[0].gameObject.activeSelf ? (CardView)window.abilityCardsView[0] : window.petCardsView[0];
+			(ic.replay.randomDeck.Count < 10 ? card.button : window.startButton).onClick.Invoke();
+		}
+		Assert.Equal(10, ic.replay.randomDeck.Distinct().Count());
+		Assert.True(draft.finished);
+		Assert.Equal(2, ic.passivesController.activePassives.Count);
+
+		pb.chapters[1].markers[0].attemptCount = 0;
+		pb.tutorialCustomTrigger.randomDeckTutorialInFight = intro;
+		MainHud.instance.ShowUI(ui);
 	}
 
 	/// <summary>On the booted game: the revive popup as the battle opens it after a death, run on the menu's executer.</summary>
