@@ -9,34 +9,17 @@ using Xunit;
 [Collection("Game")]
 public class BattleSceneTests
 {
-	static PrimalBody Boot()
-	{
-		MainScene.Prepare(Path.Combine(Path.GetTempPath(), "battlescene-" + Guid.NewGuid().ToString("N")));
-		MainScene.Build();
-		Program.Run(5f);
-		return GameController.instance.primalBody;
-	}
-
-	/// <summary>A touch anywhere, as InputController reads it.</summary>
-	static void Tap()
-	{
-		Input.anyKey = true;
-		Program.Run(0.1f);
-		Input.anyKey = false;
-		Program.Run(0.4f);
-	}
-
 	[Fact]
 	public void EnemyTappedShowsItsInfoUntilATouch()
 	{
-		var body = Boot();
+		var body = TutorialTests.Boot();
 		var gc = GameController.instance;
 		var ic = body.instanceController;
 		if (!gc.inBattle.value)
 			gc.GoInstance(body.chapters[0].markers[0]);
 		// The battle's dialogues wait on touches; the info opens only once none is running.
 		for (int i = 0; i < 40 && !(ic.battleOngoing && ic.enemies.aliveEnemies.Any() && !body.dialogueControllerStateData.active.value); i++)
-			Tap();
+			TutorialTests.Tap();
 		var status = ((VisualsManager)ic.view).enemyStatusPool.First(s => s.gameObject.activeInHierarchy && s.enemy != null && !s.enemy.isDead);
 		// Its model was built by InstanceLoader.MakeMonsterPrefab from the bundle's descriptor: SortAndAssignMaterials gave it its renderer's material.
 		var model = (EnemyNode)ic.view.GetEnemyNode(status.enemy).enemyView;
@@ -49,7 +32,7 @@ public class BattleSceneTests
 		Assert.True(info.content.activeSelf);
 		Assert.Contains(status.enemy.mi.name, info.name.text);
 
-		Tap();
+		TutorialTests.Tap();
 		Program.Run(1f);
 		Assert.False(info.active.value);
 		Assert.False(info.content.activeSelf);

@@ -20,17 +20,24 @@ public class BattleTests : IClassFixture<BattleTests.Booted>
 	{
 		public Booted()
 		{
-			MainScene.Prepare(Path.Combine(Path.GetTempPath(), "battle-" + Guid.NewGuid().ToString("N")));
-			GameData.instance = GameDataLoader.DeserialzeGameDataObject<GameData>(File.ReadAllText("Assets/Raw/gd.json"));
-			LocalizationManager.instance = LocalizationManager.getLocalization("ru_Ru", false);
-			var holder = new UnityEngine.GameObject("holder");
-			holder.SetActive(false);
-			ServerController.instance = holder.AddComponent<ServerController>();
-			body = PrimalBody.Create();
-			body.Init();
-			body.gameData = GameData.instance;
+			body = NewBody("battle-");
 			(body.instanceController as IOrganism).Arise(body, body);
 		}
+	}
+
+	/// <summary>A new player body on the start's paths, packed design data and locale, before its instance controller is brought to life.</summary>
+	internal static PrimalBody NewBody(string dataPrefix)
+	{
+		MainScene.Prepare(Path.Combine(Path.GetTempPath(), dataPrefix + Guid.NewGuid().ToString("N")));
+		GameData.instance = GameDataLoader.DeserialzeGameDataObject<GameData>(File.ReadAllText("Assets/Raw/gd.json"));
+		LocalizationManager.instance = LocalizationManager.getLocalization("ru_Ru", false);
+		var holder = new UnityEngine.GameObject("holder");
+		holder.SetActive(false);
+		ServerController.instance = holder.AddComponent<ServerController>();
+		var newBody = PrimalBody.Create();
+		newBody.Init();
+		newBody.gameData = GameData.instance;
+		return newBody;
 	}
 
 	static InstanceController Arena()

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Xunit;
 
 /// <summary>
 /// The design data's rules that broke a fight, through the game's own battle code on a new player
-/// body (set up as BattleTests does, with the no-graphics visuals): the cutscenes the code plays by
+/// body (set up by BattleTests.NewBody, with the no-graphics visuals): the cutscenes the code plays by
 /// name, a monster's regeneration, the kill-count decrease of rewards, a card's damage per level,
 /// the event levels' heal effects, the Meteor's lava pool, two enemies casting at once; and, on the
 /// booted game, the Random-Deck draft of a chapter-2 player, and the revive popup (its text, the free and the paid
@@ -21,15 +20,7 @@ public class DesignDataTests : IClassFixture<DesignDataTests.Booted>
 	{
 		public Booted()
 		{
-			MainScene.Prepare(Path.Combine(Path.GetTempPath(), "design-" + Guid.NewGuid().ToString("N")));
-			GameData.instance = GameDataLoader.DeserialzeGameDataObject<GameData>(File.ReadAllText("Assets/Raw/gd.json"));
-			LocalizationManager.instance = LocalizationManager.getLocalization("ru_Ru", false);
-			var holder = new UnityEngine.GameObject("holder");
-			holder.SetActive(false);
-			ServerController.instance = holder.AddComponent<ServerController>();
-			body = PrimalBody.Create();
-			body.Init();
-			body.gameData = GameData.instance;
+			body = BattleTests.NewBody("design-");
 			body.tutorialCustomTrigger = new TutorialCustomTrigger(); // as the body's WakeUp makes it, for a player past the battle hints
 			foreach (var hint in new[] { "SiegeDlg", "FirstDamageTaken", "SecondDamageTaken", "FirstHeal", "PlantEvolve", "InvulnerabilityExplain" })
 				body.tutorialCustomTrigger.tutorials[hint] = true;
@@ -185,10 +176,7 @@ public class DesignDataTests : IClassFixture<DesignDataTests.Booted>
 	[Fact]
 	public void RandomDeckDraftDealsEightCardsAndTwoPetsToAChapterTwoPlayer()
 	{
-		MainScene.Prepare(Path.Combine(Path.GetTempPath(), "design-" + Guid.NewGuid().ToString("N")));
-		MainScene.Build();
-		Program.Run(5f);
-		var pb = GameController.instance.primalBody;
+		var pb = TutorialTests.Boot();
 		var ic = new InstanceController(); // a battle of its own beside the shared game's, on its hud
 		(ic as IOrganism).Arise(pb, pb);
 		ic.view = new DummyVisualsManager(ic);
@@ -223,11 +211,8 @@ public class DesignDataTests : IClassFixture<DesignDataTests.Booted>
 	[Fact]
 	public void ReviveIsFreeFirstThenPaidThenShortOfCrystalsOffersThePackUnpaid()
 	{
-		MainScene.Prepare(Path.Combine(Path.GetTempPath(), "design-" + Guid.NewGuid().ToString("N")));
-		MainScene.Build();
-		Program.Run(5f);
+		var pb = TutorialTests.Boot();
 		var gc = GameController.instance;
-		var pb = gc.primalBody;
 		var ic = pb.instanceController;
 		var trigger = pb.tutorialCustomTrigger.wannaRessurrectTutorial;
 		var tutorialSeen = trigger.value;

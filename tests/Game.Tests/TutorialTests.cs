@@ -13,7 +13,7 @@ using Xunit;
 [Collection("Game")]
 public class TutorialTests
 {
-	static PrimalBody Boot()
+	internal static PrimalBody Boot()
 	{
 		MainScene.Prepare(Path.Combine(Path.GetTempPath(), "tutorial-" + Guid.NewGuid().ToString("N")));
 		MainScene.Build();
@@ -22,7 +22,7 @@ public class TutorialTests
 	}
 
 	/// <summary>A touch anywhere, as InputController reads it.</summary>
-	static void Tap()
+	internal static void Tap()
 	{
 		Input.anyKey = true;
 		Program.Run(0.1f);
