@@ -97,6 +97,14 @@ public static class MainScene
 			Dialogues.Target(tab, cat.ToString());
 		}
 
+		// GameController.ui: the node holding the menu's screens and buttons, which a battle hides; the tutorial's dim,
+		// touch restrictor and highlight nodes stay outside it.
+		gc.ui = new GameObject("ui");
+		gc.ui.transform.SetParent(menu.transform, false);
+		foreach (var node in new Component[] { menu.parent.transform, menu.popupNode.transform, menu.bottomMenu.transform, menu.back, menu.settings,
+			menu.chaptersButton, menu.questsButton, menu.chests, menu.playerPanel })
+			node.transform.SetParent(gc.ui.transform, false);
+
 		EngineHost.Create<NotificationWindow>("NotificationWindow", t);
 		var dialogues = EngineHost.Create<DialogueController>("DialogueController", t);
 		dialogues.bubbles = EngineHost.Create<BubbleController>("bubbles", dialogues.transform);

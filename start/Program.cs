@@ -178,7 +178,7 @@ public static class Program
 	/// <summary>A click as Unity's event system delivers it: the tutorial's full-screen TouchRestrictor swallows it unless it lands on the restrictor's target, and a handler's exception is logged and the frames go on.</summary>
 	public static void Click(string path)
 	{
-		var toggle = Resources.FindObjectsOfTypeAll<Toggle>().FirstOrDefault(c => PathOf(c.transform) == path);
+		var toggle = Resources.FindObjectsOfTypeAll<Toggle>().FirstOrDefault(c => PathOf(c.transform) == path && c.gameObject.activeInHierarchy);
 		var area = Clickable().OfType<UnityEngine.EventSystems.IPointerClickHandler>().FirstOrDefault(c => !(c is Button) && PathOf(((Component)c).transform) == path);
 		var clicked = toggle != null ? toggle.transform : area != null ? ((Component)area).transform : Find<Button>(path)?.transform;
 		if (clicked == null)

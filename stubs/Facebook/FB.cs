@@ -66,7 +66,11 @@ namespace Facebook.Unity
 			if (onInitComplete != null) onInitComplete();
 		}
 
-		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+		// Answers on the next frame, as the real login page does.
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null) =>
+			EngineHost.NextFrame(() => LogIn(callback));
+
+		static void LogIn(FacebookDelegate<ILoginResult> callback)
 		{
 			var result = new Result();
 			if (string.IsNullOrEmpty(StandInUser.Id))

@@ -42,7 +42,10 @@ namespace GooglePlayGames
 
 		public void Authenticate(Action<bool> callback, bool silent) => Authenticate((ok, message) => callback(ok));
 
-		public void Authenticate(Action<bool, string> callback)
+		// Answers on the next frame, as the real sign-in page does.
+		public void Authenticate(Action<bool, string> callback) => EngineHost.NextFrame(() => SignIn(callback));
+
+		void SignIn(Action<bool, string> callback)
 		{
 			if (string.IsNullOrEmpty(StandInUser.Id))
 			{

@@ -29,7 +29,10 @@ namespace Odnoklassniki
 			if (callback != null) callback(true);
 		}
 
-		public static void Auth(Action<bool> callback)
+		// Answers on the next frame, as the real login page does.
+		public static void Auth(Action<bool> callback) => EngineHost.NextFrame(() => SignIn(callback));
+
+		static void SignIn(Action<bool> callback)
 		{
 			if (string.IsNullOrEmpty(StandInUser.Id))
 			{

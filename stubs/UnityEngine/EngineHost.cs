@@ -18,11 +18,18 @@ namespace UnityEngine
 		internal const string MainScene = "Main";
 		internal static string buildingScene = MainScene;
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static readonly List<Action> nextFrame = new List<Action>();
+
+		// For the SDK stand-ins: runs an answer on the next frame, as an SDK's callback object does after its own page.
+		internal static void NextFrame(Action answer) => nextFrame.Add(answer);
 
 		// ---- the frame ----
 		public static void Frame(float deltaTime)
 		{
 			Time.Advance(deltaTime);
+			Action[] answers = nextFrame.ToArray();
+			nextFrame.Clear();
+			foreach (Action answer in answers) answer();
 			foreach (KeyValuePair<string, AsyncOperation> load in sceneLoads.ToArray())
 			{
 				sceneLoads.Remove(load);

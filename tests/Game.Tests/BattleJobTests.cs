@@ -50,6 +50,8 @@ public class BattleJobTests
 		var ic = body.instanceController;
 		BattleResult result = null;
 		ic.levelFinished.Listen(r => result = r);
+		var quest = body.questController.GenerateBasicQuest("WinSwamp"); // a region's Win quest, handed out as InitQuests does
+		body.questController.quests.Add(quest);
 
 		PlayUntilFinished(ic);
 		Assert.True(ic.finished.value);
@@ -77,10 +79,12 @@ public class BattleJobTests
 		Assert.False(gc.inBattle.value);
 		Assert.Equal(victories + 1, body.victoryCount.value);
 		Assert.Equal(MarkerProgress.Complete, marker.progress.value);
+		Assert.Equal(1f, quest.subquests[0].progressCount.value); // the campaign win counts for its region's quest
+		body.questController.quests.Remove(quest);
 	}
 
 	/// <summary>The start program in its own process (this process's scene is shared), on the given save folder.</summary>
-	static void RunStart(string data, string commands)
+	static string RunStart(string data, string commands)
 	{
 		var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Start.dll") + "\" --data \"" + data + "\"")
 		{ RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
@@ -88,30 +92,38 @@ public class BattleJobTests
 		{
 			process.StandardInput.Write(commands);
 			process.StandardInput.Close();
-			process.StandardOutput.ReadToEnd();
+			var output = process.StandardOutput.ReadToEnd();
 			process.WaitForExit();
+			return output;
 		}
 	}
 
+	/// <summary>A saved body past the first level (won, its dialogue over, the second level open): the start shows the menu, not the first battle.</summary>
+	internal static JObject PastTheFirstLevel(JObject body)
+	{
+		body["chapters"][0]["markers"][0]["progress"]["value"] = (int)MarkerProgress.Complete;
+		body["chapters"][0]["markers"][1]["progress"]["value"] = (int)MarkerProgress.Unlock;
+		body["dialogueControllerStateData"]["active"]["value"] = false;
+		return body;
+	}
+
 	/// <summary>A campaign marker's level keeps mode Any, the mode of the marker branch that rolls its chest: a win of
-	/// TutorNode2, played by clicks from a save past the first level, puts its chest in a slot (the result window is left open).</summary>
+	/// TutorNode2, played by clicks from a save past the first level, puts its chest in a slot (the result window is left open); during the battle the menu is hidden.</summary>
 	[Fact]
 	public void CampaignWinBringsTheMarkersChestToASlot()
 	{
 		var data = Path.Combine(Path.GetTempPath(), "chest-" + Guid.NewGuid().ToString("N"));
 		RunStart(data, "wait 3\nquit\n");
 		var save = Path.Combine(data, "bearView.dat");
-		var body = JObject.Parse(File.ReadAllText(save));
-		body["chapters"][0]["markers"][0]["progress"]["value"] = (int)MarkerProgress.Complete;
-		body["chapters"][0]["markers"][1]["progress"]["value"] = (int)MarkerProgress.Unlock;
-		body["dialogueControllerStateData"]["active"]["value"] = false;
-		File.WriteAllText(save, body.ToString());
+		File.WriteAllText(save, PastTheFirstLevel(JObject.Parse(File.ReadAllText(save))).ToString());
 
 		var cards = string.Concat(Enumerable.Range(0, 20).Select(_ => "tap\nclick InstanceScene/MainHud/abilityIconsNode/BattleAbility(Clone)/button\n"
 			+ "click InstanceScene/MainHud/abilityIconsNode/BattleAbility(Clone)#2/button\nclick InstanceScene/MainHud/abilityIconsNode/BattleAbility(Clone)#3/button\nwait 1\n"));
-		RunStart(data, "wait 5\nclick Test/MainMenu/parent/Campaign/mapView/island(Clone)/Simple_level_prefab(Clone)#2/button\nwait 1\n"
-			+ "click Test/PopupController/windowsNode/PreviewLevel/startButton\nwait 3\n" + cards + "quit\n");
-		body = JObject.Parse(File.ReadAllText(save));
+		var output = RunStart(data, "wait 5\nclick Test/MainMenu/ui/parent/Campaign/mapView/island(Clone)/Simple_level_prefab(Clone)#2/button\nwait 1\n"
+			+ "click Test/PopupController/windowsNode/PreviewLevel/startButton\nwait 3\nlist\n" + cards + "quit\n");
+		Assert.Contains("InstanceScene/MainHud/abilityIconsNode/", output);
+		Assert.DoesNotContain("/bottomMenu/", output); // the battle hides the menu's tabs
+		var body = JObject.Parse(File.ReadAllText(save));
 		Assert.Contains(body["chestSlotStatus"], slot => slot["_chest"].Type == JTokenType.Object && (string)slot["_chest"]["id"] == "WoodChest");
 	}
 }

@@ -21,9 +21,10 @@ public class MenuTests
 		return GameController.instance.primalBody;
 	}
 
-	/// <summary>Loads a screen as its tab's SwitchMenu does.</summary>
+	/// <summary>Loads a screen as its tab's SwitchMenu does, with the menu shown as EnterMenu shows it (the shared game's first battle hid it).</summary>
 	static T Open<T>(MenuCategory category) where T : MenuScreen
 	{
+		GameController.instance.ui.SetActive(true);
 		MainMenu.LoadScreen(category);
 		Program.Run(1f);
 		Assert.Equal(category, MainMenu.getCurrentState.value.category);

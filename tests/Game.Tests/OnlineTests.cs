@@ -91,11 +91,28 @@ public class OnlineTests
 	}
 
 	[Fact]
+	public void FailedSignInsLeaveTheSelectorUsable()
+	{
+		// No local user is set in the sign-in stand-ins: each answers "failed" on a later frame, as after a sign-in page.
+		var output = RunOnline(Data(null, null), "wait 4\nclick Test/PopupController/windowsNode/LoginSelector/Fb\nwait 1\n"
+			+ "click Test/PopupController/windowsNode/LoginSelector/Google\nwait 1\nclick Test/PopupController/windowsNode/LoginSelector/Odnoklasniki\nwait 1\n"
+			+ "click Test/PopupController/windowsNode/LoginSelector/DeviceId\nwait 3\nquit\n");
+		Assert.Contains("[Facebook] login cancelled", output);
+		Assert.Contains("ok: auth fail", output);
+		Assert.DoesNotContain("not interactable", output);
+		Assert.Contains("[game server] LoginMessageDevice", output);
+	}
+
+	[Fact]
 	public void SettingsLinksTheAccountToFacebook()
 	{
 		var account = "uniq_" + SystemInfo.deviceUniqueIdentifier;
 		var data = Data("{\"sessionId\":\"s-dev\"}", "{\"bodies\":{\"" + account + "\":\"\"},\"sessions\":{\"s-dev\":\"" + account + "\"}}");
-		var output = RunOnline(data, "wait 4\nclick Test/MainMenu/settings\nwait 1\nclick Test/PopupController/topmostNode/Settings/Fb\nwait 3\nquit\n", "555");
+		RunOnline(data, "wait 2\nquit\n"); // the new account's body, put in the store past the first level (the menu is up)
+		var store = JObject.Parse(File.ReadAllText(Path.Combine(data, "gameserver.json")));
+		store["bodies"][account] = BattleJobTests.PastTheFirstLevel(JObject.Parse(File.ReadAllText(Path.Combine(data, "bearView.dat")))).ToString(Formatting.None);
+		File.WriteAllText(Path.Combine(data, "gameserver.json"), store.ToString());
+		var output = RunOnline(data, "wait 4\nclick Test/MainMenu/ui/settings\nwait 1\nclick Test/PopupController/windowsNode/Settings/Fb\nwait 3\nquit\n", "555");
 
 		Assert.Contains("[game server] LinkMessage", output);
 		Assert.Equal(account, (string)JObject.Parse(File.ReadAllText(Path.Combine(data, "gameserver.json")))["links"]["fb_555"]);

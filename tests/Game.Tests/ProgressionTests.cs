@@ -55,6 +55,7 @@ public class ProgressionTests
 		body.selectedDeck.value = body.build[0];
 		try
 		{
+			GameController.instance.ui.SetActive(true); // the menu, as EnterMenu shows it (the shared game's first battle hid it)
 			MainMenu.LoadScreen(MenuCategory.Cards);
 			Program.Run(1f);
 			var screen = EngineHost.PathOf(BuildView.instance.transform);
