@@ -198,12 +198,12 @@ public class AbilityController : Organism<InstanceController, InstanceController
         var one = Utils.RandomElement(provider.GetCards().Where(val=>val.id != id && hand.FirstOrDefault(h =>h.id == val.id) == null), root.random);
         if (one != null)
         {
-            ab.ToSleep();
+            // The substitute takes the removed card's slot (Replace puts the removed card to
+            // sleep) and is taken from the deck.
+            hand.Replace(hand.IndexOf(ab), one);
+            provider.take(one.id);
             provider.recycle(ab);
             ab.OnRecycle();
-            // The substitute is appended rather than put in the removed card's slot, and the
-            // removed card stays in hand.
-            hand.Add(Draw(one));
         }
     }
 
