@@ -313,6 +313,7 @@ public class EnemyAbilityPlayer
             }
             // Clears effects after each pass, so the next pass spawns them again.
             Recycle();
+            if (instance.playing) PrepareMonster(e);
         }
         // Sets the enemy view back to normal, including showing it if a step hid it.
         instance.enemyView.SendTrigger("formOut");
