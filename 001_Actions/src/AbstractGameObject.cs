@@ -50,8 +50,8 @@ public class AbstractGameObject : InstanceBehaviour, ILivingState
 
   public bool isAlive
   {
-    // Returns isZombie.
-    get { return isZombie; }
+    // Returns the inverse of isZombie.
+    get { return !isZombie; }
   }
 
   public string prefabName = string.Empty;
