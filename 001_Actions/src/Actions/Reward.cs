@@ -65,7 +65,7 @@ namespace Actions
 					var target = ic.enemies.aliveEnemies.FirstOrDefault();
 					if (target != null)
 						level = target.mi.level;
-					else if (ic.enemies.deadEnemies.Last() != null)
+					else if (ic.enemies.deadEnemies.LastOrDefault() != null)
 						level = ic.enemies.deadEnemies.Last().level;
 					else
 						level = ic.cachedMonsterLevel;
