@@ -777,15 +777,23 @@ public class AnalyticsUtils : InstanceBehaviour
         // here we wait for server respone with request(look coroutine docs)
         yield return request;
         // you can use isDone(means request is done)
-        if (request.isDone)
+        if (request.isDone && string.IsNullOrEmpty(request.error))
         {
             Dictionary<string, object> responseJeson =
                 JsonConvert.DeserializeObject<Dictionary<string, object>>(request.text);
-            Dictionary<string, string> quotes = JsonConvert.DeserializeObject<Dictionary<string, string>>(responseJeson["quotes"].ToString());
+            object quotesJson = null;
+            string quoteText = null;
+            Dictionary<string, string> quotes = (responseJeson != null && responseJeson.TryGetValue("quotes", out quotesJson) && quotesJson != null)
+                ? JsonConvert.DeserializeObject<Dictionary<string, string>>(quotesJson.ToString()) : null;
+            if (quotes == null || !quotes.TryGetValue(string.Format("USD{0}", codeIso), out quoteText) || string.IsNullOrEmpty(quoteText))
+            {
+                Debug.LogError("currency convertion failed");
+                yield break;
+            }
             // The quotes map is keyed by "USD" followed by the store currency code, such as
             // "USDRUB". The value is parsed with the invariant culture so a decimal point is read
             // the same on every device.
-            float quote = float.Parse(quotes[string.Format("USD{0}", codeIso)], CultureInfo.InvariantCulture); //300+
+            float quote = float.Parse(quoteText, CultureInfo.InvariantCulture); //300+
 
             // Unlike the quote, this parse uses the device's current culture, so localCash must be
             // written in that culture's number format.
