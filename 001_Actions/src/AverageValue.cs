@@ -13,6 +13,8 @@ public class AverageValue : SubstanceBase<float, Func<float>>
 	/// </summary>
 	protected override float Result()
 	{
+		if (intrusions == null || intrusions.Count == 0)
+			return localBase;
 		var result = 0f;
         foreach(var intr in intrusions)
         {
