@@ -38,7 +38,7 @@ class Backstab : DamageAbility
             yield return damage;
             // A hit that does no damage, for example one that is blocked, never triggers the
             // interrupt.
-            if (damage.damageDone.damage != 0)
+            if (damage.damageDone.damage != 0 && ic.RandomRange(0f, 1f) <= actual.interruptPower.value)
                 yield return new Actions.Interrupt(target, actual.power.value, actual.duration.value);
             yield return ic.view.GetWait(0.25f);
         }
