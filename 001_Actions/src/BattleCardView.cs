@@ -138,6 +138,7 @@ public class BattleCardView : AbstractGameObject
 		state.value = BattleCardState.Idle;
 		// The card is reset to an unused idle state because a view can be refilled with a new
 		// ability.
+		connections.DisconnectAll();
 		_abilityContainer = null;
 		_abilityContainer = (AbilityContainer)data;
 		// Only a live container follows the reactive final cost; otherwise the base cost is shown,
