@@ -41,7 +41,7 @@ public class BundleController : MonoBehaviour
 				foreach (var bundle in bundleNames) {
 					AssetBundleLoadAssetOperation request = AssetBundleManager.LoadAssetAsync (bundle, rootDir + assetName, typeof(UnityEngine.Object));
 					if (request == null){
-						yield break;
+						continue;
 					}
 					yield return base.StartCoroutine (request);
 					if (request.GetAsset<T>() != null){
