@@ -90,10 +90,15 @@ public class CardSelectionWindow : InstanceBehaviour
         descLeft.text = first.filledDescription;
         descRight.text = second.filledDescription;
 
-        // Only the first effect of the slot is shown. With no effects, the icon and text keep
-        // their previous contents.
+        // Only the first effect of the slot is shown. With no effects, the icon is hidden and
+        // the text is cleared.
         var modificator = data.effects.FirstOrDefault();
-        if (modificator != null)
+        effectIcon.gameObject.SetActiveFast(modificator != null);
+        if (modificator == null)
+        {
+            effectText.text = string.Empty;
+        }
+        else
         {
             var effect = primalBody.gameData.instaceEffectPrototypes.GetElementById(modificator);
             effectIcon.SetSprite(TagEnum.preview_bg, effect.icon);
