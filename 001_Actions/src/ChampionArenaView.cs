@@ -89,7 +89,7 @@ public class ChampionArenaView : LevelSlotView
 
         if (forceIdle)
         {
-            SetTimerTrigger(!appear ? "idleActive" : "idleTimer");
+            SetTimerTrigger(appear ? "idleActive" : "idleTimer");
             // Grey when not appearing: 1 for reloading, 0 for active.
             cachedMaterial.SetFloat("isGrey", !appear ? 1 : 0);
             yield break;
