@@ -114,11 +114,12 @@ public class ChestInfoView : PopupWindow<ChestStored>
                 .Where(val => val != null)
                 .OrderBy(func)
                 .ToList();
-        // Consumables with rolledQuantity 0 are left out; no null filter here, so a rolledID
-        // missing from allPrototypes adds a null entry.
+        // Consumables with rolledQuantity 0 are left out, as is any rolledID
+        // missing from allPrototypes.
         cards.AddRange(rew.items.OfType<RewardConsumables>()
             .Where(val => val.rolledQuantity > 0)
-            .Select(r => GameController.instance.primalBody.allPrototypes.FirstOrDefault(l => l.id == r.rolledID)));
+            .Select(r => GameController.instance.primalBody.allPrototypes.FirstOrDefault(l => l.id == r.rolledID))
+            .Where(val => val != null));
 
         chestAnimation.Fill(chest);
         chestAnimation.SetActiveSafe(false);
