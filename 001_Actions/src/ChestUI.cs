@@ -148,7 +148,7 @@ public class ChestUI :
             ReactiveUI.SetActiveSafe(priceBg,      true);
             Localization.Localize(statusText, "chest.inProgress.skip");
             ReactiveUI.SetActiveSafe(timerContent, true);
-            connections.add = primalBody.now.OnChanged(() => priceText.text = chest.GetCostUI(primalBody).ToString());
+            temporaryConnections.add = primalBody.now.OnChanged(() => priceText.text = chest.GetCostUI(primalBody).ToString());
 
             // While a GiveChest command is still queued, the trigger is queued behind it so the
             // appear animation is not cut off.
