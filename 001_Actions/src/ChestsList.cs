@@ -196,20 +196,24 @@ public class ChestsList :
 
   private void FreeChestFill(ChestUI view, ChestSlot slot, bool setChest = false)
   {
-    // This also drops the changed listener set up by the caller, which is re-added after the first
-    // call.
+    // This also drops the changed listener; the caller re-adds it after the first call, and it is
+    // re-added here when this is called from that listener.
     view.temporaryConnections.DisconnectAll();
+    if (setChest)
+    {
+      view.temporaryConnections.add = slot.changed.Listen(() => FreeChestFill(view, slot, true));
+    }
 
     if (slot.chest != null)
     {
+      view.Fill(ChestSlotStatus.Free, slot.chest);
       if (setChest)
       {
-        view.Fill(ChestSlotStatus.Free, slot.chest);
         GameController.instance.PushCommand(new PlayAnimatorTriggerMenu(view.animator, "ready", MenuCategory.Campaign | MenuCategory.Random, 0f, 0f), true, false);
       }
 
       view.temporaryConnections.add = view.openButton.BindClick(() => ShowRewardsWindow(slot.chest, view));
-      // Passing false skips the immediate call; the view is filled only when the status changes.
+      // Passing false skips the immediate call; the view is refilled when the status changes.
       view.temporaryConnections.add = slot.chest.Status(primalBody).BindHistoric((prev, st) =>
       {
         view.Fill(ChestSlotStatus.Free, slot.chest);
