@@ -58,6 +58,11 @@ public class Congratulation : MonoBehaviour
 		});
 	}
 
+	void OnDestroy()
+	{
+		collector.DisconnectAll();
+	}
+
 	void OnDisable()
 	{
 		Debug.Log("OnDisable()");
