@@ -12,6 +12,8 @@ public class ConnectionStatus : MonoBehaviour
 
 
 	public string[] namePic;
+
+	ConnectionCollector connections = new ConnectionCollector();
 	
 	void Start()
 	{
@@ -39,7 +41,7 @@ public class ConnectionStatus : MonoBehaviour
 		        text.text = Localization.GetLocale("connecting", LocalizationDataType.ui);
 		        connectImage.SetActiveSafe(true);
 	        }
-        });
+        }).AddTo(connections);
 
         SC.connected.CombineBind(GameController.instance.anotherClientAuth, 
 	        SC.needShowLostConnection, 
@@ -65,8 +67,13 @@ public class ConnectionStatus : MonoBehaviour
 	        {
 	            connectImage.SetSprite(TagEnum.reconnect_ui, GetNameSprite(connectionStep, tcpConnect, noconnect));
             }
-        });
+        }).AddTo(connections);
     }
+
+	void OnDestroy()
+	{
+		connections.DisconnectAll();
+	}
 
 	/// <summary>
 	/// namePic needs at least 4 entries: 3 when offline with noconnect, 0 when offline, 1 at the
