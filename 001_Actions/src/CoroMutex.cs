@@ -53,7 +53,7 @@ public class CoroMutex : IProcess
     }
 
     /// <summary>
-    /// Locks made here have no parent, so disposing them throws; release them with UnlockCurrent
+    /// Locks made here have no parent, so disposing them does not release them; release them with UnlockCurrent
     /// instead.
     /// </summary>
     public IProcess Lock()
@@ -129,7 +129,8 @@ public class CoroMutex : IProcess
 
         public void Dispose()
         {
-            parent.RemoveLock(this);
+            if (locked)
+                parent?.RemoveLock(this);
         }
     }
 }
