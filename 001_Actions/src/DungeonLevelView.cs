@@ -102,7 +102,7 @@ public class DungeonLevelView : LevelSlotView
                 ActivateComponent(appear);
             }
 
-            SetTimerTrigger(!appear ? "idleActive" : "idleTimer");
+            SetTimerTrigger(appear ? "idleActive" : "idleTimer");
 
             if (!appear)
             {
