@@ -21,10 +21,14 @@ public class DurationAffect:ILiving, ILivingState
 
 		timer = new ForwardAccumulator(ic.monsterDt, ticks);
 		timer.Restart();
+		var asleep = new OnceEmptyStream();
+		fellAsleep = asleep;
 
 		// Only the last disposable handed over is released; if none was set by then, nothing is
 		// disposed.
 		timer.filled.Listen(() => {
+			isAlive = false;
+			asleep.Send();
 			if (disposable != null)
 				disposable.Dispose();
 		});
