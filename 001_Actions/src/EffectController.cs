@@ -227,6 +227,9 @@ public class EffectController : InstanceBehaviour
                 visualEffectView.Recycle();
             });
             visualEffectView.connections.add = visualEffectView.Init();
+            // Any recycle ends the connections, so a recycled effect leaves the list however it
+            // was recycled.
+            visualEffectView.connections.add = new DisposableAction(() => aliveEffects.Remove(visualEffectView));
             aliveEffects.Add(visualEffectView);
         }
 		return visualEffectView;
@@ -286,9 +289,9 @@ public class EffectController : InstanceBehaviour
         }
         if (liver != null)
         {
-            // This subscription is not kept in connections, so it stays alive after the effect is
+            // This subscription is kept in connections, so it is dropped when the effect is
             // recycled.
-            liver.fellAsleep.Listen(delegate
+            effect.connections.add = liver.fellAsleep.Listen(delegate
             {
                 // Compared with float.Epsilon so that zero or negative delays recycle at once.
                 if (recycleDelay > float.Epsilon)
@@ -317,7 +320,7 @@ public class EffectController : InstanceBehaviour
         {
             // Once limits the handler to the first fellAsleep event, so the card effect is
             // recycled only once.
-            StreamAPI.Once(living.fellAsleep).Listen(delegate
+            effect.connections.add = StreamAPI.Once(living.fellAsleep).Listen(delegate
             {
                 if (effect == null)
                 {
@@ -433,7 +436,7 @@ public class EffectController : InstanceBehaviour
         effect.transform.localPosition = new Vector3(0f, 0f, 1f);
         if (liver != null)
         {
-            StreamAPI.Once(liver.fellAsleep).Listen(delegate
+            effect.connections.add = StreamAPI.Once(liver.fellAsleep).Listen(delegate
             {
                 effect.EffectViewProxy.PreRecycle();
                 if (recycleDelay > float.Epsilon)
@@ -529,6 +532,7 @@ public class EffectController : InstanceBehaviour
 			VisualEffectView visualEffectView = aliveEffects.FirstOrDefault((VisualEffectView e) => e.monster == target.actualEnemy && e.id == name);
 			if (visualEffectView != null)
 			{
+				aliveEffects.Remove(visualEffectView);
 				visualEffectView.Recycle();
 			}
 		}
@@ -564,7 +568,7 @@ public class EffectController : InstanceBehaviour
         // There is no bounds check; slot must be a valid index into slots, and liver must not be
         // null.
         VisualEffectView effect = ShowEffect(name, slots[slot].effectNode, false);
-        liver.fellAsleep.Listen(delegate
+        effect.connections.add = liver.fellAsleep.Listen(delegate
         {
             DelayedRecycle(recycleDelay, effect, null);
         });
@@ -642,7 +646,7 @@ public class EffectController : InstanceBehaviour
         }
         if (liver != null)
         {
-            liver.fellAsleep.Listen(delegate
+            effect.connections.add = liver.fellAsleep.Listen(delegate
             {
                 if (effect.animator != null)
                 {
