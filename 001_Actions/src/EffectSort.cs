@@ -34,8 +34,9 @@ public class EffectSort : MonoBehaviour
 			var parts = frontParticle.GetComponentsInChildren<ParticleSystem>();
 			foreach (var particleSystem in parts)
 			{
-				// Front particles share order 200, the same as the first sorted sprite.
-				particleSystem.GetComponent<Renderer>().sortingOrder = 200;
+				// Front particles get an order above every sorted sprite.
+				var partRenderer = particleSystem.GetComponent<Renderer>();
+				partRenderer.sortingOrder = Mathf.Max(partRenderer.sortingOrder, gefe.Count + 200);
 			}
 		}
 	}
