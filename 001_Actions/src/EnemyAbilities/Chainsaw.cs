@@ -15,8 +15,12 @@ namespace EnemyAbilities
 		{
 			this.connections = new ConnectionCollector();
 			// The target is the first hand card at the highest mana cost, compared as truncated
-			// ints; an empty hand leaves ability null and the next line throws.
+			// ints; an empty hand leaves ability null and the ability does nothing.
 			BaseAbility ability = this.root.abilityController.hand.FirstOrDefault((BaseAbility val) => (int)val.manaCost.value == (int)this.root.abilityController.hand.Max((BaseAbility cost) => cost.manaCost.value));
+			if (ability == null)
+			{
+				yield break;
+			}
 			// The new cost is half the old one rounded up, so 5 becomes 3.
 			float newManaCost = (float)Math.Ceiling((double)(ability.manaCost.value / 2f));
 			BattleCardView viewCard = this.root.hud.GetCardView(ability);
