@@ -629,7 +629,7 @@ namespace EnemyAbilities
     {
       var graveyard = ic.enemies.deadEnemies;
       // Revives a random-length leading slice of the dead list, not a random selection.
-      var toRevive = graveyard.Take(ic.RandomRange(0, graveyard.Count));
+      var toRevive = graveyard.Take(ic.RandomRange(1, graveyard.Count + 1));
       foreach (var mi in toRevive.ToList()) yield return new Actions.SpawnMonster(mi, -1, false, null, 0.5f);
     }
 
