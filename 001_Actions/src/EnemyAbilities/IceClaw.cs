@@ -123,12 +123,15 @@ namespace EnemyAbilities
             yield return ic.view.GetWait(0.2f);
             if (ic.enemies.count>1 && e.position.value==0)
             {
-                // Swaps with the living enemy in the highest slot other than 0; First throws if
+                // Swaps with the living enemy in the highest slot other than 0; the swap is skipped if
                 // none is alive, even when count is above 1.
                 var sortedTarget = ic.enemies.aliveEnemies.Where(unit => unit.position.value != 0)
                     .OrderByDescending(t=>
-                    t.position.value).First();
-                yield return new SwapTwoAction {slot1 = e.position.value, slot2 = sortedTarget.position.value};
+                    t.position.value).FirstOrDefault();
+                if (sortedTarget != null)
+                {
+                    yield return new SwapTwoAction {slot1 = e.position.value, slot2 = sortedTarget.position.value};
+                }
             }
                 
             }
@@ -167,8 +170,11 @@ namespace EnemyAbilities
             {
                 var sortedTarget = ic.enemies.aliveEnemies.Where(unit => unit.position.value != 0)
                     .OrderByDescending(t =>
-                        t.position.value).First();
-                yield return new SwapTwoAction {slot1 = e.position.value, slot2 = sortedTarget.position.value};
+                        t.position.value).FirstOrDefault();
+                if (sortedTarget != null)
+                {
+                    yield return new SwapTwoAction {slot1 = e.position.value, slot2 = sortedTarget.position.value};
+                }
             }
         }
     }
