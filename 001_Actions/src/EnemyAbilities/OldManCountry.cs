@@ -54,8 +54,13 @@ namespace EnemyAbilities
             {
                 // Ids that match a living enemy are filtered out, so the same kind is not summoned
                 // twice while it lives.
+                var candidates = summonIds.Where(s => ic.enemies.aliveEnemies.All(a => a.mi.id != s)).ToList();
+                if (candidates.Count == 0 || !e.carrier.HasFreeSlot())
+                {
+                    break;
+                }
                 var monster =
-                    Monsters.GetMonster(summonIds.Where(s => ic.enemies.aliveEnemies.All(a => a.mi.id != s))
+                    Monsters.GetMonster(candidates
                         .RandomElement(ic.random)).Clone();
                 monster.damageMult = e.mi.damageMult;
                 monster.hpMult = e.mi.hpMult;
