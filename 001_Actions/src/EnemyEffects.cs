@@ -102,7 +102,8 @@ public class FullInvulnerability : EnemyEffect
     {
         base.ToSleep();
         
-        anim.SetTrigger("expire");
+        if (anim != null)
+            anim.SetTrigger("expire");
         SoundManager.PlayBattleSound("Bubble_burst");
     }
 }
