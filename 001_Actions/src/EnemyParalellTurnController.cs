@@ -163,8 +163,8 @@ public class EnemyParalellTurnController : Organism<EnemyController, InstanceCon
             {
                 if (castingAbility.Any(val => val.attitude == rolledAbility.exclusiveAttitude))
                 {
-                    // Can become null when every available ability shares the excluded attitude.
-                    rolledAbility = availableAbilities.FirstOrDefault(val => val.attitude != rolledAbility.exclusiveAttitude);
+                    // Keeps the rolled ability when every available ability shares the excluded attitude.
+                    rolledAbility = availableAbilities.FirstOrDefault(val => val.attitude != rolledAbility.exclusiveAttitude) ?? rolledAbility;
                 }
             }
             unit.StartAbilityCharge(rolledAbility);
