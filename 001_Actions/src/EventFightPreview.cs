@@ -69,11 +69,14 @@ public class EventFightPreview : PopupWindow<EventSlot>
 			rewardIcons[i].SetSprite(TagEnum.campaign, chest.icon + "_small");
 		}
 
-		// Takes the first reward group that is neither EXP nor gem; if none exists, this throws.
-		var rewardResIcon = data.GetRewards().FirstOrDefault(r => r.Key != "EXP" && r.Key != "gem").FirstOrDefault().sprite;
-		foreach (var rewardResIcon_ in rewardResIcons)
+		// Takes the first reward group that is neither EXP nor gem; if none exists, the icons are left as they are.
+		var rewardResIcon = data.GetRewards().FirstOrDefault(r => r.Key != "EXP" && r.Key != "gem")?.FirstOrDefault().sprite;
+		if (rewardResIcon != null)
 		{
-			rewardResIcon_.SetSprite(TagEnum.resource, rewardResIcon);
+			foreach (var rewardResIcon_ in rewardResIcons)
+			{
+				rewardResIcon_.SetSprite(TagEnum.resource, rewardResIcon);
+			}
 		}
 
 		foreach (var boostIcon in rewardBoostIcons)
