@@ -637,15 +637,14 @@ public class FightPreviewView : PopupWindow<ILevelState>
 		horizontalGroup.spacing = ((monsters.Count > 2) ? 0 : (-200));
 		if (desc.type != MarkerType.Boss)
 		{
-			// At most three packs are shown; once a pack index has no data, the loop stops and the
-			// packs after it are left as they were.
+			// At most three packs are shown; any pack index with no data is hidden.
 			for (int i = 0; i < 3; i++)
 			{
 				PackView view = packs[i];
 				view.gameObject.SetActive(monsters.Count > i);
 				if (monsters.Count <= i)
 				{
-					break;
+					continue;
 				}
 				for (int j = 0; j < view.pack.Count; j++)
 				{
