@@ -11,12 +11,12 @@ public abstract class FiniteTimeProc : IProcess {
 		timeLeft = timeTotal;
 	}
 	/// <summary>
-	/// relativeTime runs from 0 to 1 and is not clamped. With duration 1, ticks of 0.6 and 0.6 give
-	/// 0.6 and then 1.2.
+	/// relativeTime runs from 0 to 1 and is held at 1 once finished; a process that never finishes keeps
+	/// growing past 1. With duration 1, ticks of 0.6 and 0.6 give 0.6 and then 1.0.
 	/// </summary>
 	public void Tick(double dt) {
 		timeLeft -= dt;
-		Update(1.0f - (float)timeLeft / timeTotal);
+		Update(finished ? 1.0f : 1.0f - (float)timeLeft / timeTotal);
 	}
 	public virtual bool finished {
 		get {
