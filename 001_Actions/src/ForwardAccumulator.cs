@@ -126,7 +126,7 @@ public class ForwardAccumulator : IDisposable, IAccumulator {
     public ICell<float> targetCell {
         set {
             target = value.value;
-            targetConnection = value.ListenUpdates(val => target = val);
+            targetConnection = value.ListenUpdates(val => target_ = val);
         }
     }
 
