@@ -435,9 +435,8 @@ public class GameController : InstanceBehaviour
 
 		if (bear.globalTime.value == 0)
 		{
-			// Calls GetNow on the current primalBody, not on bear, so that field must already be
-			// set.
-			bear.globalTime.value = (primalBody.GetNow() - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds;
+			// Calls GetNow on bear, so the primalBody field need not be set yet.
+			bear.globalTime.value = (bear.GetNow() - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds;
 		}
 		sw.Stop();
 		Logger.Say("LoadBear " + sw.Elapsed.Seconds + " s, " + sw.Elapsed.Milliseconds + " ms", true);
