@@ -43,8 +43,8 @@ public class GenericDataSource<T, TV> : ITableViewDataSource where TV : TableVie
 			connectionCollector = new ConnectionCollector();
 			connectionCollector.add = value.ObserveAdd().Listen(updateAction);
 			connectionCollector.add = value.ObserveReset().Listen(updateAction);
-			// A removed row shrinks to zero and only then reloads; a row not on screen is not
-			// reloaded.
+			// A removed row shrinks to zero and only then reloads; a row not on screen reloads
+			// at once.
 			connectionCollector.add = value.ObserveRemove().Listen(t => {
 					var cell = table.GetCellAtRow(t.Index);
 					if(cell != null) {
@@ -55,6 +55,8 @@ public class GenericDataSource<T, TV> : ITableViewDataSource where TV : TableVie
 							cell.transform.localScale = Vector3.one;
 							updateAction();	
 						});
+					} else {
+						updateAction();
 					}
 				});
 			connectionCollector.add = value.ObserveReplace().Listen(updateAction);
