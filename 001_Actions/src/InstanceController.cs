@@ -1336,7 +1336,7 @@ public class InstanceController : Root<PrimalBody, PrimalBody>
         if (enemyEffectsReferences.TryGetValue(typeof(T), out template))
         {
             var clone = Utils.Clone(template);
-            template.SetFeelStream(new OnceEmptyStream());
+            clone.SetFeelStream(new OnceEmptyStream());
             return (T) clone;
         }
 
