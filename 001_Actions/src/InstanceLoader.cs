@@ -124,6 +124,10 @@ public class InstanceLoader : MonoBehaviour
 
         var assetBundle = WwwLoader.GetBundle(url);
 
+        // A failed download leaves assetBundle null; it is stored as before and fails where used.
+        if (assetBundle != null)
+            ShadersWakeUp(assetBundle.LoadAllAssets<Material>());
+
         bundles.Add(tagInvariant, new BundleContainer(assetBundle, permanent));
     }
 
