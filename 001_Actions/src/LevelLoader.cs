@@ -24,7 +24,7 @@ public class LevelLoader : MonoBehaviour
         }
         else
         {
-            _useBundles = true;
+            _useBundles = false;
             LoadedFlag.value = true;
         }
     }
