@@ -98,7 +98,7 @@ public class LevelUpNotify : PopupWindow<Tuple<int, int>>, IPointerClickHandler
             Hide();
             // Grants the gem reward only once per level; going back to the popup or reaching a
             // level again pays nothing more.
-            if (primalBody.lastLevelWithGem >= primalBody.level.value)
+            if (primalBody.lastLevelWithGem >= level)
             {
                 return;
             }
@@ -108,7 +108,7 @@ public class LevelUpNotify : PopupWindow<Tuple<int, int>>, IPointerClickHandler
             rewardGems.Apply(primalBody, 0);
             AnalyticsUtils.Crystals(level.ToString(), CrystalActionType.get, rewardGems.count, "reward", "levelup", string.Empty, ComeType.income);
             // Recorded after the reward is applied, so a later level up can pay again.
-            primalBody.lastLevelWithGem = primalBody.level.value;
+            primalBody.lastLevelWithGem = level;
         });
 
 
