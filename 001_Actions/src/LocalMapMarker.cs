@@ -119,6 +119,7 @@ public class LocalMapMarker : InstantiatableInPool
         {
             animator.SetTrigger(firstNode ? "complete" : "idle");
         }
+        ReactiveUI.SetActiveFast(lockedImage.gameObject, false);
         ReactiveUI.SetActiveFast(completeIcon.gameObject, false);
 		button.interactable = true;
 
@@ -154,6 +155,7 @@ public class LocalMapMarker : InstantiatableInPool
         {
             animator.SetTrigger("complete");
         }
+        ReactiveUI.SetActiveFast(lockedImage.gameObject, false);
         ReactiveUI.SetActiveFast(completeIcon.gameObject, !state.hasLostChest);
 		button.interactable = true;
         bonusTimerContent.SetActive(false);
@@ -204,6 +206,7 @@ public class LocalMapMarker : InstantiatableInPool
             // next line throws.
             var collectedChest = primalBody.gameData.chests.FirstOrDefault(val => val.id == chest.id);
 
+            chestImage.enabled = true;
             chestImage.SetSprite(TagEnum.chest_ui, collectedChest.icon + "_map");
 
             // One card sits centred; with two, the first shifts left and tilts to make room.
