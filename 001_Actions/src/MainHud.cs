@@ -146,11 +146,17 @@ public class MainHud : InstanceBehaviour
                     var isLow = hpMark < 0.15f;
                     if (isLow)
                     {
-                        lowHealthEffect = visuals.ApplyEffectToSquad("low_health", null, true, 0.5f);
-                        SoundManager.PlaySoundUI("Almostdead");
+                        if (lowHealthEffect == null)
+                        {
+                            lowHealthEffect = visuals.ApplyEffectToSquad("low_health", null, true, 0.5f);
+                            SoundManager.PlaySoundUI("Almostdead");
+                        }
                     }
                     else if (lowHealthEffect != null)
+                    {
                         lowHealthEffect.Recycle();
+                        lowHealthEffect = null;
+                    }
                     
                     bearHp.SetValue(hpMark, (int)val, isLow);
                 }));
