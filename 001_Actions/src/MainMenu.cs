@@ -202,11 +202,11 @@ public class MainMenu : InstanceBehaviour, IInitializer
 		// oldId remembers the player body that is shown, so that switching to a different body
 		// resets the menu.
 		string oldId = GameController.instance.reactiveBody.value.id;
-		bool firstStart = true;
+		bool firstStart = false;
 		GameController.instance.reactiveBody.Bind(body =>
 		{
-            // The daily reward tutorial is checked on the first binding and again whenever the
-            // body id changes.
+            // The daily reward tutorial is checked whenever the body id changes. The first check
+            // is made once, after the level-up popup is set up.
             if (firstStart || oldId != body.id)
             {
                 if (primalBody.dailyRewardReceived && primalBody.tutorialCustomTrigger.unlockDailyReward)
