@@ -9,9 +9,11 @@ public class MapMarkerTournament: MonoBehaviour
     public Text ScorePlayer;
     public Image ScoreFillImage;
 
+    private readonly ConnectionCollector connections = new ConnectionCollector();
+
     private void Start ()
     {        
-        RegistrTournamentScript.Instance.PublicTimer.Bind( time => {
+        connections.add = RegistrTournamentScript.Instance.PublicTimer.Bind( time => {
             // Format uses only Hours, Minutes and Seconds, so whole days are dropped; 1 day 2 h 3
             // min 4 s shows as 02:03:04.
             this.Timer.text = string.Format("{0:00}:{1:00}:{2:00}", time.Hours, time.Minutes, time.Seconds);
@@ -26,6 +28,11 @@ public class MapMarkerTournament: MonoBehaviour
 
     void OnDisable()
     {
+    }
+
+    void OnDestroy()
+    {
+        connections.DisconnectAll();
     }
 
     void Update () {
