@@ -90,6 +90,10 @@ public class MapView : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDragH
                 return;
             }
 
+            if (currentIsland == firstIslandViev)
+            {
+                currentIsland = firstIslandViev.next;
+            }
             firstIslandViev.next.prev = null;
             moveableRects.Remove(firstIslandViev.rectTransform);
             firstIslandViev.Recycle();
@@ -109,6 +113,10 @@ public class MapView : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDragH
                 return;
             }
 
+            if (currentIsland == lastIslandView)
+            {
+                currentIsland = lastIslandView.prev;
+            }
             lastIslandView.prev.next = null;
             moveableRects.Remove(lastIslandView.rectTransform);
             lastIslandView.Recycle();
