@@ -23,6 +23,7 @@ public class NotificationWindow : InstanceBehaviour
 
 	readonly InstantiationPool<PoolEntry> _pool = new InstantiationPool<PoolEntry>("Prefabs/UI/Quest/QuestPrefab");
 	readonly EmptyStream _update = new EmptyStream();
+	readonly List<Action> _recycleOnStop = new List<Action>();
     public ConnectionCollector connections = new ConnectionCollector();
 
 	private void Awake()
@@ -58,6 +59,11 @@ public class NotificationWindow : InstanceBehaviour
             else
             {
                 StopAllCoroutines();
+                foreach (var recycle in _recycleOnStop.ToList())
+                {
+                    recycle();
+                }
+                _recycleOnStop.Clear();
             }
         });
 
@@ -134,6 +140,8 @@ public class NotificationWindow : InstanceBehaviour
         }
 
 		var prefab = _pool.Create(null);
+		Action recycleOnStop = () => { prefab.Recycle(); Push(pair.Item1, pair.Item2); };
+		_recycleOnStop.Add(recycleOnStop);
         prefab.SetActiveSafe(true);
 		prefab.transform.SetParent(content);
 		Utils.ResetTransform(prefab.transform);
@@ -166,6 +174,7 @@ public class NotificationWindow : InstanceBehaviour
         yield return new WaitForSeconds(0.5f);
 		// Returns the pop-up to the pool; listeners on questUI.connections are assumed to be
 		// cleared there.
+		_recycleOnStop.Remove(recycleOnStop);
 		prefab.Recycle();
 	}
 }
