@@ -47,7 +47,11 @@ public class PreviewBossNode : PopupWindow<MarkerState>
             GetComponent<CanvasGroup>().DOFade(0, 0.3f).OnComplete(Hide);
         });
 
+        bool started = false;
         connectionCollector.add = startButton.ClickStream().Listen(()=> {
+            if (started)
+                return;
+            started = true;
             // The marker starts only after the fade-out finishes and the window is hidden.
             GetComponent<CanvasGroup>().DOFade(0, 0.3f).OnComplete(()=> {
                 Hide();
