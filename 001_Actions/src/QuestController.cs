@@ -36,25 +36,35 @@ public class QuestController : Organism<PrimalBody, PrimalBody>
 	{
 		SubQuest result = null;
 
+		var candidates = GameData.instance.quests
+
+			// unlocked, not tutorial
+			.Where(q => !q.id.Contains("Tutor") && q.unlockCondition.CheckCondition(root))
+
+			// no dublicate ids
+			.Where(q => !excludedIds.Contains(q.id) && (extraExludes == null ||!extraExludes.Contains(q.id)))
+
+			// not have opposites
+			.Where(q => !quests.Any(existingQuest => q.questOpposite.Contains(existingQuest.subquests[0].id)))
+
+			.Where(q => q.questInternalType == type)
+			.ToList();
+
+		var typeWeights = GameData.bd.questTypeWeights.Where(q => q.Key != "LevelUp");
+
+		// No type that can be rolled has a candidate left: the loop below would never end.
+		if (!typeWeights.Any(t => t.Value > 0 && candidates.Any(c => c.internalType == t.Key)))
+			return null;
+
 		while (result == null)
 		{
 
-			var rolledType = Utils.WeightedRandomElement(GameData.bd.questTypeWeights.Where(q => q.Key != "LevelUp"), pair => pair.Value, root.random).Key;
+			var rolledType = Utils.WeightedRandomElement(typeWeights, pair => pair.Value, root.random).Key;
 
 			result = Utils.RandomElement
 			(
-				GameData.instance.quests
-
 				// correct type
-				.Where(q => !q.id.Contains("Tutor") && q.internalType == rolledType && q.unlockCondition.CheckCondition(root))
-				
-				// no dublicate ids
-				.Where(q => !excludedIds.Contains(q.id) && (extraExludes == null ||!extraExludes.Contains(q.id)))
-				
-				// not have opposites
-				.Where(q => !quests.Any(existingQuest => q.questOpposite.Contains(existingQuest.subquests[0].id)))
-				
-				.Where(q => q.questInternalType == type),
+				candidates.Where(q => q.internalType == rolledType),
 				
 				root.random
 			);
@@ -66,6 +76,8 @@ public class QuestController : Organism<PrimalBody, PrimalBody>
 	public Quest GenerateBasicQuest(string id = null)
 	{
 		var subquest = id == null ? GenerateSubQuest((QuestInternalType)(root.random.Bool() ? 0 : 1)) : GameData.instance.quests.FirstOrDefault(q => q.id == id);
+		if (id == null && subquest == null)
+			return null;
 		var result = new Quest();
 		
 		result.AddSubQuest(Utils.Clone(subquest));
@@ -140,7 +152,12 @@ public class QuestController : Organism<PrimalBody, PrimalBody>
 		{
 			root.logger.Log("Generating quests");
 			while (quests.Count(q => q.questType == QuestType.Simple) < designData.questCountSimple[Math.Min(carrier.currentChapter.value, designData.questCountSimple.Count - 1)] - pendingQuests.Count(q => q.questType == QuestType.Simple))
-				quests.Add(GenerateBasicQuest());
+			{
+				var quest = GenerateBasicQuest();
+				if (quest == null)
+					break;
+				quests.Add(quest);
+			}
 			
 			while (quests.Count(q => q.questType == QuestType.Super) < designData.questCountAdvanced[Math.Min(carrier.currentChapter.value, designData.questCountAdvanced.Count - 1)] - pendingQuests.Count(q => q.questType == QuestType.Super))
 				quests.Add(GenerateSuperQuest());
