@@ -34,10 +34,9 @@ using System.Linq;
 			// With removeColor the colour weight drops to zero and that colour is never drawn
 			// again before a reset.
 			_colorWeight[firstCard.color] *= removeColor? 0:ic.root.gameData.battleDesign.RandomDeckColorMult;
-			CollorType color = _colorWeight.Where(val => cards.Any(c =>c.color == val.Key))
+			CollorType color = _colorWeight.Where(val => cards.Any(c =>c.color == val.Key && !ReferenceEquals(c,firstCard)))
 				.WeightedRandomElement(pair => pair.Value, ic.random).Key;
-			// Throws if the chosen colour has no card left other than firstCard, for example a
-			// colour holding a single card.
+			// Only colours with a card left other than firstCard can be drawn.
 			T cardSecond = cards.Where(card => card.color == color && !ReferenceEquals(card,firstCard))
 				.RandomElement(ic.random);
 			_colorWeight[cardSecond.color] *= removeColor? 0:ic.root.gameData.battleDesign.RandomDeckColorMult;
