@@ -132,6 +132,7 @@ public class RandomMapController : Organism<PrimalBody, PrimalBody>
         Acorn cost = new Acorn(root.tutorialCustomTrigger.randomExploreTutorial.value ? slot.GetSkipCostByTime(true) : 0);
         if (!cost.CheckPay(root))
         {
+            root.overrideNow = null;
             return false;
         }
         // The command is sent before paying locally. The slot's reload date is then moved to now.
