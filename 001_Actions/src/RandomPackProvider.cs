@@ -90,7 +90,7 @@ public class HardcodedPackProvider : PackProvider
                 // Victory/defeat ratio, or 1 when either count is zero. Both values divide as
                 // their own type, so if they are integers 7 wins over 2 losses gives 3, not 3.5.
                 var difficultCount = root.root.victoryCount.value != 0 && root.root.defeatCount.value != 0 ? (root.root.victoryCount.value / root.root.defeatCount.value) : 1F;
-                // Easy and Hard both use -3; any other difficulty value throws.
+                // Easy uses -3 and Hard uses +3; any other difficulty value throws.
                 switch (info.difficulty)
                 {
                     case Difficulty.Easy:
@@ -100,7 +100,7 @@ public class HardcodedPackProvider : PackProvider
                         diff = 0F;
                         break;
                     case Difficulty.Hard:
-                        diff = -3F;
+                        diff = 3F;
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();
