@@ -39,16 +39,15 @@ public class RandomRegion : MonoBehaviour
             new SyncRandomSlotPosition{ numericId = level.SlotData.GetDesc().numericId, pos = position }.Send();
         }
         positions[level.SlotData.position.value] = true;
-        // Drops the previous binding. Handing this collector to the view lets the view's teardown
+        // Each view gets its own binding. Handing the binding to the view lets the view's teardown
         // disconnect it.
-        collector.DisconnectAll();
-        collector.add = level.SlotData.position.Bind(
+        var binding = level.SlotData.position.Bind(
             val =>
                 {
                     level.transform.localPosition = new Vector3(val.x, val.y); 
                 }
             );
-        level.collector.add = collector;
+        level.collector.add = binding;
         // An event slot records the colour and position it was placed with.
         if (level.SlotData is EventSlot)
         {
