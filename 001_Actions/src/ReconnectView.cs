@@ -16,6 +16,8 @@ public class ReconnectView : MonoBehaviour {
 	/// timeout.
 	/// </summary>
 	public string[] namePic;
+
+	ConnectionCollector connections = new ConnectionCollector();
 	
 
 	// Use this for initialization
@@ -27,10 +29,15 @@ public class ReconnectView : MonoBehaviour {
 			Destroy(this.gameObject);
 			return;
 		}
-		CellReactiveApi.CombineBind(GameController.instance.connectionStep, ServerController.Connected, (connectionStep, tcpConnect) =>
+		connections.add = CellReactiveApi.CombineBind(GameController.instance.connectionStep, ServerController.Connected, (connectionStep, tcpConnect) =>
 		{
 			connectImage.SetSprite(TagEnum.reconnect_ui, GetNameSprite(connectionStep, tcpConnect));
 		});
+	}
+
+	void OnDestroy()
+	{
+		connections.DisconnectAll();
 	}
 
 	string GetNameSprite(ConnectionStep step, bool connected)
