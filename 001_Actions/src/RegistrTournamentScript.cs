@@ -116,6 +116,7 @@ public class RegistrTournamentScript : MenuScreen
 
         if (!primalBody.tournament.canRegistration(primalBody))
         {
+            yield return null;
             StartTimer(dgData);
             yield break;
         }
