@@ -181,14 +181,14 @@ public class CardState : Organism<CardContainerBase, PrimalBody>
 
 	public bool UnlockEffect(Unlock effect)
 	{
-		if (!unlockes.Contains(effect.id) //don't unlock twice
-		    && effect.upPrice.value.Pay(root, 1)) //pay price
+		if (!unlockes.Contains(effect.id)) //don't unlock twice
 		{
-			// Payment happens before the prerequisite check, so a missing previous unlock still
-			// pays and returns false.
+			// Payment happens after the prerequisite check, so a missing previous unlock pays
+			// nothing and returns false.
 			if (
-				(effect.previousId != String.Empty && unlockes.Contains(effect.previousId)) // unlock next
+				((effect.previousId != String.Empty && unlockes.Contains(effect.previousId)) // unlock next
 				|| effect.previousId == String.Empty) // or unlock first
+				&& effect.upPrice.value.Pay(root, 1)) //pay price
 			{
 				effect.isUnlock.value = true;
 				unlockes.Add(effect.id);
