@@ -113,7 +113,7 @@ public class RewardCards : RewardBase {
 	}
 
 	/// <summary>
-	/// Ranks Res0 resources from most to least owned; each step down to a larger count raises the
+	/// Ranks Res0 resources from most to least owned; each step down to a smaller count raises the
 	/// rarity index used to read MChest, and indices past its end weigh 0.
 	/// </summary>
 	private Dictionary<string, float> GetResourceWeight(PrimalBody body) {
@@ -126,7 +126,7 @@ public class RewardCards : RewardBase {
 		for (int i = 0; i < resourcesOrdered.Count; i++) {
 			var res = resourcesOrdered[i];
 			int count = res.Value.value;
-			if (i > 0 && count > prevCount) rarity++;
+			if (i > 0 && count < prevCount) rarity++;
 			prevCount = count;
 			resourcesWeights[res.Key] = GameData.instance.battleDesign.MChest.Count > rarity
 				? GameData.instance.battleDesign.MChest[rarity]
