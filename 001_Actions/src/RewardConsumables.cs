@@ -22,8 +22,9 @@ public class RewardConsumables : RewardBase {
 
 	public override void InternalRoll(PrimalBody body, ChestSource source, int nodeLevel, CollorType collor, string id,int playerLevel,
 		float mult, bool noRandom, bool hardcoded = false) {
-		// The consumable is picked anew on every roll, even when the count is preset.
-		rolledID = Utils.WeightedRandomElement(chances, tuple => tuple.Item2, body.random).Item1;
+		// The consumable is picked anew unless it is preset or already rolled.
+		if (!(hardcoded || isRolled) || string.IsNullOrEmpty(rolledID))
+			rolledID = Utils.WeightedRandomElement(chances, tuple => tuple.Item2, body.random).Item1;
 		
 		int c = hardcoded || isRolled ? count : RollInner(body, source, nodeLevel, id, playerLevel);
 		
