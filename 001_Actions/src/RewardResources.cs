@@ -60,8 +60,8 @@ public class RewardResources : RewardBase {
 
 	public override  IEnumerable<RewardInfo> GetTrophies(PrimalBody body, ChestSource source, MonsterType monsterType,
 		int nodeLevel, CollorType collor, string id,bool hardcodedCampaign, int playerLevel) {
-		// Display uses a fresh Res0 resource of the given color unless the campaign is hardcoded.
-		if (!hardcodedCampaign) {
+		// Display uses a fresh Res0 resource of the given color unless the campaign is hardcoded or the reward is already rolled.
+		if (!hardcodedCampaign && !isRolled) {
 			content = new UpgradeResource(0, UpResourceType.Res0, collor);
 		}
 
