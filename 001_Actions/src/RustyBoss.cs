@@ -202,7 +202,8 @@ public class PigeonBrotherhood : EnemyEffect
         // The timer resets so a random buff from buffids is pushed every cooldown seconds, lasting
         // durationEffect.
         timeBuffer = 0f;
-        EnemyEffect effect = root.root.gameData.enemyEffects.FirstOrDefault(val => val.id == buffids.RandomElement(root.random, false));
+        string buffId = buffids.RandomElement(root.random, false);
+        EnemyEffect effect = root.root.gameData.enemyEffects.FirstOrDefault(val => val.id == buffId);
         if (effect != null) {
           // The duration is set on the template before cloning, so the shared template keeps that
           // value.
@@ -271,8 +272,10 @@ public class ShieldBoss : EnemyEffect
             // damage. Each hit is zeroed and reported unsuccessful, and only the overflow past the
             // remaining budget passes through. Once the budget goes negative, the next hit puts
             // the effect to sleep.
-            if (maxDamage < 0.0)
+            if (maxDamage < 0.0) {
               ToSleep();
+              maxDamage = 0f;
+            }
             maxDamage -= result.damage;
             result.damage = 0f;
             result.succesful = false;
