@@ -38,13 +38,13 @@ public class SignalViewPetReward : SignalView
                 }));
             });
 
-            // Added quests set visibility directly from their own state, and this listener is not
+            // Added quests rerun the full check when their state changes, and this listener is not
             // held by the collector.
             connections.Add(body.questController.quests.ObserveAdd().Listen(q =>
             {
                 q.Value.state.ListenUpdates(st =>
                     {
-                        view.SetActiveSafe(st == QuestProgress.Complete);
+                        UpdateInfo(body);
                     }
                 );
             }));
