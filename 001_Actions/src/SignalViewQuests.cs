@@ -31,11 +31,10 @@ public class SignalViewQuests : SignalView {
 				connections.add = q.isNew.ListenUpdates(st => UpdateInfo(body));
 			});
 			UpdateInfo(body);
-			// Quests added later get listeners too, but these subscriptions go nowhere and survive
-			// DisconnectAll.
+			// Quests added later get listeners too, kept in connections so DisconnectAll drops them.
 			connections.add = body.questController.quests.ObserveAdd ().Listen (q => {
-				q.Value.state.ListenUpdates(st => QuestStateChanged(st, body));
-				q.Value.isNew.ListenUpdates(st => UpdateInfo(body));
+				connections.add = q.Value.state.ListenUpdates(st => QuestStateChanged(st, body));
+				connections.add = q.Value.isNew.ListenUpdates(st => UpdateInfo(body));
 			});
 			connections.add = body.questController.quests.CountCell().Bind(i => UpdateInfo(body));
 		});
