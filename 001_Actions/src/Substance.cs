@@ -11,8 +11,10 @@ public class Substance<T> : SubstanceBase<T, System.Func<T, T>>
 	protected override T Result()
 	{
 		var result = localBase;
-		foreach (var intr in intrusions) {
-			result = intr.influence(result);
+		if (intrusions != null) {
+			foreach (var intr in intrusions) {
+				result = intr.influence(result);
+			}
 		}
 		return result;
 	}
