@@ -60,10 +60,16 @@ public abstract class SubstanceBase<T, InfT> : ICell<T>
 		set
 		{
 			// Bind fires immediately, so the current external value becomes the base right away;
-			// any earlier external connection is not disposed here.
+			// an earlier external connection is dropped first.
+			if (externalBaseConnection != null)
+			{
+				externalBaseConnection.Dispose();
+				externalBaseConnection = null;
+			}
 			externalBaseConnection = value.Bind(val =>
 			{
-				baseValue = val;
+				localBase = val;
+				UpdateAll();
 			});
 		}
 	}
