@@ -15,6 +15,7 @@ public class SubstanceCollection<T> : SubstanceBase<ImmutableList<T>, T>
 	/// </summary>
 	protected override ImmutableList<T> Result()
 	{
+        if (intrusions == null) return new ImmutableList<T>();
         T[] result = new T[intrusions.Count];
         var num = 0;
 		foreach (var intr in intrusions) {
