@@ -204,11 +204,14 @@ public class TimeReactionsToolbox : Organism< AbilityController, InstanceControl
         /// interleaving.
         /// </summary>
         private IEnumerator GoRoutine() {
+            var run = new ConnectionCollector();
+            tails.add = run;
             if (goMutex != null)
-                yield return goMutex.Lock(tails);
+                yield return goMutex.Lock(run);
             
-            // Side effects are created anew on every run and released at the end by DisconnectAll.
-            tails.AddRange(sideEffects.Select(eff => eff()));
+            // Side effects are created anew on every run, held in a collector of their own, and
+            // released at the end by DisconnectAll.
+            run.AddRange(sideEffects.Select(eff => eff()));
             // The main steps run repeatNum times, and final steps run once afterwards.
             for (int i = 0; i < repeatNum; ++i) {
                 for (int j = 0; j < processes.Count; ++j) {
@@ -222,7 +225,7 @@ public class TimeReactionsToolbox : Organism< AbilityController, InstanceControl
                 yield return execute.Execute(proc(), parent).Wait();
             }
             
-            tails.DisconnectAll();
+            run.DisconnectAll();
         }
         
         int repeatNum;
