@@ -500,6 +500,11 @@ public class TraderController : Organism<PrimalBody, PrimalBody>
 		resources.Clear();
 
 		GenerateOffers();
+
+		resources.Add(GenerateResourceOffer(UpResourceType.Res0, CollorType.Blue));
+		resources.Add(GenerateResourceOffer(UpResourceType.Res0, CollorType.Green));
+		resources.Add(GenerateResourceOffer(UpResourceType.Res0, CollorType.Purple));
+		resources.Add(GenerateResourceOffer(UpResourceType.Res0, CollorType.Red));
 	}
 
     #endregion
