@@ -70,6 +70,7 @@ public class TreasureLeftScrollViev : MonoBehaviour
                         CardOnBoard[i, j].transform.parent = Noda.transform;
 
                         TampDaleCardIndex = i + 1;
+                        TampEditCardIndex++;
 
                     CardOnBoard[i, j].GetComponent<RectTransform>().localPosition = new Vector3(0,0,0);
                     
