@@ -389,15 +389,19 @@ public class PlayCutscene : MenuAction
 
     public override IEnumerator ApplyCoro(GameController gc)
     {
-        // Touches stay blocked until the cutscene ends. The disableTutorial early exit leaves them
-        // blocked and never sends completed.
+        // Touches stay blocked until the cutscene ends. The disableTutorial early exit unblocks them
+        // and sends completed.
         MainMenu.RestrictAnyTouch(true);
         if (closePopup)
             PopupController.CloseAll();
         // Menu animator actions must finish first so the dialogue does not overlap them.
         yield return new WaitWhile(()=> gc.currentlyExecuting.Any(c => c is PlayAnimatorTriggerMenu));
         if(gc.primalBody.tutorialCustomTrigger.disableTutorial)
+        {
+            completed.Send();
+            MainMenu.RestrictAnyTouch(false);
             yield break;
+        }
         if (conditional)
             yield return new WaitWhile(() => PopupController.inst.current.value != PopupType.None);
         yield return new UIProcess(DialogueController.inst.Play(cutsceneId), gc);
