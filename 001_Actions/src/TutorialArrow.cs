@@ -17,8 +17,8 @@ public class TutorialArrow : AbstractGameObject{
 
 	public void PointAt(TutorialTarget target, bool down) {
 		transform.SetParent(target.transform);
-		transform.position = new Vector3(0, 50, 0)*(down ? 1 : -1);
-		transform.rotation = new Quaternion(0, 0, down ? 180 : 0, 0);
+		transform.localPosition = new Vector3(0, 50, 0)*(down ? 1 : -1);
+		transform.rotation = Quaternion.Euler(0, 0, down ? 180 : 0);
 		transform.localScale = Vector3.one*2f;
 		// The punch loops forever; OnDestroy kills it so no tween outlives the arrow.
 		transform.DOPunchPosition(new Vector2(0, 50), 0.5f, 2, 1, false).SetLoops(-1);
