@@ -390,7 +390,7 @@ public class TutorialCustomTrigger
             innerCollect += primalBody.instanceController.levelPrepared.Listen(val =>
             {
                 // Only on the third attempt at TutorNode12 while it is still unbeaten. The flag is
-                // set when that level ends, win or lose.
+                // set on the first TurtleEffect or when that level ends, win or lose.
                 if (val.GetInfo().source.id == "TutorNode12" && !val.beaten && val.attemptCount == 3)
                 {
                     innerCollect += primalBody.instanceController.appliedEnemyEffect
@@ -405,6 +405,7 @@ public class TutorialCustomTrigger
                                     new CoroProcess(new Actions
                                         .Cutscene("TurtleBigBoss1Dlg")
                                         .ApplyCoro(primalBody.instanceController)));
+                                bossTurtleFailsTutorial.value = true;
                             }
                         });
                     innerCollect += primalBody.instanceController.levelFinished.Listen(
