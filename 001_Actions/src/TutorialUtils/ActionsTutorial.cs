@@ -103,6 +103,7 @@ namespace TutorialUtils {
           TouchRestrictor.HighlihterTextType.NoText);
         yield return new WaitForStreamEvent(
           cardView.click.ClickStream("TapButton"));
+        MainMenu.TouchRestrictOff();
         visiblePart.SetParent(origin);
       }
       else {
@@ -185,9 +186,13 @@ namespace TutorialUtils {
       yield return new BattleWait(1);
 
       var enemy = GetTargetEnemy(gc.primalBody.instanceController, ability);
+      if (enemy == null) {
+        yield break;
+      }
+
       MainMenu.inst.dimState.value = new DimState(0.5f, 0.2f);
 
-      // enemy may be null here, and then bar is the first status view whose enemy is null.
+      // bar is the first status view whose enemy is the target enemy.
       var bar = gc.mainHud.battleView.enemyStatusPool.FirstOrDefault(val => val.enemy == enemy);
       bar.GetComponent<CanvasGroup>().interactable = false;
       bar.tap.interactable = false;
@@ -389,6 +394,10 @@ namespace TutorialUtils {
     public override IEnumerator ActivateBlocking(InstanceController ic) {
       var enemy = ic.enemies.aliveEnemies.FirstOrDefault(val =>
         val.charged && val.castingAbility.value is EnemyAbilities.Damage);
+      if (enemy == null) {
+        yield break;
+      }
+
       var damageAbility =
         (EnemyAbilities.Damage) enemy.abilities.First(ability => ability is EnemyAbilities.Damage);
       var damage = damageAbility.GetDamage();
@@ -544,11 +553,12 @@ namespace TutorialUtils {
 
     public override IEnumerator ActivateBlocking(InstanceController ic) {
       // The dim layer blocks raycasts so only the anyTouch wait can move the step forward. It is
-      // unblocked only when an enemy with the effect exists.
+      // unblocked again when the step ends.
       MainMenu.inst.dimNode.blocksRaycasts = true;
       var bar = ic.hud.enemyHpCutscene;
       var enemy = ic.enemies.aliveEnemies.FirstOrDefault(unit => unit.effects.ContainsAny(effect => effect.id == effectType));
       if (enemy == null) {
+        MainMenu.inst.dimNode.blocksRaycasts = false;
         yield break;
       }
 
