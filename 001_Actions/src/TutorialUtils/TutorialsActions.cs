@@ -34,6 +34,7 @@ namespace TutorialUtils
                 yield return new BattleWait(0.3f);
                 // worldPositionStays true keeps the cell at the same screen spot while it moves
                 // above the menu.
+                var siblingIndex = visiblePart.GetSiblingIndex();
                 visiblePart.SetParent(MainMenu.inst.highlightNode.transform, true);
               
                 chapter.OnEnableAnim();
@@ -48,6 +49,7 @@ namespace TutorialUtils
                 target.rect = target.transform as RectTransform;
                 target.click = target.GetComponent<UnityEngine.UI.Button>();
                 visiblePart.SetParent(oldParent, true);
+                visiblePart.SetSiblingIndex(siblingIndex);
                 // Disabling and re-enabling a frame later re-runs the cell's OnDisable/OnEnable
                 // now that it is back under its original parent.
                 visiblePart.gameObject.SetActiveSafe(false);
