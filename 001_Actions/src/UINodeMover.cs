@@ -35,6 +35,7 @@ public class UINodeMover : MonoBehaviour {
         StatusCentr = false;
         nodeViews = ObjectsOnTaskatel;
         NodePosx = nodeStartpointX;
+        thisRect = this.gameObject.GetComponent<RectTransform>();
         OnEnable();
     
         thisRect = this.gameObject.GetComponent<RectTransform>();
