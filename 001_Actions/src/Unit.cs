@@ -353,7 +353,7 @@ public class Unit : Organism<EnemyController, InstanceController>
             }
             else
             {
-                damage = damage - shieldCount.value;
+                damage = Math.Max(damage - shieldCount.value, 0);
                 shieldCount.value = 0;
             }
         }
