@@ -147,6 +147,7 @@ public class UnitView : InstantiatableInPool
             if (cachedDamage != null)
             {
                 cachedDamage.Recycle();
+                cachedDamage = null;
             }
         });
 
