@@ -168,13 +168,12 @@ public class VkConnector : SocialConnector
 
   private void FriendsReceived(VKRequest arg1)
   {
-      // On error the request is repeated at once with no limit or delay, so a persistent error
-      // keeps issuing requests.
+      // On error the flag is cleared, so the next GetFriends call requests the list again.
       friendsRequested = true;
       if (arg1.error != null)
       {
           Debug.Log("friends received error" + arg1.error);
-          RequestFriendList();
+          friendsRequested = false;
           return;
       }
     var respDict = Json.Deserialize(arg1.response) as Dictionary<string, object>;
@@ -304,6 +303,7 @@ public class VkConnector : SocialConnector
   {
     // Clears friends on every login attempt, including when already connected.
     friends.Clear();
+    friendsRequested = false;
     Debug.Log("vk: login");
     if (connected.value == ConnectState.Connected)
     {
