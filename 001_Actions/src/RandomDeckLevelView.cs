@@ -68,9 +68,8 @@ public class RandomDeckLevelView : LevelSlotView
 		ResetAlltrigger();
 		if (forceIdle)
 		{
-			// Sets the idle state without transition; the names are mirrored, so appear selects
-			// idleTimer.
-			SetTimerTrigger(!appear? "idleActive" : "idleTimer");
+			// Sets the idle state without transition; appear selects idleActive.
+			SetTimerTrigger(appear? "idleActive" : "idleTimer");
 			cachedMaterial.SetFloat("isGrey", !appear ? 1 : 0);
 			yield break;
 		}
