@@ -87,7 +87,12 @@ public class EventFightPreview : PopupWindow<EventSlot>
 		rewardAnimator.SetTrigger(maxWaves > 6 ? "node9_preview" : "node6_preview");
 
 		var effectId = data.effects.FirstOrDefault();
-		if (effectId != null)
+		effectIcon.gameObject.SetActiveFast(effectId != null);
+		if (effectId == null)
+		{
+			effectText.text = string.Empty;
+		}
+		else
 		{
 			var effect = Utils.GetElementById(primalBody.gameData.instaceEffectPrototypes, effectId);
 			effectIcon.SetSprite(TagEnum.preview_bg, effect.icon);
