@@ -10,6 +10,6 @@ public class AndSubstance : SubstanceBase<bool,bool>
     /// </summary>
     protected override bool Result()
     {
-        return intrusions.All(processor => processor.influence);
+        return intrusions == null || intrusions.All(processor => processor.influence);
     }
 }

@@ -14,7 +14,8 @@ public class ArraySubstance<T> : SubstanceBase<IEnumerable<T>, T>
     protected override IEnumerable<T> Result()
     {
         List<T> result = new List<T>();
-        result.AddRange(intrusions.Select(i=>i.influence));
+        if (intrusions != null)
+            result.AddRange(intrusions.Select(i=>i.influence));
         return result;
     }
 

@@ -16,7 +16,7 @@ public class MinValueSubstance : SubstanceBase<int,int>
     /// </summary>
     protected override int Result()
     {
-        if(intrusions.Count==0) return _defaultValue;
+        if(intrusions == null || intrusions.Count==0) return _defaultValue;
 
         var val = intrusions.First().influence;
         foreach(var intr in intrusions)
