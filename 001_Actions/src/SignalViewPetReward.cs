@@ -38,15 +38,15 @@ public class SignalViewPetReward : SignalView
                 }));
             });
 
-            // Added quests rerun the full check when their state changes, and this listener is not
-            // held by the collector.
+            // Added quests rerun the full check when their state changes, kept in connections so
+            // DisconnectAll drops them.
             connections.Add(body.questController.quests.ObserveAdd().Listen(q =>
             {
-                q.Value.state.ListenUpdates(st =>
+                connections.Add(q.Value.state.ListenUpdates(st =>
                     {
                         UpdateInfo(body);
                     }
-                );
+                ));
             }));
             
             // A change in quest count reruns the full check.
