@@ -87,6 +87,7 @@ public class EconomyTests
 		ChestsList.inst.Fill();
 		var view = ChestsList.inst.grid.elements.OfType<ChestUI>().Single(v => v.id == chest.id);
 		Click(view.openButton);
+		Assert.Contains(chest.PreviewRewards(body), r => r.Name == UpResourceType.Res0.ToString() && r.count > 0); // the popup shows the rolled resources
 		Click(Popup<SkipChestTimer>(PopupType.ChestSkip).skipTimerButton);
 		Assert.Equal(ChestStatus.InProgress, chest.Status(body).value);
 		var left = chest.activateDate.value - body.GetNow();
@@ -254,6 +255,12 @@ public class EconomyTests
 		Assert.InRange(body.acorn.value, 100 + gems - cost, 100 + gems - cost + 1);
 		Assert.DoesNotContain(timer, quests.pendingQuests);
 		PopupController.CloseAll();
+
+		// With every quest of a kind excluded, none is made of it (the roll used to go on for ever).
+		var singles = GameData.instance.quests.Where(q => q.questInternalType == QuestInternalType.single).Select(q => q.id).ToList();
+		var roll = System.Threading.Tasks.Task.Run(() => quests.GenerateSubQuest(QuestInternalType.single, singles));
+		Assert.True(roll.Wait(TimeSpan.FromSeconds(10)));
+		Assert.Null(roll.Result);
 	}
 
 	[Fact]

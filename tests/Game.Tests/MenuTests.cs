@@ -125,6 +125,11 @@ public class MenuTests
 		Assert.Equal(PopupType.SkipRandomMarker, PopupController.inst.current.value);
 		PopupController.CloseAll();
 
+		// Too few acorns: no skip, and the game's clock is not left pinned.
+		body.acorn.value = 0;
+		Assert.False(random.TrySkipLevelReload(slot));
+		Assert.Null(body.overrideNow);
+
 		body.acorn.value = 1000;
 		var cost = slot.GetSkipCostByTime(true);
 		Assert.True(cost > 0);

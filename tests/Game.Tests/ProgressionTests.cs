@@ -24,7 +24,7 @@ public class ProgressionTests
 	}
 
 	/// <summary>Collects what the game writes to the log while it runs.</summary>
-	sealed class LogCapture : ILogHandler, IDisposable
+	internal sealed class LogCapture : ILogHandler, IDisposable
 	{
 		readonly ILogHandler next = Debug.logger.logHandler;
 		public readonly List<string> lines = new List<string>();
@@ -163,18 +163,23 @@ public class ProgressionTests
 				Assert.True(gc.commandQueue.OfType<ShowLevelUp>().Any() || PopupController.inst.current.value == PopupType.LevelUp);
 			}
 
-			// The popup's OK pays levelUpReward gems once for the level.
-			var window = (LevelUpNotify)PopupController.Show(PopupType.LevelUp, new UniRx.Tuple<int, int>(body.level.value, 1));
-			Program.Run(0.2f);
-			window.OnPointerClick(null);
-			Program.Run(0.2f);
-			window.OnPointerClick(null);
-			Program.Run(0.5f);
-			window.ok.onClick.Invoke();
-			Program.Run(0.2f);
-			Assert.Equal(acorns + GameData.instance.battleDesign.levelUpReward, body.acorn.value);
-			Assert.Equal(body.level.value, body.lastLevelWithGem);
-			Assert.NotEqual(PopupType.LevelUp, PopupController.inst.current.value);
+			// A second level before the popups are confirmed: each popup's OK pays levelUpReward gems once for its level.
+			body.experience.value += GameData.instance.expLvls[level];
+			Assert.Equal(level + 2, body.level.value);
+			foreach (var shown in new[] { level + 1, level + 2, level + 2 })
+			{
+				var window = (LevelUpNotify)PopupController.Show(PopupType.LevelUp, new UniRx.Tuple<int, int>(shown, 1));
+				Program.Run(0.2f);
+				window.OnPointerClick(null);
+				Program.Run(0.2f);
+				window.OnPointerClick(null);
+				Program.Run(0.5f);
+				window.ok.onClick.Invoke();
+				Program.Run(0.2f);
+				Assert.NotEqual(PopupType.LevelUp, PopupController.inst.current.value);
+			}
+			Assert.Equal(acorns + 2 * GameData.instance.battleDesign.levelUpReward, body.acorn.value);
+			Assert.Equal(level + 2, body.lastLevelWithGem);
 		}
 		finally
 		{

@@ -46,4 +46,19 @@ public class SettingsTests
 		Assert.Equal(acorns + GameData.instance.battleDesign.joinReward, body.acorn.value);
 		StandInUser.Id = null;
 	}
+
+	[Fact]
+	public void InviteListWithoutVkAsksForTheFriendsOnce()
+	{
+		Boot();
+		ServerController.instance.socialConnectors[LoginType.Vk].Logout();
+		using (var log = new ProgressionTests.LogCapture())
+		{
+			Open().invite.onClick.Invoke();
+			Program.Run(1f);
+			Assert.Equal(PopupType.FriendList, PopupController.inst.current.value);
+			Assert.Single(log.lines, l => l.StartsWith("friends received error"));
+		}
+		PopupController.CloseAll();
+	}
 }
