@@ -31,7 +31,7 @@ public class ColdEmbrace2 : EnemyEffect
                 // The lower bound of about 0.02 keeps a killing blow from firing the trigger.
                 // hpTriggers needs at least as many entries as triggerCounter reaches, or the
                 // lookup throws.
-                return hp <= (double)hpTriggers[triggerCounter] && hp > 0.019999999552965164;
+                return hp <= (double)hpTriggers[triggerCounter] && hp > 0.02f;
             }).Listen(() =>
             {
                 // Only the first trigger returns early and advances the counter, so at most two

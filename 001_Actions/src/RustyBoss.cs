@@ -513,7 +513,7 @@ public class SoulEater : EnemyEffect
     VisualEffectView vev = root.view.ApplyEffectToSquadView("SoulEater", 3f);
     Transform transformView = vev.GetComponentInChildren<Transform>();
     transformView.localPosition = new Vector3((float)coordinate[pos], 0.0f, 0.0f);
-    yield return new BattleWait(0.699999988079071);
+    yield return new BattleWait(0.7f);
     transformView.DOLocalMoveX((float)coordinate[carrier.position.value], 0.6f);
     yield return new BattleWait(0.6);
     // The fake status icon is added only once.
@@ -638,7 +638,7 @@ public class EmbraceAction : BattleAction
       }, 
       postDelay = 0.3f
     };
-    yield return new BattleWait(0.15000000596046448);
+    yield return new BattleWait(0.15f);
     tempEnemyGameOBject.SetActive(false);
     // The two slots other than the caster's. This assumes exactly three slots, so with the caster
     // in slot 1 they are 0 and 2.
@@ -715,7 +715,7 @@ public class ColdEmbrace : EnemyEffect
     // The threshold is read through triggerCounter, so after the first phase the next entry of
     // hpTriggers applies. hpTriggers, swapCounts and swapDurations need at least two entries each.
     // The 0.02 floor keeps a phase from starting on a killing blow.
-    collect = carrier.hpRelative.When(hp => hp <= hpTriggers[triggerCounter] && hp > 0.0199999995529652).Listen(() => {
+    collect = carrier.hpRelative.When(hp => hp <= hpTriggers[triggerCounter] && hp > 0.02f).Listen(() => {
       root.PushCommand(new EmbraceAction(carrier, enemesToSpawn, crystalDuration, swapCounts[triggerCounter], swapDurations[triggerCounter]));
       // The first trigger resets the charge and moves to the next phase. The second swaps IceClaw
       // for IceClaw2 and ColdEmbraceActive, then stops listening.

@@ -24,9 +24,9 @@ namespace EnemyAbilities
 			// The new cost is half the old one rounded up, so 5 becomes 3.
 			float newManaCost = (float)Math.Ceiling((double)(ability.manaCost.value / 2f));
 			BattleCardView viewCard = this.root.hud.GetCardView(ability);
-			yield return new BattleWait(0.20000000298023224);
+			yield return new BattleWait(0.2f);
 			ability.effects.Add(new ChainsawEffect(newManaCost));
-			yield return new BattleWait(0.20000000298023224);
+			yield return new BattleWait(0.2f);
 			yield return new ActionProcess(base.Activate(e, ic), ic, false);
 			// The card art and cost are hidden only after the base damage has resolved.
 			viewCard.artwork.enabled = false;

@@ -91,7 +91,7 @@ namespace EnemyAbilities
 				IEnumerator coro = new Actions.SpawnWithoutDelay(monster, (this.replace != 1) ? -1 : i, true, act, 0.5f).ApplyCoro(ic);
 				yield return new ActionProcess(coro, ic, false);
 				i++;
-				yield return new BattleWait(0.10000000149011612);
+				yield return new BattleWait(0.1f);
 			}
 			yield break;
 		}
@@ -104,7 +104,7 @@ namespace EnemyAbilities
 			// The layer is raised for the 0.6 s move and then restored, so the tween and the wait
 			// must keep the same length.
 			unitTransform.gameObject.SetLayerRecursively(21);
-			yield return new BattleWait(0.6000000238418579);
+			yield return new BattleWait(0.6f);
 			unitTransform.gameObject.SetLayerRecursively(currentLayer);
 			yield break;
 		}
