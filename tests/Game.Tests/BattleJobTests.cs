@@ -55,7 +55,7 @@ public class BattleJobTests
 
 		PlayUntilFinished(ic);
 		Assert.True(ic.finished.value);
-		Assert.Contains(ic.replay.timedInput, t => t.action == InputType.ActivateAbility); // job 10: the clicks are in the replay
+		Assert.Contains(ic.replay.timedInput, t => t.action == InputType.ActivateAbility); // the clicks are in the replay
 
 		// The result window (LevelRetry) closes with its button; EnterMenu brings the menu back.
 		for (int i = 0; i < 20 && PopupController.inst.current.value != PopupType.Retry; i++)

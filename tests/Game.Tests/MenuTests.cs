@@ -100,7 +100,7 @@ public class MenuTests
 		Assert.Equal(PopupType.PreviewLevel, PopupController.inst.current.value);
 		var preview = PopupController.inst.windows.OfType<FightPreviewView>().First();
 		Click(preview.sendPetButton);
-		Click(preview.petTable.GetComponentsInChildren<FightPreviewPetCard>().First(c => c.gameObject.activeInHierarchy).button); // job 18: a pet is picked
+		Click(preview.petTable.GetComponentsInChildren<FightPreviewPetCard>().First(c => c.gameObject.activeInHierarchy).button); // a pet is picked
 		Assert.Equal(pet, preview.pcChoosen.view.cardInfo);
 		PopupController.CloseAll();
 
@@ -202,7 +202,7 @@ public class MenuTests
 		dungeon.ActivateEventSlot();
 		Assert.True(dungeon.activeDate.value > body.GetNow());
 		Assert.NotNull(view.GetMarker(dungeon));
-		Click(view.GetMarker(dungeon).startLevel); // job 19: the event's preview
+		Click(view.GetMarker(dungeon).startLevel); // the event's preview
 		Assert.Equal(PopupType.EventFightPreview, PopupController.inst.current.value);
 		PopupController.CloseAll();
 
