@@ -532,7 +532,6 @@ public class EffectController : InstanceBehaviour
 			VisualEffectView visualEffectView = aliveEffects.FirstOrDefault((VisualEffectView e) => e.monster == target.actualEnemy && e.id == name);
 			if (visualEffectView != null)
 			{
-				aliveEffects.Remove(visualEffectView);
 				visualEffectView.Recycle();
 			}
 		}

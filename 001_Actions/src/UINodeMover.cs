@@ -38,7 +38,6 @@ public class UINodeMover : MonoBehaviour {
         thisRect = this.gameObject.GetComponent<RectTransform>();
         OnEnable();
     
-        thisRect = this.gameObject.GetComponent<RectTransform>();
         if(targetRect != null)
             center = new Vector2(targetRect.position.x + (targetRect.sizeDelta.x * 0.5f), targetRect.position.y + (targetRect.sizeDelta.y * 0.5f));
 	}
