@@ -406,7 +406,7 @@ public class AbstractGrid : InstanceBehaviour {
 					rect.DOAnchorPos(pos, 0.4f);
 				}
 
-				if (orientation == AbstractOrientation.Horizontal) {
+				if (orientation == AbstractOrientation.Vertical) {
 					offset.y += (rect.sizeDelta.y + verticalSpacing) * (direction == AbstractDirection.Negative ? 1 : -1);
 				} else {
 					offset.x += (rect.sizeDelta.x + horizontalSpacing) * (direction == AbstractDirection.Negative ? 1 : -1);

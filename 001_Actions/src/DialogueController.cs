@@ -75,14 +75,18 @@ public class DialogueControllerStateData
         var lastCutscene = primalBody.gameData.cutscenes.FirstOrDefault(val => val.name == currentDialogue);
         if(lastCutscene == null || !lastCutscene.restoreAfterRestart) return;
         IDisposable menuCategoryDisposable = null;
+        var restored = false;
         // Ждем момента когда убежал центральный, а на его месте остался пустой или что-нибудь иное.
         menuCategoryDisposable = MainMenu.getCurrentState.Bind(val =>
         {
-            if(val.category == MenuCategory.None) return;
+            if(restored || val.category == MenuCategory.None) return;
+            restored = true;
             if(menuCategoryDisposable!=null) menuCategoryDisposable.Dispose();
             GameController.instance.PushCommand(new SwitchMenu(lastCutscene.restoreMenuCategory), false, false);
             GameController.instance.PushCommand(new PlayCutscene(lastCutscene.name, false, true), false, false);
         });
+        // A menu already open restores during Bind, before the disposable is assigned.
+        if(restored) menuCategoryDisposable.Dispose();
     }
 }
 

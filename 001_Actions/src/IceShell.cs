@@ -50,8 +50,8 @@ public class IceShell : DamageAbility {
             collect = root.playerHitProcessor.Affect(this, result => {
                 var unit = result.unit;
                 // Only Base-type monsters with a level no higher than power have their damage cut;
-                // all others hit at full strength.
-                if (unit.mi.level <= power && unit.mi.monsterType == MonsterType.Casual)
+                // all others, and hits from no unit (a bleed tick), hit at full strength.
+                if (unit != null && unit.mi.level <= power && unit.mi.monsterType == MonsterType.Casual)
                     result.damage *= (1 - blockPercent);
                 return result;
             });

@@ -38,11 +38,13 @@ public class LevelLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// Downloads every monster and boss bundle the level descriptor names. The bundles are stored
-    /// only after all downloads succeed, and any single failure goes to LoadError.
+    /// Downloads every monster and boss bundle the level descriptor names. The level bundle is
+    /// stored at once, so LoadError can unload it; the monster bundles are stored only after all
+    /// downloads succeed, and any single failure goes to LoadError.
     /// </summary>
     public void Loaded(AssetBundle levelBundle)
     {
+        _levelBundle = levelBundle;
         var descriptor = (LevelDescriptor) levelBundle.mainAsset;
 
         var bundleLoaders = descriptor.monsterNames.Concat(descriptor.bossNames)

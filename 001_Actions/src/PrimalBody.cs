@@ -354,9 +354,17 @@ public class PrimalBody : Root<IOrganism, IRoot>
         globalTimeExecuter = new Executer();
         instanceController = new InstanceController();
 
-        // Chapters are appended only up to the smaller of the location count and chapterCount.
-        // Existing saves with fewer chapters are topped up without rebuilding the ones already
-        // there.
+        // Chapters loaded from a save get their info back first. Chapters are then appended only
+        // up to the smaller of the location count and chapterCount, so existing saves with fewer
+        // chapters are topped up without rebuilding the ones already there.
+        foreach (var chapter in chapters)
+        {
+            // Chapter info is not serialized, so it is re-attached by id after loading.
+            // numericId is then taken from that info.
+            chapter.info = GameData.instance.locations.FirstOrDefault(l => l.id == chapter.id);
+            chapter.numericId = chapter.info.numericId;
+            chapter.FillMarkers(this);
+        }
         if (chapters.Count == 0 || chapters.Count < GameData.bd.chapterCount)
             for (int i = chapters.Count; i < GameData.instance.locations.Count && i < GameData.bd.chapterCount; i++)
             {
@@ -369,15 +377,6 @@ public class PrimalBody : Root<IOrganism, IRoot>
 
                 chapter.FillMarkers(this);
                 chapters.Add(chapter);
-            }
-        else
-            foreach (var chapter in chapters)
-            {
-                // Chapter info is not serialized, so it is re-attached by id after loading.
-                // numericId is then taken from that info.
-                chapter.info = GameData.instance.locations.FirstOrDefault(l => l.id == chapter.id);
-                chapter.numericId = chapter.info.numericId;
-                chapter.FillMarkers(this);
             }
     }
 
@@ -748,9 +747,13 @@ public class PrimalBody : Root<IOrganism, IRoot>
         collect = level.Bind(val => { maxHp.value = CalculateMaxHp(val);});
         InitWinDefCoefficient();
 
+        if (tutorialCustomTrigger == null)
+        {
+            tutorialCustomTrigger = new TutorialCustomTrigger();
+        }
+
         // Saves older than version 137 that already finished chapter 0 get random exploration
-        // unlocked. This runs before the null check for tutorialCustomTrigger below, so it expects
-        // that trigger to already exist.
+        // unlocked.
         if (currentVersion < 137)
             if (chapters[0].completed.value)
             {
@@ -758,11 +761,6 @@ public class PrimalBody : Root<IOrganism, IRoot>
                 tutorialCustomTrigger.randomExploreAfterFight = true;
                 tutorialCustomTrigger.randomExploreTutorial.value = true;
             }
-
-        if (tutorialCustomTrigger == null)
-        {
-            tutorialCustomTrigger = new TutorialCustomTrigger();
-        }
 
         tutorialCustomTrigger.BindTutorialTrigger(this);
 

@@ -289,6 +289,8 @@ public class ServerController : MonoBehaviour, ILogHandler {
 
         if (loginResponse.error != StartGameError.NoError) {
             currentConnector.value = null;
+            // The next connect shows the login selector again.
+            firstLogin = true;
             if (loginResponse.error == StartGameError.Banned) {
             }
 
@@ -604,8 +606,9 @@ public class ServerController : MonoBehaviour, ILogHandler {
                 connectAsyncResult = socket.BeginConnect(remoteEP, ar => connecting = false, socket);
             }
             catch (Exception e) {
+                // Goes on to the wait below the failed connect, so the loop does not spin.
                 socket.Close();
-                continue;
+                connecting = false;
             }
             var t = 0f;
             yield return new UnityEngine.WaitWhile(() => {

@@ -144,13 +144,13 @@ public class VisualEffectView : InstantiatableInPool
     {
         foreach (var particle in backParticles)
         {
-            // Back particles sort at 0 and front particles at -30.
-            particle.GetComponent<Renderer>().sortingOrder = 0;
+            // Back particles sort at -30 and front particles at 0, so the front ones draw on top.
+            particle.GetComponent<Renderer>().sortingOrder = -30;
         }
 
         foreach (var particle in frontParticles)
         {
-            particle.GetComponent<Renderer>().sortingOrder = -30;
+            particle.GetComponent<Renderer>().sortingOrder = 0;
         }
     }
 

@@ -21,14 +21,12 @@ public class WeaponInfoWindow : BaseInfoWindow
   {
     // Previous listeners are dropped before refilling, so a reused window does not repeat actions.
     connectionCollector.DisconnectAll();
-    // Listeners are subscribed only the first time; after DisconnectAll on later fills the close
-    // button has no Hide listener.
+    // closeStream is created once; the Hide listener is added on every fill.
     if (closeStream == null)
     {
       closeStream = closeButton.ClickStream("TapButton");
-      // A second ClickStream is listened to, not the one stored in closeStream.
-      connectionCollector.add = closeButton.ClickStream("TapButton").Listen(Hide);
     }
+    connectionCollector.add = closeButton.ClickStream("TapButton").Listen(Hide);
 
     name.SetContent(info.name);
     description.SetContent(info.filledDescription);

@@ -18,8 +18,9 @@ public class Firebug : Passive
         base.Spread ();
         root.playerHitProcessor.Affect (this, (result) =>
         {
-            // Only when the player would stay above zero health.
-            if (root.player.health.value - result.damage > 0)
+            // Only against a unit that hit (a bleed tick has none), and only when the player would
+            // stay above zero health.
+            if (result.unit != null && root.player.health.value - result.damage > 0)
                 {
 				root.PushCommand (new DamageEnemies (result.unit, new HitInfo ()
 				{

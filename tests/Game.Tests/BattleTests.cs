@@ -120,6 +120,20 @@ public class BattleTests : IClassFixture<BattleTests.Booted>
 	}
 
 	[Fact]
+	public void BleedOnThePlayerHurtsWithoutASourceUnit()
+	{
+		var ic = Arena();
+		var health = ic.player.health.value;
+
+		// A monster's cut leaves a bleed on the squad; its ticks come from no unit, so the ice
+		// shell lets them through.
+		ic.PushEffect(new IceShell.IceShellEffect { blockPercent = 1, power = 100, duration = 10 });
+		ic.PushEffect(new EnemyAbilities.DotPlayerEffect { dotDamage = 5, duration = 10, interval = 1 });
+		ic.PushTime(1.5f);
+		Assert.True(ic.player.health.value < health);
+	}
+
+	[Fact]
 	public void DyingUnitIsClearedAndPaysItsReward()
 	{
 		var ic = Arena();

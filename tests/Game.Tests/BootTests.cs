@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -28,6 +29,42 @@ public class BootTests
 		var saved = PrimalBody.stringToPrimalBody(File.ReadAllText(Path.Combine(Application.persistentDataPath, "bearView.dat")));
 		Assert.Equal(body.registerDate.value, saved.registerDate.value);
 		Assert.Equal(body.acorn.value, saved.acorn.value);
+	}
+
+	[Fact]
+	public void OldSaveWithFewerChaptersAndNoTutorialTriggerLoads()
+	{
+		MainScene.Prepare(Path.Combine(Path.GetTempPath(), "boot-" + Guid.NewGuid().ToString("N")));
+		MainScene.Build();
+		Program.Run(5f);
+
+		// A save from before version 137: the first chapter done, the second not yet there, no tutorial trigger.
+		var save = JObject.Parse(PrimalBody.primalBodyToString(GameController.instance.primalBody));
+		save["currentVersion"] = 100;
+		((JArray) save["chapters"]).RemoveAt(1);
+		foreach (var marker in save["chapters"][0]["markers"])
+			marker["progress"]["value"] = (int) MarkerProgress.Complete;
+		save.Remove("tutorialCustomTrigger");
+		var path = Path.Combine(Application.persistentDataPath, "bearView.dat");
+		var kept = File.Exists(path) ? File.ReadAllText(path) : null;
+		File.WriteAllText(path, save.ToString());
+		try
+		{
+			MainScene.Build();
+			Program.Run(5f);
+			var body = GameController.instance.primalBody;
+			Assert.Equal(2, body.chapters.Count);
+			Assert.All(body.chapters, chapter => Assert.NotNull(chapter.info));
+			Assert.True(body.chapters[0].completed.value);
+			Assert.True(body.tutorialCustomTrigger.randomExploreTutorial.value);
+		}
+		finally
+		{
+			if (kept != null)
+				File.WriteAllText(path, kept);
+			else
+				File.Delete(path);
+		}
 	}
 }
 

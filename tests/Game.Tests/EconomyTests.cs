@@ -107,6 +107,12 @@ public class EconomyTests
 		Assert.Null(body.chestSlotStatus[slot].chest);
 		Assert.Equal(ChestSlotStatus.Empty, body.chestSlotStatus[slot].status.value);
 		TapUntilClosed(reward.darken, PopupType.ChestReward);
+
+		// The slots' views stand side by side in one row.
+		var places = ChestsList.inst.grid.elements.Where(e => !e.isZombie).Select(e => e.GetComponent<RectTransform>().anchoredPosition).ToList();
+		Assert.True(places.Count > 1);
+		Assert.Single(places.Select(p => p.y).Distinct());
+		Assert.Equal(places.Count, places.Select(p => p.x).Distinct().Count());
 	}
 
 	[Fact]

@@ -172,6 +172,30 @@ public class OnlineTests
 		}
 	}
 
+	/// <summary>A connect that fails as it starts (here an IPv6 address for the IPv4 socket) waits before the next try instead of spinning.</summary>
+	[Fact]
+	public void ConnectThatFailsAtOnceWaitsBeforeRetrying()
+	{
+		MainScene.Prepare(Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid().ToString("N")));
+		var url = PrimalBody.remoteUrl;
+		PrimalBody.remoteUrl = "::1";
+		var scene = ServerController.instance;
+		var client = new GameObject("transport").AddComponent<ServerController>();
+		ServerController.instance = scene;
+		try
+		{
+			var start = System.Threading.Tasks.Task.Run(() => client.StartCoroutine("TcpTransport"));
+			Assert.True(start.Wait(TimeSpan.FromSeconds(10)));
+			Program.Run(1f);
+			Assert.False(ServerController.Connected.value);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(client.gameObject);
+			PrimalBody.remoteUrl = url;
+		}
+	}
+
 	[Fact]
 	public void LinkAnswersFromTheStore()
 	{

@@ -97,6 +97,40 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void DialogueCutOffByARestartIsRestoredOnceInTheOpenMenu()
+	{
+		var body = Boot();
+		var gc = GameController.instance;
+		if (MainMenu.getCurrentState.value.category == MenuCategory.None)
+		{
+			MainMenu.LoadScreen(MenuCategory.Campaign);
+			Program.Run(1f);
+		}
+		var state = body.dialogueControllerStateData;
+		var cutscene = body.gameData.cutscenes.First(c => c.name == body.chapters[0].markers[0].GetDesc().postLevelCutscene.name);
+		var was = MainMenu.getCurrentState.value;
+		cutscene.restoreAfterRestart = true;
+		state.currentDialogue = cutscene.name;
+		state.active.value = true;
+		try
+		{
+			// With a menu already open, the cutscene is queued at once, and only once.
+			state.RestoreDialogue(body);
+			Assert.Single(gc.commandQueue.OfType<PlayCutscene>());
+			gc.commandQueue.RemoveAll(c => c is PlayCutscene || c is SwitchMenu);
+			MainMenu.getCurrentState.value = new MenuState(MenuCategory.Shop);
+			Assert.Empty(gc.commandQueue.OfType<PlayCutscene>());
+		}
+		finally
+		{
+			cutscene.restoreAfterRestart = false;
+			state.active.value = false;
+			gc.commandQueue.RemoveAll(c => c is PlayCutscene || c is SwitchMenu);
+			MainMenu.getCurrentState.value = was;
+		}
+	}
+
+	[Fact]
 	public void NamePopupAfterTheFirstChampionWinTakesAValidName()
 	{
 		var body = Boot();

@@ -38,8 +38,8 @@ namespace Actions
 			dmgInfo.damage = finalDamage;
 			dmgInfo.critical = false;
 			dmgInfo.unit = source;
-			// Source is read here without a null check, unlike the miss branch.
-			if (source.mi.monsterType != MonsterType.Casual)
+			// A hit without a source (a bleed tick) gets the plain squad effect.
+			if (source != null && source.mi != null && source.mi.monsterType != MonsterType.Casual)
 			{
 				ic.view.ApplyEffectToSquad("player_damage", 1, "appear_strong");
 				ic.view.ShakeCamera(2);
